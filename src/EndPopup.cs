@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty behaviour; attaching it adds no logic.
+/// </summary>
+public class EndPopup : MonoBehaviour
+{
+		
+}

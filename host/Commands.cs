@@ -1,0 +1,158 @@
+// The host's commands, one a line:
+//   press NAME   taps the active button named NAME (or presses the GUI button of that caption); with
+//                neither, sends the message NAME to the scene's root scripts; then runs a frame
+//   tap X Y      a touch and mouse press at a screen point (1024x768, origin bottom left), released on
+//                the next frame
+//   key K        presses the key K (a KeyCode name, or a named button such as Fire1) for one frame
+//   wait S       runs S seconds of game time
+//   show         prints the screen as text
+//   quit         ends the program
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public static class Commands
+{
+	/// <summary>Runs one command line; false for quit.</summary>
+	public static bool Run(string sLine, TextWriter output)
+	{
+		string[] words = sLine.Trim().Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#"))
+			return true;
+		string sArg = words.Length > 1 ? words[1].Trim() : string.Empty;
+		switch (words[0])
+		{
+			case "press":
+				Press(sArg, output);
+				break;
+			case "tap":
+				string[] xy = sArg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+				float x, y;
+				if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+					output.WriteLine("usage: tap X Y");
+				else
+					Tap(x, y);
+				break;
+			case "key":
+				Input.Set(sArg, true);
+				Player.Frame();
+				Input.Set(sArg, false);
+				break;
+			case "wait":
+				float fSeconds;
+				if (!float.TryParse(sArg, NumberStyles.Float, CultureInfo.InvariantCulture, out fSeconds))
+					output.WriteLine("usage: wait SECONDS");
+				else
+					Wait(fSeconds);
+				break;
+			case "show":
+				output.Write(Show());
+				break;
+			case "quit":
+				return false;
+			default:
+				output.WriteLine("unknown command " + words[0] + " (press, tap, key, wait, show, quit)");
+				break;
+		}
+		return true;
+	}
+
+	public static void Wait(float fSeconds)
+	{
+		for (int i = (int)Math.Round(fSeconds / Player.FrameStep); i > 0 && !Player.QuitRequested; i--)
+			Player.Frame();
+	}
+
+	/// <summary>The button, else the GUI button, else the message to the root scripts; then a frame.</summary>
+	public static void Press(string sName, TextWriter output)
+	{
+		if (!UIManager.Tap(sName) && !GUI.Press(sName))
+		{
+			bool bAnswered = false;
+			foreach (MonoBehaviour script in Scenes.RootScripts)
+			{
+				if (script != null && script.gameObject.active)
+				{
+					bAnswered |= HasMethod(script, sName);
+					script.SendMessage(sName);
+				}
+			}
+			if (!bAnswered)
+				output.WriteLine("nothing answers press " + sName);
+		}
+		Player.Frame();
+	}
+
+	private static bool HasMethod(MonoBehaviour script, string sName)
+	{
+		for (Type t = script.GetType(); t != null; t = t.BaseType)
+			if (t.GetMethod(sName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly) != null)
+				return true;
+		return false;
+	}
+
+	public static void Tap(float x, float y)
+	{
+		Vector2 vPos = new Vector2(x, y);
+		Input.mousePosition = vPos;
+		Input.SetTouches(new Touch { fingerId = 0, position = vPos, phase = TouchPhase.Began });
+		Input.Set("mouse0", true);
+		Player.Frame();
+		Input.SetTouches(new Touch { fingerId = 0, position = vPos, phase = TouchPhase.Ended });
+		Input.Set("mouse0", false);
+		Player.Frame();
+	}
+
+	/// <summary>The scene's name, each active text, button and slider in hierarchy order, the GUI's labels.</summary>
+	public static string Show()
+	{
+		StringWriter screen = new StringWriter();
+		screen.WriteLine("-- " + Application.loadedLevelName + string.Format(CultureInfo.InvariantCulture, " ({0:0.0} s)", Time.time));
+		foreach (GameObject go in Player.SceneObjects)
+			if (go.transform.parent == null)
+				ShowTree(go.transform, screen);
+		foreach (string sDrawn in GUI.Drawn)
+			screen.WriteLine("gui " + sDrawn);
+		return screen.ToString();
+	}
+
+	private static void ShowTree(Transform t, TextWriter screen)
+	{
+		GameObject go = t.gameObject;
+		if (go.active)
+		{
+			AutoSpriteControlBase control = go.GetComponent<AutoSpriteControlBase>();
+			SpriteText text = go.GetComponent<SpriteText>();
+			bool bIsLabel = t.parent != null && t.parent.GetComponent<AutoSpriteControlBase>() != null;
+			if (control != null)
+			{
+				string sLabel = Label(control);
+				screen.WriteLine((control is UISlider ? "slider " : "button ") + go.name + " [" + control.Describe() + "]"
+					+ (sLabel.Length > 0 ? " \"" + sLabel + "\"" : string.Empty) + (control.hidden ? " (hidden)" : string.Empty));
+			}
+			else if (text != null && !bIsLabel && text.Text.Length > 0)
+				screen.WriteLine("text " + go.name + ": " + text.Text.Replace("\n", " / ") + (Hidden(go) ? " (hidden)" : string.Empty));
+		}
+		foreach (Transform child in t)
+			ShowTree(child, screen);
+	}
+
+	private static string Label(AutoSpriteControlBase control)
+	{
+		SpriteText text = control.spriteText;
+		if (text == null)
+		{
+			foreach (Transform child in control.transform)
+				if (child.gameObject.active && (text = child.GetComponent<SpriteText>()) != null)
+					break;
+		}
+		return text == null ? string.Empty : text.Text.Replace("\n", " / ");
+	}
+
+	private static bool Hidden(GameObject go)
+	{
+		return go.renderer != null && !go.renderer.enabled;
+	}
+}

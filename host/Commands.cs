@@ -1,6 +1,7 @@
 // The host's commands, one a line:
 //   press NAME   taps the active button named NAME (or presses the GUI button of that caption); with
-//                neither, sends the message NAME to the scene's root scripts; then runs a frame
+//                neither, sends the message NAME to the scene's root scripts; then runs a frame.
+//                Where several active controls share a name, show calls the second NAME#1, and so on
 //   tap X Y      a touch and mouse press at a screen point (1024x768, origin bottom left), released on
 //                the next frame
 //   key K        presses the key K (a KeyCode name, or a named button such as Fire1) for one frame
@@ -37,7 +38,7 @@ public static class Commands
 				break;
 			case "key":
 				Input.Set(sArg, true);
-				Player.Frame();
+				RunFrame();
 				Input.Set(sArg, false);
 				break;
 			case "wait":
@@ -65,24 +66,37 @@ public static class Commands
 			Player.Frame();
 	}
 
-	/// <summary>The button, else the GUI button, else the message to the root scripts; then a frame.</summary>
+	/// <summary>Runs a frame in which, once its new scripts have started, the button is tapped, else
+	/// the GUI button is pressed, else the message goes to the root scripts.</summary>
 	public static void Press(string sName, TextWriter output)
 	{
-		if (!UIManager.Tap(sName) && !GUI.Press(sName))
+		Action press = null;
+		press = () =>
 		{
-			bool bAnswered = false;
-			foreach (MonoBehaviour script in Scenes.RootScripts)
+			Player.OnInput -= press;
+			AutoSpriteControlBase control;
+			if (Controls().TryGetValue(sName, out control))
 			{
-				if (script != null && script.gameObject.active)
-				{
-					bAnswered |= HasMethod(script, sName);
-					script.SendMessage(sName);
-				}
+				if (!control.Tap())
+					output.WriteLine(sName + " does not answer");
 			}
-			if (!bAnswered)
-				output.WriteLine("nothing answers press " + sName);
-		}
-		Player.Frame();
+			else if (!GUI.Press(sName))
+			{
+				bool bAnswered = false;
+				foreach (MonoBehaviour script in Scenes.RootScripts)
+				{
+					if (script != null && script.gameObject.active)
+					{
+						bAnswered |= HasMethod(script, sName);
+						script.SendMessage(sName);
+					}
+				}
+				if (!bAnswered)
+					output.WriteLine("nothing answers press " + sName);
+			}
+		};
+		Player.OnInput += press;
+		RunFrame();
 	}
 
 	private static bool HasMethod(MonoBehaviour script, string sName)
@@ -99,10 +113,20 @@ public static class Commands
 		Input.mousePosition = vPos;
 		Input.SetTouches(new Touch { fingerId = 0, position = vPos, phase = TouchPhase.Began });
 		Input.Set("mouse0", true);
-		Player.Frame();
+		RunFrame();
 		Input.SetTouches(new Touch { fingerId = 0, position = vPos, phase = TouchPhase.Ended });
 		Input.Set("mouse0", false);
+		RunFrame();
+	}
+
+	/// <summary>A frame; when it loads another scene, also the new scene's first frame, so that
+	/// what comes next sees the scene started.</summary>
+	private static void RunFrame()
+	{
+		string sScene = Application.loadedLevelName;
 		Player.Frame();
+		if (Application.loadedLevelName != sScene)
+			Player.Frame();
 	}
 
 	/// <summary>The scene's name, each active text, button and slider in hierarchy order, the GUI's labels.</summary>
@@ -110,33 +134,62 @@ public static class Commands
 	{
 		StringWriter screen = new StringWriter();
 		screen.WriteLine("-- " + Application.loadedLevelName + string.Format(CultureInfo.InvariantCulture, " ({0:0.0} s)", Time.time));
-		foreach (GameObject go in Player.SceneObjects)
-			if (go.transform.parent == null)
-				ShowTree(go.transform, screen);
+		Walk((go, sName) =>
+		{
+			AutoSpriteControlBase control = go.GetComponent<AutoSpriteControlBase>();
+			SpriteText text = go.GetComponent<SpriteText>();
+			bool bIsLabel = go.transform.parent != null && go.transform.parent.GetComponent<AutoSpriteControlBase>() != null;
+			if (control != null)
+			{
+				string sLabel = Label(control);
+				screen.WriteLine((control is UISlider ? "slider " : "button ") + sName + " [" + control.Describe() + "]"
+					+ (sLabel.Length > 0 ? " \"" + sLabel + "\"" : string.Empty) + (control.hidden ? " (hidden)" : string.Empty));
+			}
+			else if (text != null && !bIsLabel && text.Text.Length > 0)
+				screen.WriteLine("text " + go.name + ": " + text.Text.Replace("\n", " / ") + (Hidden(go) ? " (hidden)" : string.Empty));
+		});
 		foreach (string sDrawn in GUI.Drawn)
 			screen.WriteLine("gui " + sDrawn);
 		return screen.ToString();
 	}
 
-	private static void ShowTree(Transform t, TextWriter screen)
+	/// <summary>The active controls by the names that show prints.</summary>
+	private static Dictionary<string, AutoSpriteControlBase> Controls()
 	{
-		GameObject go = t.gameObject;
-		if (go.active)
+		Dictionary<string, AutoSpriteControlBase> controls = new Dictionary<string, AutoSpriteControlBase>();
+		Walk((go, sName) =>
 		{
 			AutoSpriteControlBase control = go.GetComponent<AutoSpriteControlBase>();
-			SpriteText text = go.GetComponent<SpriteText>();
-			bool bIsLabel = t.parent != null && t.parent.GetComponent<AutoSpriteControlBase>() != null;
 			if (control != null)
+				controls[sName] = control;
+		});
+		return controls;
+	}
+
+	/// <summary>Visits the active objects in sight in hierarchy order (not those of a dismissed
+	/// panel), with their names made unique (NAME#1 for the second of a name, and so on).</summary>
+	private static void Walk(Action<GameObject, string> visit)
+	{
+		Dictionary<string, int> seen = new Dictionary<string, int>();
+		Action<Transform> walk = null;
+		walk = t =>
+		{
+			UIPanelBase panel = t.GetComponent<UIPanelBase>();
+			if (panel != null && !panel.shown)
+				return;
+			if (t.gameObject.active)
 			{
-				string sLabel = Label(control);
-				screen.WriteLine((control is UISlider ? "slider " : "button ") + go.name + " [" + control.Describe() + "]"
-					+ (sLabel.Length > 0 ? " \"" + sLabel + "\"" : string.Empty) + (control.hidden ? " (hidden)" : string.Empty));
+				int nSeen;
+				seen.TryGetValue(t.name, out nSeen);
+				seen[t.name] = nSeen + 1;
+				visit(t.gameObject, nSeen == 0 ? t.name : t.name + "#" + nSeen);
 			}
-			else if (text != null && !bIsLabel && text.Text.Length > 0)
-				screen.WriteLine("text " + go.name + ": " + text.Text.Replace("\n", " / ") + (Hidden(go) ? " (hidden)" : string.Empty));
-		}
-		foreach (Transform child in t)
-			ShowTree(child, screen);
+			foreach (Transform child in t)
+				walk(child);
+		};
+		foreach (GameObject go in Player.SceneObjects)
+			if (go.transform.parent == null)
+				walk(go.transform);
 	}
 
 	private static string Label(AutoSpriteControlBase control)

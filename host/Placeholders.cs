@@ -24,6 +24,11 @@ public static class Placeholders
 		return (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) && type.Assembly != s_Game && !type.IsAbstract;
 	}
 
+	private static bool IsSerializableClass(Type type)
+	{
+		return type.IsClass && type.IsSerializable && type.Assembly == s_Game && !type.IsArray && !typeof(Delegate).IsAssignableFrom(type);
+	}
+
 	private static void FillFields(object owner, Transform parent, string sPrefix)
 	{
 		foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
@@ -36,13 +41,13 @@ public static class Placeholders
 				if (value as UnityEngine.Object == null)
 					field.SetValue(owner, Blank(type, sName, parent));
 			}
-			else if (type.IsClass && type.IsSerializable && type.Assembly == s_Game && !type.IsArray)
+			else if (IsSerializableClass(type))
 			{
 				if (value == null)
 					field.SetValue(owner, value = Activator.CreateInstance(type, true));
 				FillFields(value, parent, sName + ".");
 			}
-			else if (type.IsArray && value != null && type.GetElementType().IsSerializable && type.GetElementType().IsClass && type.GetElementType().Assembly == s_Game)
+			else if (type.IsArray && value != null && IsSerializableClass(type.GetElementType()))
 			{
 				Array array = (Array)value;
 				for (int i = 0; i < array.Length; i++)

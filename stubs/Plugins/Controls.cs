@@ -1,7 +1,7 @@
 // Stand-in for the UI kit's controls (EZ GUI): buttons, sliders, panels, scroll lists and their items
-// keep their state; nothing is drawn. The host taps a button by its GameObject's name (Tap): its input
-// delegates get PRESS then TAP, then its value-changed delegate runs, then methodToInvoke on
-// scriptWithMethodToInvoke. A DISABLED button answers nothing, but for the input delegates of an action
+// keep their state; nothing is drawn; a dismissed panel is out of sight. The host taps a button by its
+// GameObject's name (Tap): its input delegates get PRESS then TAP, then its value-changed delegate runs,
+// then methodToInvoke on scriptWithMethodToInvoke. A DISABLED button answers nothing, but for the input delegates of an action
 // button set to call back when disabled.
 using System.Collections.Generic;
 using UnityEngine;
@@ -199,18 +199,20 @@ public class UISlider : AutoSpriteControlBase
 	}
 }
 
+/// <summary>A panel slides in and out of sight with its children, which keep their own state.</summary>
 public class UIPanelBase : MonoBehaviour
 {
-	/// <summary>Shows the panel with its children.</summary>
+	/// <summary>False while the panel is dismissed (out of sight).</summary>
+	public bool shown = true;
+
 	public virtual void BringIn()
 	{
-		gameObject.SetActiveRecursively(true);
+		shown = true;
 	}
 
-	/// <summary>Hides the panel with its children.</summary>
 	public virtual void Dismiss()
 	{
-		gameObject.SetActiveRecursively(false);
+		shown = false;
 	}
 }
 
@@ -329,15 +331,4 @@ public class UIManager : MonoBehaviour
 		return pos;
 	}
 
-	/// <summary>Host: taps the active control named name; false when there is none or it refuses.</summary>
-	public static bool Tap(string name)
-	{
-		foreach (Object found in Object.FindObjectsOfType(typeof(AutoSpriteControlBase)))
-		{
-			AutoSpriteControlBase control = (AutoSpriteControlBase)found;
-			if (control.name == name && control.Tap())
-				return true;
-		}
-		return false;
-	}
 }

@@ -13,6 +13,7 @@ public class SpriteText : MonoBehaviour
 	}
 
 	public string text = string.Empty;
+	public Alignment_Type alignment = Alignment_Type.Left;
 	public TextAsset font;
 	public float characterSize = 1f;
 	public float maxWidth;
@@ -72,6 +73,11 @@ public class SpriteText : MonoBehaviour
 
 	public void SetCamera()
 	{
+	}
+
+	public void SetAlignment(Alignment_Type a)
+	{
+		alignment = a;
 	}
 
 	public void SetCharacterSize(float size)

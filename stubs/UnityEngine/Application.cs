@@ -131,6 +131,7 @@ namespace UnityEngine
 		public static int width = 1024;
 		public static int height = 768;
 		public static bool showCursor = true;
+		public static bool fullScreen = true;
 		public static int sleepTimeout;
 	}
 
@@ -184,6 +185,11 @@ namespace UnityEngine
 		public byte[] bytes
 		{
 			get { return m_Bytes; }
+		}
+
+		public override string ToString()
+		{
+			return text;
 		}
 	}
 

@@ -1,5 +1,6 @@
 // Stand-in for the engine's legacy networking. Offline it answers as the engine does when not
-// connected: nothing is instantiated over the network and an RPC goes nowhere.
+// connected: nothing is instantiated over the network and an RPC goes nowhere. A server can be
+// started, but no peer ever connects, and no master server is reached: its host list stays empty.
 using System;
 
 namespace UnityEngine
@@ -36,8 +37,40 @@ namespace UnityEngine
 		}
 	}
 
+	public enum NetworkConnectionError
+	{
+		NoError = 0,
+		ConnectionFailed = 15
+	}
+
 	public class HostData
 	{
+		public string gameType;
+		public string gameName;
+		public string comment;
+		public string[] ip = new string[0];
+		public int port;
+	}
+
+	/// <summary>No master server is reachable: a registration goes nowhere and the host list is empty.</summary>
+	public static class MasterServer
+	{
+		public static void RegisterHost(string gameTypeName, string gameName, string comment)
+		{
+		}
+
+		public static void UnregisterHost()
+		{
+		}
+
+		public static void RequestHostList(string gameTypeName)
+		{
+		}
+
+		public static HostData[] PollHostList()
+		{
+			return new HostData[0];
+		}
 	}
 
 	public class NetworkView : Behaviour
@@ -61,6 +94,45 @@ namespace UnityEngine
 	public static class Network
 	{
 		private static int s_nLastViewId;
+		private static bool s_bServer;
+
+		public static bool isServer
+		{
+			get { return s_bServer; }
+		}
+
+		public static bool isClient
+		{
+			get { return false; }
+		}
+
+		/// <summary>The connected peers: none connects here.</summary>
+		public static NetworkPlayer[] connections
+		{
+			get { return new NetworkPlayer[0]; }
+		}
+
+		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
+		{
+			s_bServer = true;
+			return NetworkConnectionError.NoError;
+		}
+
+		/// <summary>No peer answers here.</summary>
+		public static NetworkConnectionError Connect(string IP, int remotePort)
+		{
+			return NetworkConnectionError.ConnectionFailed;
+		}
+
+		public static NetworkConnectionError Connect(HostData hostData)
+		{
+			return NetworkConnectionError.ConnectionFailed;
+		}
+
+		public static void Disconnect()
+		{
+			s_bServer = false;
+		}
 
 		public static NetworkPlayer player
 		{

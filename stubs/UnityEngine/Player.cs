@@ -21,6 +21,9 @@ namespace UnityEngine
 		public static string[] Scenes = new string[0];
 		/// <summary>Run every frame after Update (the kit's sprite animations).</summary>
 		public static event Action OnFrame;
+		/// <summary>Run every frame after Start and before Update: where the host's taps land, as the
+		/// kit's input does.</summary>
+		public static event Action OnInput;
 		/// <summary>Every exception thrown by a message, a coroutine or an invoke, also written to standard error.</summary>
 		public static readonly List<Exception> Errors = new List<Exception>();
 		public static int FrameCount;
@@ -39,9 +42,15 @@ namespace UnityEngine
 		private static AsyncOperation s_PendingAsync;
 		private static double s_dTime;
 
-		/// <summary>Puts the engine back to its state at start: no objects, no prefabs, time 0.</summary>
+		/// <summary>Puts the engine back to its state at start: no objects (those there were are
+		/// destroyed, so that they equal null), no prefabs, time 0.</summary>
 		public static void Reset()
 		{
+			foreach (GameObject go in s_Objects)
+			{
+				go.m_bDestroyed = true;
+				go.m_Components.ForEach(c => c.m_bDestroyed = true);
+			}
 			s_Objects.Clear();
 			s_Prefabs.Clear();
 			s_PendingDestroy.Clear();
@@ -61,6 +70,7 @@ namespace UnityEngine
 			Application.loadedLevel = -1;
 			Input.Clear();
 			GUI.Clear();
+			Network.Disconnect();
 		}
 
 		public static void RegisterPrefab(string name, Object prefab)
@@ -410,6 +420,7 @@ namespace UnityEngine
 					Send(comp, "Start", null);
 				}
 			});
+			OnInput?.Invoke();
 			ForEachBehaviour(objects, comp =>
 			{
 				if (!comp.m_bStarted)

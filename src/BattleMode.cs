@@ -1,0 +1,4 @@
+public enum BattleMode
+{
+	BM_PLvsPL
+}

@@ -1,0 +1,4 @@
+// LangManager.cs imports this namespace and uses nothing from it.
+namespace EdbImportSystem
+{
+}

@@ -1,0 +1,5 @@
+public enum FortResult
+{
+	FR_Att_Complete,
+	FR_Att_Defeat
+}

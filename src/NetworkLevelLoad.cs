@@ -1,0 +1,194 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries GameSingleton's shared moments to the other player of an online game: the level to
+/// load, the popups and the presses on them, and the free edition's state. Each call goes over the
+/// network as an RPC; the [RPC] methods are what the other side runs on receipt.
+/// </summary>
+[RequireComponent(typeof(NetworkView))]
+public class NetworkLevelLoad : MonoBehaviour
+{
+	void Awake()
+	{
+		networkView.viewID = Network.AllocateViewID();
+	}
+
+	private void Send(string sRpc, params object[] args)
+	{
+		networkView.RPC(sRpc, RPCMode.Others, args);
+	}
+
+	private static int ToInt(bool b)
+	{
+		return b ? 1 : 0;
+	}
+
+	/// <summary>
+	/// Loads the level here and on the other side.
+	/// </summary>
+	public void StartLevel(string sName)
+	{
+		Send("RpcLoadLevel", sName);
+		Application.LoadLevel(sName);
+	}
+
+	[RPC]
+	void RpcLoadLevel(string sName)
+	{
+		Application.LoadLevel(sName);
+	}
+
+	public void ShowHelpPopup(bool bIsShow, SceneFrom Sce, bool bQuitEnable)
+	{
+		Send("RpcShowHelpPopup", ToInt(bIsShow), (int)Sce, ToInt(bQuitEnable));
+	}
+
+	[RPC]
+	void RpcShowHelpPopup(int nShow, int nSce, int nQuitEnable)
+	{
+		GameSingleton gs = GameSingleton.Instance;
+		if (nShow != 0)
+			gs.ShowHelp(true, (SceneFrom)nSce, gs.helpPopup != null ? gs.helpPopup.m_OnHelpDlg : null, nQuitEnable != 0);
+		else if (gs.helpPopup != null)
+			gs.helpPopup.PlayPressAction(true);
+	}
+
+	public void ShowTuto(bool bIsShow, SceneFrom Sce, int nChar2, ARMY_SIDE As2)
+	{
+		Send("RpcShowTuto", ToInt(bIsShow), (int)Sce, nChar2, (int)As2);
+	}
+
+	[RPC]
+	void RpcShowTuto(int nShow, int nSce, int nChar, int nSide)
+	{
+		GameSingleton gs = GameSingleton.Instance;
+		if (nShow != 0)
+			gs.ShowTuto(true, (SceneFrom)nSce, null, nChar, (ARMY_SIDE)nSide);
+		else if (gs.tutoPopup != null)
+			gs.tutoPopup.PlayPressAction();
+	}
+
+	public void ShowInfoText(bool bIsShow, string sTxt, int nPopupMask)
+	{
+		Send("RpcShowInfoText", ToInt(bIsShow), sTxt, nPopupMask);
+	}
+
+	[RPC]
+	void RpcShowInfoText(int nShow, string sTxt, int nPopupMask)
+	{
+		GameSingleton.Instance.ShowInfoTextWithOwnerAndDifferentTextForClient(nShow != 0, null, sTxt, sTxt, nPopupMask);
+	}
+
+	public void ShowYesNoPopup(bool bIsShow, string sTxt, int nPopupMask)
+	{
+		Send("RpcShowYesNoPopup", ToInt(bIsShow), sTxt, nPopupMask);
+	}
+
+	[RPC]
+	void RpcShowYesNoPopup(int nShow, string sTxt, int nPopupMask)
+	{
+		GameSingleton.Instance.ShowYesNoPopupWithSeparateTextForClient(nShow != 0, sTxt, sTxt, null, null, nPopupMask);
+	}
+
+	public void SetInfoTextAlignement(int nAlignment)
+	{
+		Send("RpcSetInfoTextAlignement", nAlignment);
+	}
+
+	[RPC]
+	void RpcSetInfoTextAlignement(int nAlignment)
+	{
+		GameSingleton.Instance.SetInfoPopupTextAlignement((SpriteText.Alignment_Type)nAlignment);
+	}
+
+	public void ChangeInfoPopupBtnText(string sTxtId, int nBtnId)
+	{
+		Send("RpcChangeInfoPopupBtnText", sTxtId, nBtnId);
+	}
+
+	[RPC]
+	void RpcChangeInfoPopupBtnText(string sTxtId, int nBtnId)
+	{
+		GameSingleton.Instance.ChangeInfoPopupBtnText(sTxtId, nBtnId);
+	}
+
+	/// <summary>
+	/// A client's press on the info popup, counted by the server.
+	/// </summary>
+	public void AddOnePopupPress(bool bConfirm)
+	{
+		Send("RpcAddOnePopupPress", ToInt(bConfirm));
+	}
+
+	[RPC]
+	void RpcAddOnePopupPress(int nConfirm)
+	{
+		GameSingleton.Instance.ServerCheckOnePressOnInfoPopup(nConfirm != 0, false);
+	}
+
+	/// <summary>
+	/// A client's press on the help or tutorial popup, counted by the server.
+	/// </summary>
+	public void AddOneHelpPopupPress(bool bConfirm)
+	{
+		Send("RpcAddOneHelpPopupPress", ToInt(bConfirm));
+	}
+
+	[RPC]
+	void RpcAddOneHelpPopupPress(int nConfirm)
+	{
+		GameSingleton.Instance.ServerCheckOnePressOnHelpPopup(nConfirm != 0, false);
+	}
+
+	/// <summary>
+	/// Asks the other side, the owner of the popup, to open the purchase offer.
+	/// </summary>
+	public void OpenInAppPopup(bool bCancelAccept)
+	{
+		Send("RpcOpenInAppPopup", ToInt(bCancelAccept));
+	}
+
+	[RPC]
+	void RpcOpenInAppPopup(int nCancelAccept)
+	{
+		GameSingleton.Instance.OpenInAppPopup(nCancelAccept != 0);
+	}
+
+	public void SendClientFreemiumState()
+	{
+		Send("RpcClientFreemiumState", ToInt(GameSingleton.IsFreemiumVersion()));
+	}
+
+	[RPC]
+	void RpcClientFreemiumState(int nFreemium)
+	{
+		GameSingleton.Instance.gameContext.m_NetInfo.SetClientFreemium(nFreemium != 0);
+	}
+
+	public void SendInAppPopupClose()
+	{
+		Send("RpcInAppPopupClose");
+	}
+
+	[RPC]
+	void RpcInAppPopupClose()
+	{
+		GameSingleton.Instance.OnClientInAppClose();
+	}
+
+	/// <summary>
+	/// Tells the other side's options screen who pressed Back (false: the other player).
+	/// </summary>
+	public void SetInfoMultiClick(bool bIsMe)
+	{
+		Send("RpcSetInfoMultiClick", ToInt(bIsMe));
+	}
+
+	[RPC]
+	void RpcSetInfoMultiClick(int nIsMe)
+	{
+		MNU_Options options = (MNU_Options)FindObjectOfType(typeof(MNU_Options));
+		if (options != null)
+			options.ShowMultiInfo(nIsMe != 0);
+	}
+}

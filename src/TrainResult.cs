@@ -1,0 +1,5 @@
+public enum TrainResult
+{
+	TR_Att_Complete,
+	TR_Att_Defeat
+}

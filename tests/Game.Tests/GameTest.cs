@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test plays the game from the start (host/) with its own player data folder.
+/// </summary>
+public abstract class GameTest
+{
+	protected readonly StringWriter Output = new StringWriter();
+
+	protected GameTest()
+	{
+		string sUserData = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(sUserData);
+		Environment.SetEnvironmentVariable("GAME_USER_DATA", sUserData);
+	}
+
+	/// <summary>Starts the program at the scene and runs the commands.</summary>
+	protected void Start(string sScene, params string[] commands)
+	{
+		Scenes.Boot(sScene);
+		Run(commands);
+	}
+
+	protected void Run(params string[] commands)
+	{
+		foreach (string sCommand in commands)
+			Assert.True(Commands.Run(sCommand, Output));
+		Assert.Empty(Player.Errors);
+	}
+
+	protected static string Screen
+	{
+		get { return Commands.Show(); }
+	}
+
+	protected static GameSingleton Game
+	{
+		get { return GameSingleton.Instance; }
+	}
+
+	protected static MapInfo Profile
+	{
+		get { return GameSingleton.Instance.GetMapInfo(); }
+	}
+}

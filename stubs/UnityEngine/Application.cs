@@ -222,39 +222,44 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Player preferences kept in the file PlayerPrefs.txt under persistentDataPath.</summary>
+	/// <summary>Player preferences kept in the file PlayerPrefs.txt under persistentDataPath, read once
+	/// (again when that folder changes) and written at each change.</summary>
 	public static class PlayerPrefs
 	{
-		private static string FilePath
-		{
-			get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); }
-		}
+		private static string s_sLoadedFrom;
+		private static Dictionary<string, int> s_Values;
 
-		private static Dictionary<string, string> ReadAll()
+		private static Dictionary<string, int> Values
 		{
-			Dictionary<string, string> values = new Dictionary<string, string>();
-			if (File.Exists(FilePath))
+			get
 			{
-				foreach (string sLine in File.ReadAllLines(FilePath))
+				string sFile = Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
+				if (s_sLoadedFrom != sFile)
 				{
-					int nEqual = sLine.IndexOf('=');
-					if (nEqual > 0)
-						values[sLine.Substring(0, nEqual)] = sLine.Substring(nEqual + 1);
+					s_sLoadedFrom = sFile;
+					s_Values = new Dictionary<string, int>();
+					int nValue;
+					if (File.Exists(sFile))
+						foreach (string sLine in File.ReadAllLines(sFile))
+						{
+							int nEqual = sLine.IndexOf('=');
+							if (nEqual > 0 && int.TryParse(sLine.Substring(nEqual + 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out nValue))
+								s_Values[sLine.Substring(0, nEqual)] = nValue;
+						}
 				}
+				return s_Values;
 			}
-			return values;
 		}
 
 		public static bool HasKey(string key)
 		{
-			return ReadAll().ContainsKey(key);
+			return Values.ContainsKey(key);
 		}
 
 		public static int GetInt(string key, int defaultValue)
 		{
-			string sValue;
 			int nValue;
-			return ReadAll().TryGetValue(key, out sValue) && int.TryParse(sValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out nValue) ? nValue : defaultValue;
+			return Values.TryGetValue(key, out nValue) ? nValue : defaultValue;
 		}
 
 		public static int GetInt(string key)
@@ -264,12 +269,11 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value)
 		{
-			Dictionary<string, string> values = ReadAll();
-			values[key] = value.ToString(CultureInfo.InvariantCulture);
+			Values[key] = value;
 			List<string> lines = new List<string>();
-			foreach (KeyValuePair<string, string> pair in values)
-				lines.Add(pair.Key + "=" + pair.Value);
-			File.WriteAllLines(FilePath, lines);
+			foreach (KeyValuePair<string, int> pair in s_Values)
+				lines.Add(pair.Key + "=" + pair.Value.ToString(CultureInfo.InvariantCulture));
+			File.WriteAllLines(s_sLoadedFrom, lines);
 		}
 	}
 

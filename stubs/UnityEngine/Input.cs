@@ -44,7 +44,6 @@ namespace UnityEngine
 		private static readonly Dictionary<string, int> s_Down = new Dictionary<string, int>();
 		private static readonly HashSet<string> s_Released = new HashSet<string>();
 		private static readonly HashSet<string> s_Up = new HashSet<string>();
-		private static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		private static List<Touch> s_Touches = new List<Touch>();
 
 		public static Vector3 mousePosition;
@@ -54,7 +53,6 @@ namespace UnityEngine
 			s_Down.Clear();
 			s_Released.Clear();
 			s_Up.Clear();
-			s_Axes.Clear();
 			s_Touches.Clear();
 			mousePosition = Vector3.zero;
 		}
@@ -66,12 +64,6 @@ namespace UnityEngine
 				s_Down[name] = Player.FrameCount;
 			else if (!bDown && s_Down.ContainsKey(name))
 				s_Released.Add(name);
-		}
-
-		/// <summary>Host: the value of a named axis until set again.</summary>
-		public static void SetAxis(string name, float value)
-		{
-			s_Axes[name] = value;
 		}
 
 		/// <summary>Host: the touches of the coming frame.</summary>
@@ -134,10 +126,10 @@ namespace UnityEngine
 			return s_Up.Contains(buttonName);
 		}
 
+		/// <summary>No axis is moved here.</summary>
 		public static float GetAxis(string axisName)
 		{
-			float value;
-			return s_Axes.TryGetValue(axisName, out value) ? value : 0f;
+			return 0f;
 		}
 
 		public static bool GetMouseButton(int button)

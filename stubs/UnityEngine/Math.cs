@@ -378,20 +378,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		private static System.Random s_Random = new System.Random();
-
-		private static int s_nSeed;
-
-		/// <summary>Setting the seed makes the draws that follow repeatable.</summary>
-		public static int seed
-		{
-			get { return s_nSeed; }
-			set
-			{
-				s_nSeed = value;
-				s_Random = new System.Random(value);
-			}
-		}
+		private static readonly System.Random s_Random = new System.Random();
 
 		/// <summary>A float in [min, max].</summary>
 		public static float Range(float min, float max)

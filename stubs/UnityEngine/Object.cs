@@ -252,15 +252,6 @@ namespace UnityEngine
 					Player.Send(c, methodName, value == null ? null : new object[] { value });
 		}
 
-		public void BroadcastMessage(string methodName, object value = null)
-		{
-			if (!m_bActive)
-				return;
-			SendMessage(methodName, value);
-			foreach (Transform child in m_Transform.m_Children.ToArray())
-				child.gameObject.BroadcastMessage(methodName, value);
-		}
-
 		public static GameObject Find(string name)
 		{
 			return Player.FindGameObject(name);
@@ -333,11 +324,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value = null)
 		{
 			m_GameObject.SendMessage(methodName, value);
-		}
-
-		public void BroadcastMessage(string methodName, object value = null)
-		{
-			m_GameObject.BroadcastMessage(methodName, value);
 		}
 	}
 

@@ -81,16 +81,6 @@ namespace UnityEngine
 			position = position + rotation * translation;
 		}
 
-		public int childCount
-		{
-			get { return m_Children.Count; }
-		}
-
-		public Transform GetChild(int index)
-		{
-			return m_Children[index];
-		}
-
 		/// <summary>Finds a child by name, or by a path of names separated by '/'.</summary>
 		public Transform Find(string name)
 		{

@@ -60,7 +60,7 @@ namespace UnityEngine
 		/// <summary>Host: presses or releases a key, a named button or a mouse button ("mouse0").</summary>
 		public static void Set(string name, bool bDown)
 		{
-			if (bDown && !s_Down.ContainsKey(name))
+			if (bDown && (s_Released.Remove(name) || !s_Down.ContainsKey(name)))
 				s_Down[name] = Player.FrameCount;
 			else if (!bDown && s_Down.ContainsKey(name))
 				s_Released.Add(name);

@@ -32,7 +32,7 @@ public class FrontEndTests : GameTest
 		Assert.Equal(ControllerMode.Ctrl_P2, Profile.SouthCtrl);
 		Assert.Contains("text SouthPlayer: Player 2", Screen);
 
-		Run("press BackButton", "press HostButton");
+		Run("key Escape", "press HostButton");
 		Assert.Equal(MultiMode.Online, Profile.GetMultiMode());
 
 		Run("press BackButton", "press JoinButton");

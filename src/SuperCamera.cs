@@ -10,7 +10,12 @@ public class SuperCamera
 	public const int MIN_WIDTH = 480;
 	public const int MIN_HEIGHT = 320;
 
-	public static bool m_bResolutionError = Screen.width < MIN_WIDTH || Screen.height < MIN_HEIGHT;
+	public static bool m_bResolutionError = IsScreenTooSmall();
+
+	private static bool IsScreenTooSmall()
+	{
+		return Screen.width < MIN_WIDTH || Screen.height < MIN_HEIGHT;
+	}
 
 	public static Rect ScreenSize
 	{
@@ -20,7 +25,7 @@ public class SuperCamera
 	public static void CheckResolution(bool bFullScreen)
 	{
 		CheckFullScreen(bFullScreen);
-		m_bResolutionError = Screen.width < MIN_WIDTH || Screen.height < MIN_HEIGHT;
+		m_bResolutionError = IsScreenTooSmall();
 	}
 
 	public static void CheckFullScreen(bool bFullScreen)

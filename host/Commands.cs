@@ -136,6 +136,8 @@ public static class Commands
 		screen.WriteLine("-- " + Application.loadedLevelName + string.Format(CultureInfo.InvariantCulture, " ({0:0.0} s)", Time.time));
 		Walk((go, sName) =>
 		{
+			if (!InSight(go))
+				return;
 			AutoSpriteControlBase control = go.GetComponent<AutoSpriteControlBase>();
 			SpriteText text = go.GetComponent<SpriteText>();
 			bool bIsLabel = go.transform.parent != null && go.transform.parent.GetComponent<AutoSpriteControlBase>() != null;
@@ -150,6 +152,7 @@ public static class Commands
 		});
 		foreach (string sDrawn in GUI.Drawn)
 			screen.WriteLine("gui " + sDrawn);
+		MapScreen.Show(screen);
 		return screen.ToString();
 	}
 
@@ -202,6 +205,15 @@ public static class Commands
 					break;
 		}
 		return text == null ? string.Empty : text.Text.Replace("\n", " / ");
+	}
+
+	/// <summary>Whether the object stands on the screen (1024x768 around the main camera): a popup
+	/// slid out of sight, as the closed shop, is not shown.</summary>
+	private static bool InSight(GameObject go)
+	{
+		Vector3 vCamera = Camera.mainCamera != null ? Camera.mainCamera.transform.position : Vector3.zero;
+		Vector3 vPos = go.transform.position - vCamera;
+		return Math.Abs(vPos.x) <= 512f && Math.Abs(vPos.y) <= 384f;
 	}
 
 	private static bool Hidden(GameObject go)

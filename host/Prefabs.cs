@@ -13,6 +13,8 @@ public static class Prefabs
 		{
 			// The music of each scene: GameConfig.MusicIdByScene names ids 0 to 4.
 			holder.GameAmbArray = Scenes.Clips(5);
+			// The map's sounds, one for each MapAudio value.
+			holder.MapSfxArray = Scenes.Clips((int)MapAudio.Aud_Count);
 			holder.InfoPopupPrefab = Make<InfoPopup>("InfoPopup", BuildInfoPopup);
 			holder.HelpPopupPrefab = Make<HelpPopup>("HelpPopup", popup =>
 			{

@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
 	private static readonly List<KeyValuePair<string, Action>> s_List = new List<KeyValuePair<string, Action>>
 	{
@@ -19,6 +19,8 @@ public static class Scenes
 		new KeyValuePair<string, Action>("Options", BuildOptions),
 		new KeyValuePair<string, Action>("Scenario", BuildScenario),
 		new KeyValuePair<string, Action>("Success", BuildSuccess),
+		new KeyValuePair<string, Action>("Map", BuildMap),
+		new KeyValuePair<string, Action>("Ending", BuildEnding),
 	};
 
 	private static readonly List<MonoBehaviour> s_RootScripts = new List<MonoBehaviour>();

@@ -36,16 +36,41 @@ public class ArmyInfo
 		return GetArmyStrength(nInf, nCav, nArt);
 	}
 
+	public ArmyInfo GetClone()
+	{
+		return (ArmyInfo)MemberwiseClone();
+	}
+
+	public int GetSoldiersCount()
+	{
+		return nInf + nCav + nArt;
+	}
+
+	/// <summary>
+	/// The troops that this army keeps when its strength falls to nStrength: each type in the
+	/// same proportion, rounded down, and infantry for what rounding leaves.
+	/// </summary>
+	public ArmyRegimentInfo SetArmyStrength(int nStrength)
+	{
+		ArmyRegimentInfo info;
+		float fRatio = (GetArmyStrength() > 0) ? (float)nStrength / GetArmyStrength() : 0.0f;
+		info.nInf = (int)(nInf * fRatio);
+		info.nCav = (int)(nCav * fRatio);
+		info.nArt = (int)(nArt * fRatio);
+		info.nInf += Math.Max(0, nStrength - GetArmyStrength(info.nInf, info.nCav, info.nArt));
+		return info;
+	}
+
 	/// <summary>
 	/// 2 for a big army, one that holds more of a type than a standard army (two merged armies);
-	/// 1 otherwise.
+	/// 0 for an army weaker than a standard one; 1 otherwise.
 	/// </summary>
 	public int GetArmySize()
 	{
 		GameConfig config = GameSingleton.Instance.gameConfig;
 		if (nInf > config.BattleInfUnitsCount || nCav > config.BattleCavUnitsCount || nArt > config.BattleArtUnitsCount)
 			return 2;
-		return 1;
+		return (GetArmyStrength() < GetStandardArmyStrength()) ? 0 : 1;
 	}
 
 	/// <summary>

@@ -7,6 +7,16 @@ using UnityEngine;
 /// </summary>
 public class FreeManager : MonoBehaviour
 {
+	/// <summary>
+	/// The owner bit that GameSingleton.ShowFreePopup adds to its popup mask: Forbidden when the
+	/// side refused is the server's.
+	/// </summary>
+	public static class ColorInfo
+	{
+		public const int None = 0;
+		public const int Forbidden = GameSingleton.POPUPMASK_SERVEROWNER;
+	}
+
 	public GameObject m_InAppPopup;
 	public SpriteText m_InAppText;
 	public UIActionBtn m_BuyBtn;
@@ -14,6 +24,11 @@ public class FreeManager : MonoBehaviour
 	public UIActionBtn m_CloseBtn;
 	public FreePopupTempo m_TempoPopup;
 	public string m_sProductId = "full_version";
+
+	/// <summary>
+	/// The seconds that the free edition adds to each move of a side on the map.
+	/// </summary>
+	public float m_fTempoAddTime = 5.0f;
 
 	private DelegateOnInfoBtnPress m_OnInAppDone;
 	private bool m_bWaitingStore = false;
@@ -48,6 +63,40 @@ public class FreeManager : MonoBehaviour
 	public void ShowTempoPopup(string sTxtId, float fTime, FreePopupTempo.DelegateOnEndTimer Dlg)
 	{
 		m_TempoPopup.Show(sTxtId, fTime, Dlg);
+		m_TempoPopup.SetBtnDlg(null, null);
+	}
+
+	/// <summary>
+	/// The wait of a move on the map: the text names the side (%CAMP%) and the popup stands where
+	/// Align says, away from the move.
+	/// </summary>
+	public void ShowTempoPopup(string sTxtId, float fTime, FreePopupTempo.DelegateOnEndTimer Dlg, ARMY_SIDE side, FreePopupTempo.PopupAlign Align)
+	{
+		ShowTempoPopup(sTxtId, fTime, Dlg);
+		LangManager lang = LangManager.GetInstance();
+		lang.SetText(m_TempoPopup.m_Text, m_TempoPopup.m_Text.Text.Replace("%CAMP%", lang.GetString(side == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")));
+		m_TempoPopup.SetAlign(Align);
+	}
+
+	public float GetAddTime(int nSide)
+	{
+		return m_fTempoAddTime;
+	}
+
+	/// <summary>
+	/// The wait's button offers the full game: Dlg runs when it is pressed.
+	/// </summary>
+	public void SetTempoBtnDlg(DelegateOnInfoBtnPress Dlg)
+	{
+		m_TempoPopup.SetBtnDlg(Dlg, m_TempoPopup.m_OnBack);
+	}
+
+	/// <summary>
+	/// Dlg runs when the offer that the wait's button opened is closed.
+	/// </summary>
+	public void SetTempoBackDlg(DelegateOnInfoBtnPress Dlg)
+	{
+		m_TempoPopup.SetBtnDlg(m_TempoPopup.m_OnBtn, Dlg);
 	}
 
 	void OnBuyPress(IUIObject obj)

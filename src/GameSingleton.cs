@@ -13,6 +13,17 @@ public class GameSingleton : MonoBehaviour
 	public const int POPUPMASK_SERVEROWNER = 4;
 	public const int POPUPMASK_WAITTIME = 8;
 	public const int POPUPMASK_NONETWORK = 16;
+
+	/// <summary>
+	/// The map's names for the popup mask: CLIENT, its texts are ids (a client gets its own
+	/// text); DIFFERENT, the server's side owns it. CLIENTCANQUIT and FREEMIUM are bits of their
+	/// own that the popups do not read.
+	/// </summary>
+	public const int INFOPOPUPTXT_NONE = 0;
+	public const int INFOPOPUPTXT_CLIENT = POPUPMASK_TXTID;
+	public const int INFOPOPUPTXT_DIFFERENT = POPUPMASK_SERVEROWNER;
+	public const int INFOPOPUPTXT_CLIENTCANQUIT = 32;
+	public const int INFOPOPUPTXT_FREEMIUM = 64;
 	private const MultiMode MaxMultiModeAvailable = MultiMode.Online;
 
 	public const int AUDIO_SOURCE_COUNT = 10;

@@ -34,11 +34,18 @@ public class InfoPopup : MonoBehaviour
 	}
 
 	/// <summary>
-	/// An information given as a text id, which may carry "#TOKEN;ID" replacements.
+	/// An information given as a text id, which may carry "#TOKEN;ID" replacements; a text that is
+	/// no id (the map passes some already translated) shows as it is.
 	/// </summary>
 	public void SetTextId(string sTxtId)
 	{
-		SetMessage(Tools.DecodeText(sTxtId), false);
+		SetMessage(DecodeText(sTxtId), false);
+	}
+
+	private static string DecodeText(string sTxtId)
+	{
+		string sText = Tools.DecodeText(sTxtId);
+		return (sText == string.Empty) ? sTxtId : sText;
 	}
 
 	public void SetText(string sText)
@@ -48,7 +55,7 @@ public class InfoPopup : MonoBehaviour
 
 	public void OpenYesNoPopupWithTxtId(string sTxtId)
 	{
-		SetMessage(Tools.DecodeText(sTxtId), true);
+		SetMessage(DecodeText(sTxtId), true);
 	}
 
 	public void OpenYesNoPopup(string sText)

@@ -411,11 +411,14 @@ public class MapControllerIA : MapController
 						m_nPathFlags = (int)(CountryFlags.CF_Danger);
 						nOpDistance = ComputeSelectCountryEnnemy(countryArray, ref nOpPosToConsider);
 						m_nPathFlags = nSaveFlags;
-						SetPressPosition(nOpPosToConsider);
+						if (nOpDistance != -1)
+							SetPressPosition(nOpPosToConsider);
+						else
+							m_PressPosition = countryArray[Random.Range(0, countryArray.Length)].m_Infos.m_vPivot;
 					}
 				}
 				else
-				if (nOpDistance < nRailDistance || nRailDistance == -1)
+				if (nOpDistance != -1 && (nOpDistance < nRailDistance || nRailDistance == -1))
 				{
 					SetPressPosition(nOpPosToConsider);
 				}

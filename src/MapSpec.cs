@@ -203,7 +203,7 @@ public class MapSpec : MonoBehaviour
 	float					m_TempoTime = -1;
 	float					m_PauseTime = -1;
 
-	BlinkButtonInfo			m_BlinkInfo = new BlinkButtonInfo();
+	BlinkButtonInfo			m_BlinkInfo = new BlinkButtonInfo { ButtonList = new List<UIButton>() };
 
 	PackedSprite 			m_PsTrain;
 	PackedSprite 			m_PsGold;
@@ -928,6 +928,9 @@ public class MapSpec : MonoBehaviour
 						MapInfo.DeleteArmy(gameContext.m_BattleInfo.nArmyIdAtt);
 						DeleteArmy(gameContext.m_BattleInfo.nArmyIdAtt, true);
 
+						// Deleting the attacker shifted the later armies down one slot.
+						if(gameContext.m_BattleInfo.nArmyIdDef > gameContext.m_BattleInfo.nArmyIdAtt)
+							gameContext.m_BattleInfo.nArmyIdDef--;
 						MapInfo.DeleteArmy(gameContext.m_BattleInfo.nArmyIdDef);
 						DeleteArmy(gameContext.m_BattleInfo.nArmyIdDef, true);
 

@@ -191,4 +191,58 @@ public class NetworkLevelLoad : MonoBehaviour
 		if (options != null)
 			options.ShowMultiInfo(nIsMe != 0);
 	}
+
+	/// <summary>
+	/// The client's free edition state and its network version, for the server.
+	/// </summary>
+	public void SendClientFreemiumStateAndNetVersion()
+	{
+		Send("RpcClientFreemiumStateAndNetVersion", ToInt(GameSingleton.IsFreemiumVersion()), GameSingleton.Instance.m_GameSetting.nNetVersion);
+	}
+
+	[RPC]
+	void RpcClientFreemiumStateAndNetVersion(int nFreemium, int nVersion)
+	{
+		RpcClientFreemiumState(nFreemium);
+		GameSingleton.Instance.gameContext.m_NetInfo.SetClientVersion(nVersion);
+	}
+
+	/// <summary>
+	/// A sound of the map played on the server, played on the same channel by the client.
+	/// </summary>
+	public void PlayMapSfx(int nId, bool bLoop, int nChannel)
+	{
+		Send("RpcPlayMapSfx", nId, ToInt(bLoop), nChannel);
+	}
+
+	[RPC]
+	void RpcPlayMapSfx(int nId, int nLoop, int nChannel)
+	{
+		MapSpec.PlaySfx((MapAudio)nId, nLoop != 0, nChannel);
+	}
+
+	public void StopMapSfx(int nChannel)
+	{
+		Send("RpcStopMapSfx", nChannel);
+	}
+
+	[RPC]
+	void RpcStopMapSfx(int nChannel)
+	{
+		MapSpec.StopSfx(nChannel);
+	}
+
+	/// <summary>
+	/// An achievement won by the client's side, recorded on the client.
+	/// </summary>
+	public void SendAchievement(GameCenterAchievement Ach, int nAdd)
+	{
+		Send("RpcAchievement", (int)Ach, nAdd);
+	}
+
+	[RPC]
+	void RpcAchievement(int nAch, int nAdd)
+	{
+		GameSingleton.Instance.AddAchievement((GameCenterAchievement)nAch, nAdd);
+	}
 }

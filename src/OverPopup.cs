@@ -42,7 +42,7 @@ public class OverPopup : MonoBehaviour {
 	void Start () {
 		ShowHide(m_bIsShown);
 
-		Tools.SetBtnDelegate((IUIButton)m_PostBtn,OnPost,null);
+		Tools.SetBtnDelegate((UIButton)m_PostBtn,OnPost,null);
 	}
 	
 	// Update is called once per frame

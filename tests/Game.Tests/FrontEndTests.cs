@@ -120,10 +120,7 @@ public class FrontEndTests : GameTest
 		Assert.Equal(1, Game.gameContext.m_nStartDate);
 		Assert.Equal("str_sce_02", Game.gameContext.m_StartScenarioInfo.sTitleTxtId);
 		Run("wait 11");
-		Assert.DoesNotContain("TempoTime", Screen);
-
-		Run("press BackButton");
-		Assert.Equal("Settings", Application.loadedLevelName);
+		Assert.Equal("Map", Application.loadedLevelName);
 	}
 
 	[Fact]

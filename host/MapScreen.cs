@@ -1,0 +1,44 @@
+// What a player sees of the campaign map, for show: each country by name with its owner, the army
+// on it (side, size, troops, played or not), whether it is highlighted, the storm over it, and the
+// point that `tap X Y` takes to press it.
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public static class MapScreen
+{
+	private static readonly string[] SIZES = { "small", "standard", "big" };
+
+	public static void Show(TextWriter screen)
+	{
+		MapSpec map = (MapSpec)Object.FindObjectOfType(typeof(MapSpec));
+		if (map == null || map.m_MapBoard == null || map.m_MapBoard.m_CountryList == null || GameSingleton.Instance.GetMapInfo().ArmyArray == null)
+			return;
+		MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
+		HighLightCountry highlight = map.GetHighLightCountry();
+		foreach (Country country in map.m_MapBoard.m_CountryList)
+		{
+			CountryInfos infos = country.m_Infos;
+			int nArmyId = -1;
+			string sLine = "country " + infos.m_sName + " (" + infos.m_nId + "): " + Side(infos.m_ArmySide);
+			if (mapInfo.GetArmyOnMapId(infos.m_nId, ref nArmyId) != ARMY_SIDE.AS_Neutral)
+			{
+				ArmyInfo army = mapInfo.ArmyArray[nArmyId];
+				sLine += ", army " + Side(army.nSide) + " " + SIZES[army.GetArmySize()] + " (" + army.nInf + " inf, " + army.nCav + " cav, " + army.nArt + " art)" + (army.bAlreadyPlay ? " played" : string.Empty);
+			}
+			if (map.m_MapBoard.IsRailSation(infos.m_nId, ARMY_SIDE.AS_Neutral))
+				sLine += ", station";
+			if (mapInfo.IsEnvironmentInfoEnable(MapEventInfo.Me_Weather) && mapInfo.GetWeatherMapId() == infos.m_nId)
+				sLine += ", storm";
+			if (highlight.bIsEnable && highlight.CtryList != null && highlight.CtryList.Contains(country))
+				sLine += ", highlighted";
+			Vector3 vTap = (map.m_PinchManager != null) ? map.m_PinchManager.GetInputPosFromMap(infos.m_vPivot) : infos.m_vPivot;
+			screen.WriteLine(sLine + string.Format(CultureInfo.InvariantCulture, "; tap {0:0} {1:0}", vTap.x + 512f, vTap.y + 384f));
+		}
+	}
+
+	private static string Side(ARMY_SIDE side)
+	{
+		return side == ARMY_SIDE.AS_North ? "North" : side == ARMY_SIDE.AS_South ? "South" : "neutral";
+	}
+}

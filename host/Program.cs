@@ -1,7 +1,7 @@
 // The start: does the engine player's part and no more. It loads the first scene (scene 0 of the
 // list, or the one named on the command line), then runs the frame loop on the commands it reads, one
 // a line, from standard input or from --script FILE (see Commands). At the end of the input it runs on,
-// a frame every 1/30 s, until the game quits.
+// a frame every 1/30 s, until the game quits. --seed N makes the game's dice fall the same way each run.
 using System;
 using System.IO;
 using System.Threading;
@@ -17,9 +17,11 @@ public static class Program
 		{
 			if (args[i] == "--script" && i + 1 < args.Length)
 				sScript = args[++i];
+			else if (args[i] == "--seed" && i + 1 < args.Length)
+				UnityEngine.Random.seed = int.Parse(args[++i]);
 			else if (args[i].StartsWith("--"))
 			{
-				Console.Error.WriteLine("usage: Host [SCENE] [--script FILE]");
+				Console.Error.WriteLine("usage: Host [SCENE] [--script FILE] [--seed N]");
 				return 2;
 			}
 			else

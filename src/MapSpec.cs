@@ -1248,6 +1248,8 @@ public class MapSpec : MonoBehaviour
 							}
 						}
 
+						// The scene is over: SetTransition does nothing while the state is Map_Sce.
+						m_MapState = MapState.Map_Play;
 						SetTransition(m_TransitionToPlayAfterScene);
 						m_TransitionToPlayAfterScene = TransitionType.Trans_Count;
 					}

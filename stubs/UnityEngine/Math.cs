@@ -378,7 +378,13 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		private static readonly System.Random s_Random = new System.Random();
+		private static System.Random s_Random = new System.Random();
+
+		/// <summary>Restarts the draws from a seed, so that a run can be played again.</summary>
+		public static int seed
+		{
+			set { s_Random = new System.Random(value); }
+		}
 
 		/// <summary>A float in [min, max].</summary>
 		public static float Range(float min, float max)

@@ -1,0 +1,255 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The campaign map, played from the title through the free scenario (1862), the dice seeded.
+/// Taps are the points that show prints for each country.
+/// </summary>
+public class MapTests : GameTest
+{
+	private const string KENTUCKY = "tap 322 459", MISSOURI = "tap 122 459", MARYLAND = "tap 722 459", KANSAS = "tap 122 639", TENNESSEE = "tap 422 279";
+
+	/// <summary>A new game of the free scenario from the title: the settings commands run on the
+	/// settings screen. Leaves the map at its help page.</summary>
+	private void NewGame(string sModeButton, params string[] settings)
+	{
+		NewGame(5, sModeButton, settings);
+	}
+
+	private void NewGame(int nSeed, string sModeButton, params string[] settings)
+	{
+		Random.seed = nSeed;
+		Start("Title", "wait 3", "press CloseButton", "press " + sModeButton);
+		Run(settings);
+		Run("press GoButton", "press ScenarioButton#1", "wait 11");
+	}
+
+	/// <summary>Plays the help and the intro away, then waits for the North's armies.</summary>
+	private void FirstTurn()
+	{
+		Run("press HelpOk", "wait 1", "press InfoYes");
+		WaitFor("country Maryland (8): North, army North standard (6 inf, 3 cav, 2 art), highlighted");
+	}
+
+	private void WaitFor(string sText)
+	{
+		for (int i = 0; i < 400 && !Screen.Contains(sText); i++)
+			Run("wait 0.5");
+		Assert.Contains(sText, Screen);
+	}
+
+	private static MapSpec Map
+	{
+		get { return (MapSpec)Object.FindObjectOfType(typeof(MapSpec)); }
+	}
+
+	/// <summary>The advanced options that roll dice of their own (storm, attacks, reinforcements,
+	/// treasures) off.</summary>
+	private static readonly string[] QUIET = { "press AdvancedButton", "press AttacksOff", "press WeatherOff", "press TreasureOff", "press ReinforcementOff", "press ValidateButton" };
+
+	[Fact]
+	public void ANewGameLoadsItsYearSetsTheGoldByDifficultyAndShowsTheHelpThenTheIntro()
+	{
+		NewGame("SoloButton");
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.Equal(15, Profile.nDate);
+		Assert.Equal(1, Game.GetArmyMoney(ARMY_SIDE.AS_North));
+		Assert.Contains("text HelpText: Tap one of your highlighted armies", Screen);
+		Run("press HelpOk", "wait 1");
+		Assert.Contains("text InfoText: 1862: the war spreads", Screen);
+		Run("press InfoYes");
+		WaitFor("country Kentucky (6): North, army North big (8 inf, 4 cav, 2 art), highlighted");
+		Assert.Contains("text Turn: The North", Screen);
+		Assert.Contains("text Date: April 1862", Screen);
+		// The train paid one gold for each of the two stations that the North holds at both ends of a line.
+		Assert.Contains("text NorthGold: 3", Screen);
+	}
+
+	[Fact]
+	public void TwoPlayersSelectCancelSwitchMergeCaptureAndSkipTurnByTurn()
+	{
+		NewGame("LocalButton", QUIET);
+		FirstTurn();
+		Run(KENTUCKY, "wait 0.5");
+		Assert.Contains("text ArmyPlace: Kentucky", Screen);
+		Assert.Contains("country Ohio (2): North, highlighted", Screen);
+		Run(KENTUCKY, "wait 0.5");
+		Assert.Contains("country Maryland (8): North, army North standard (6 inf, 3 cav, 2 art), highlighted", Screen);
+		Run(MARYLAND, "wait 0.5", KENTUCKY, "wait 0.5");
+		Assert.Contains("text ArmyPlace: Kentucky", Screen);
+		Assert.Contains("country Missouri (5): North, army North small (5 inf, 2 cav, 1 art), highlighted", Screen);
+
+		Run(MISSOURI, "wait 0.5");
+		Assert.Contains("text InfoText: Merge the two armies?", Screen);
+		Run("press InfoYes");
+		WaitFor("country Missouri (5): North, army North big (13 inf, 6 cav, 3 art) played");
+		Assert.DoesNotContain("country Kentucky (6): North, army", Screen);
+
+		Run("press SkipButton");
+		WaitFor("country Virginia (11): South, army South standard (6 inf, 3 cav, 2 art), station, highlighted");
+		// The South is a player too: nothing moves until it plays.
+		Run("wait 10");
+		Assert.Contains("country Virginia (11): South, army South standard (6 inf, 3 cav, 2 art), station, highlighted", Screen);
+		Run("press SkipButton");
+		WaitFor("text Date: May 1862");
+		WaitFor("country Missouri (5): North, army North big (13 inf, 6 cav, 3 art), highlighted");
+
+		Run(MISSOURI, "wait 0.5", KANSAS);
+		WaitFor("country Kansas (0): North, army North big (13 inf, 6 cav, 3 art) played");
+	}
+
+	[Fact]
+	public void ABattleAndTheFortAfterItAreSettledOnTheMapOrAskForTheirScenes()
+	{
+		NewGame(1, "SoloButton", QUIET);
+		FirstTurn();
+		Run(KENTUCKY, "wait 0.5", TENNESSEE);
+		WaitFor("text ArmyResult: Retreat");
+		Assert.Equal(SceneFrom.From_Battle, Game.gameContext.m_FromScene);
+		Assert.Equal(ARMY_SIDE.AS_North, Game.gameContext.m_BattleInfo.AttackerSide);
+		// Tennessee is a station of the South: a won battle goes on with the assault of its fort.
+		Assert.True(Game.gameContext.m_BattleInfo.bIsFortAttackNext);
+		WaitFor("text AttackChance: Chance of success: ");
+		WaitFor("text Transition: The fort holds out against The North!");
+
+		// With automatic battles off the map loads the battle scene, which is not in the build yet.
+		System.IO.TextWriter stderr = System.Console.Error;
+		System.IO.StringWriter errors = new System.IO.StringWriter();
+		System.Console.SetError(errors);
+		NewGame("SoloButton", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
+		FirstTurn();
+		Run(KENTUCKY, "wait 0.5", TENNESSEE);
+		WaitFor("text Transition: The North attack: battle!");
+		Run("wait 4");
+		System.Console.SetError(stderr);
+		Assert.Contains("Level 'Battle' (-1) couldn't be loaded", errors.ToString());
+	}
+
+	[Theory]
+	[InlineData("press SouthEasier")]
+	[InlineData("press SouthHarder")]
+	[InlineData("wait 0")]
+	public void TheComputerPlaysItsTurnAtEachDifficulty(string sDifficulty)
+	{
+		NewGame("SoloButton", sDifficulty);
+		FirstTurn();
+		Run("press SkipButton");
+		WaitFor("text Turn: The South");
+		WaitFor("text Date: May 1862");
+		Assert.Equal(ARMY_SIDE.AS_North, Game.GetSideTurn());
+		Assert.Contains(Profile.ArmyArray, army => army.nSide == ARMY_SIDE.AS_South && army.bAlreadyPlay);
+	}
+
+	[Fact]
+	public void TheEndOfATurnIsSavedAndContinueResumesTheSameBoard()
+	{
+		NewGame("LocalButton", QUIET);
+		FirstTurn();
+		Run(MARYLAND, "wait 0.5", "tap 722 639");
+		WaitFor("country Pennsylvania (3): North, army North standard (6 inf, 3 cav, 2 art) played");
+		Run("press SkipButton");
+		WaitFor("text Turn: The South");
+		string sBoard = Screen.Substring(Screen.IndexOf("country "));
+
+		Start("Title", "press CloseButton", "press ContinueButton", "wait 3");
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.Equal(ARMY_SIDE.AS_South, Game.GetSideTurn());
+		Assert.Contains("text Date: April 1862", Screen);
+		Assert.Contains("country Pennsylvania (3): North, army North standard (6 inf, 3 cav, 2 art)", Screen);
+		Assert.Contains("country Virginia (11): South, army South standard (6 inf, 3 cav, 2 art), station", sBoard);
+		Assert.Contains("country Virginia (11): South, army South standard (6 inf, 3 cav, 2 art), station", Screen);
+	}
+
+	[Fact]
+	public void TheFreeEditionsMoveWaitsOutItsTempoBeforeArriving()
+	{
+		NewGame("SoloButton", QUIET);
+		FirstTurn();
+		Run(MARYLAND, "wait 0.5", "tap 722 639", "wait 1");
+		Assert.Contains("text TempoText: Free edition: the army of The North is on its way.", Screen);
+		Assert.Equal(8, Profile.ArmyArray[1].nMapId);
+		WaitFor("country Pennsylvania (3): North, army North standard (6 inf, 3 cav, 2 art) played");
+		Assert.DoesNotContain("TempoText", Screen);
+	}
+
+	[Fact]
+	public void TheEndOfTheWarShowsTheEndingAndReturnsToTheTitle()
+	{
+		NewGame("SoloButton", QUIET);
+		Profile.LoadFile("tests/Game.Tests/Data/MapSave_End");
+		Game.Save(true);
+		Start("Title", "press CloseButton", "press ContinueButton");
+		WaitFor("country Kentucky (6): North, army North big (12 inf, 6 cav, 4 art), highlighted");
+		Run(KENTUCKY, "wait 0.5", TENNESSEE);
+		WaitFor("text InfoText: Victory! The North has won the war in 0 months.");
+		Assert.Equal("Ending", Application.loadedLevelName);
+		Assert.True(Game.gameContext.m_EndInfo.bIsWin);
+		Run("press SkipButton");
+		Assert.Equal("Title", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void PathsKeepAwayFromWhatTheirFlagsAvoid()
+	{
+		NewGame("SoloButton", QUIET);
+		FirstTurn();
+		// From Ohio to North Carolina the one short way passes Virginia, held by the South's army.
+		Assert.Equal(new[] { 2, 7, 11, 15 }, Map.Pathfinding(2, 15, ARMY_SIDE.AS_North, 0));
+		Assert.Null(Map.Pathfinding(2, 15, ARMY_SIDE.AS_North, (int)CountryFlags.CF_OppArmy));
+		// A start that holds an army of the side is no way in, unless local armies are friendly.
+		Assert.Null(Map.Pathfinding(8, 15, ARMY_SIDE.AS_North, 0));
+		Assert.Equal(new[] { 8, 11, 15 }, Map.Pathfinding(8, 15, ARMY_SIDE.AS_North, (int)PathFind.BIT_FRIENDLY_IF_LOCAL));
+		// Never from a big army's country.
+		Assert.Null(Map.Pathfinding(6, 14, ARMY_SIDE.AS_North, (int)PathFind.BIT_FRIENDLY_IF_LOCAL));
+		Assert.Empty(Map.Pathfinding(3, 3, ARMY_SIDE.AS_North, 0));
+		Assert.True(Map.IsDangerousCountry(11, ARMY_SIDE.AS_North, (int)CountryFlags.CF_OppArmy));
+		Assert.False(Map.IsDangerousCountry(11, ARMY_SIDE.AS_North, (int)CountryFlags.CF_Danger));
+	}
+
+	[Fact]
+	public void TheDiceOfABattleWriteBackArmiesOfTheStrengthThatIsLeft()
+	{
+		ArmyInfo army = new ArmyInfo { nInf = 8, nCav = 4, nArt = 2 };
+		for (int nStrength = 0; nStrength <= army.GetArmyStrength(); nStrength++)
+		{
+			ArmyRegimentInfo left = army.SetArmyStrength(nStrength);
+			Assert.Equal(nStrength, ArmyInfo.GetArmyStrength(left.nInf, left.nCav, left.nArt));
+		}
+
+		NewGame("SoloButton", QUIET);
+		FirstTurn();
+		GameContext context = Game.gameContext;
+		context.m_BattleInfo.nArmyIdAtt = 0;
+		context.m_BattleInfo.nArmyIdDef = 3;
+		int nAtt = Profile.ArmyArray[0].GetArmyStrength(), nDef = Profile.ArmyArray[3].GetArmyStrength();
+		Map.ResolveBattle();
+		int nAttLeft = Profile.ArmyArray[0].GetArmyStrength(), nDefLeft = Profile.ArmyArray[3].GetArmyStrength();
+		Assert.True(nAttLeft < nAtt && nDefLeft < nDef);
+		float fRatio = (float)nAtt / nDef, fLeft = (float)nAttLeft / nDefLeft;
+		Assert.Equal(nAttLeft == 0 ? BattleResult.BR_Att_Defeat : nDefLeft == 0 ? BattleResult.BR_Def_Defeat : fLeft <= fRatio / 2 ? BattleResult.BR_Att_Retreat : BattleResult.BR_Def_Retreat, context.m_BattleInfo.Br);
+	}
+
+	[Fact]
+	public void TheBoardAndEachStartYearLoadWhole()
+	{
+		NewGame("SoloButton", QUIET);
+		MapBoard board = Map.m_MapBoard;
+		Assert.Equal(16, board.m_CountryList.Count);
+		for (int i = 0; i < board.m_CountryList.Count; i++)
+		{
+			Assert.Equal(i, board.m_CountryList[i].m_Infos.m_nId);
+			foreach (int nNeighbour in board.m_CountryList[i].m_Infos.m_nNeighbourgArray)
+				Assert.Contains(i, board.GetCountry(nNeighbour).m_Infos.m_nNeighbourgArray);
+		}
+		Assert.Equal(5, board.GetRailStationCountAbs(ARMY_SIDE.AS_North) + board.GetRailStationCountAbs(ARMY_SIDE.AS_South) + board.GetRailStationCountAbs(ARMY_SIDE.AS_Neutral));
+		Assert.Equal(3, board.GetEventArray().Length);
+		for (int nYear = 0; nYear < 4; nYear++)
+		{
+			MapInfo info = new MapInfo();
+			Assert.True(info.LoadFile(board.GetConfigFileName(nYear)));
+			Assert.NotEqual(0, info.nDate);
+			foreach (ArmyInfo army in info.ArmyArray)
+				Assert.Equal(army.nSide, info.GetCountrySide(army.nMapId));
+		}
+	}
+}

@@ -128,7 +128,7 @@ public static partial class Scenes
 			shopItem.m_BtnShop = shopItem.ShopBtnPrefab;
 			shopItem.m_BtnHelp = shopItem.ShopHelpPrefab;
 			shopItem.m_PriceLabel = Text("ShopPrice", item.transform);
-			shopItem.m_BonusLabel = Text("ShopBonus", item.transform);
+			shopItem.m_BonusLabel = listItem.spriteText = Label("ShopBonus", item.transform, "str_battle_bonus_01_name");
 		});
 		shop.ShopItemListPrefab = item;
 	}

@@ -27,7 +27,7 @@ public class AttackPopup : MonoBehaviour
 		m_fValue = fValue;
 		ShowHide(true);
 		LangManager lang = LangManager.GetInstance();
-		lang.SetText(m_SideText, lang.GetString(As == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes"));
+		lang.SetText(m_SideText, lang.GetString(ChSidePopup.GetSideTextId(As)));
 		lang.SetText(m_ChanceText, lang.GetString("str_map_chance").Replace("%VALUE%", Mathf.RoundToInt(fChance * 100.0f).ToString()));
 		SetAnimTime(0.0f);
 	}

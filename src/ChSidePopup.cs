@@ -23,6 +23,14 @@ public class ChSidePopup : MonoBehaviour
 	public static string GetSideText(int nFrame)
 	{
 		LangManager lang = LangManager.GetInstance();
-		return lang.GetString(nFrame / 3 == (int)ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes") + " - " + lang.GetString(DIFFICULTY_TEXTS[nFrame % 3]);
+		return lang.GetString(GetSideTextId((ARMY_SIDE)(nFrame / 3))) + " - " + lang.GetString(DIFFICULTY_TEXTS[nFrame % 3]);
+	}
+
+	/// <summary>
+	/// The text id of a side's name.
+	/// </summary>
+	public static string GetSideTextId(ARMY_SIDE side)
+	{
+		return (side == ARMY_SIDE.AS_North) ? "str_nordistes" : "str_sudistes";
 	}
 }

@@ -12,7 +12,7 @@ public class DatePopup : MonoBehaviour
 	public void SetTurn(ARMY_SIDE side)
 	{
 		LangManager lang = LangManager.GetInstance();
-		lang.SetText(m_TurnText, lang.GetString(side == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes"));
+		lang.SetText(m_TurnText, lang.GetString(ChSidePopup.GetSideTextId(side)));
 	}
 
 	/// <summary>

@@ -74,7 +74,7 @@ public class FreeManager : MonoBehaviour
 	{
 		ShowTempoPopup(sTxtId, fTime, Dlg);
 		LangManager lang = LangManager.GetInstance();
-		lang.SetText(m_TempoPopup.m_Text, m_TempoPopup.m_Text.Text.Replace("%CAMP%", lang.GetString(side == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes")));
+		lang.SetText(m_TempoPopup.m_Text, m_TempoPopup.m_Text.Text.Replace("%CAMP%", lang.GetString(ChSidePopup.GetSideTextId(side))));
 		m_TempoPopup.SetAlign(Align);
 	}
 

@@ -27,7 +27,7 @@ public class TransitionPopup : MonoBehaviour
 			sId += "_avoid";
 		if (data is bool && (bool)data)
 			sId += "_s";
-		sEncodedText = sId + "#%CAMP%;" + ((map.GetTurnSide() == ARMY_SIDE.AS_North) ? "str_nordistes" : "str_sudistes");
+		sEncodedText = sId + "#%CAMP%;" + ChSidePopup.GetSideTextId(map.GetTurnSide());
 		if (data is int)
 			sEncodedText += "#%GOLD%;" + data;
 		sText = Tools.DecodeText(sEncodedText);

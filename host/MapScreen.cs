@@ -1,8 +1,9 @@
 // What a player sees of the campaign map, for show: each country by name with its owner, the army
 // on it (side, size, troops, played or not), whether it is highlighted, the storm over it, and the
-// point that `tap X Y` takes to press it.
+// point that `tap X Y` takes to press it; and the train while it runs, by the country it is over.
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 public static class MapScreen
@@ -34,6 +35,15 @@ public static class MapScreen
 				sLine += ", highlighted";
 			Vector3 vTap = (map.m_PinchManager != null) ? map.m_PinchManager.GetInputPosFromMap(infos.m_vPivot) : infos.m_vPivot;
 			screen.WriteLine(sLine + string.Format(CultureInfo.InvariantCulture, "; tap {0:0} {1:0}", vTap.x + 512f, vTap.y + 384f));
+		}
+		PackedSprite train = (PackedSprite)typeof(MapSpec).GetField("m_PsTrain", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(map);
+		if (train != null && train.renderer.enabled)
+		{
+			Country near = null;
+			foreach (Country country in map.m_MapBoard.m_CountryList)
+				if (near == null || Vector2.Distance(country.m_Infos.m_vPivot, train.transform.localPosition) < Vector2.Distance(near.m_Infos.m_vPivot, train.transform.localPosition))
+					near = country;
+			screen.WriteLine("train over " + near.m_Infos.m_sName);
 		}
 	}
 

@@ -260,6 +260,8 @@ public static partial class Scenes
 	private static void BuildSuccess()
 	{
 		MNU_Success mnu = Root<MNU_Success>("MNU_Success");
+		mnu.m_AchievementText = Text("AchievementText", mnu.transform);
+		mnu.m_StatText = Text("StatText", mnu.transform);
 		Button<UIButton>("BackButton", mnu.transform, mnu, "OnBackButton", "str_menus_back");
 	}
 	#endregion

@@ -20,7 +20,7 @@ public class ArmyGoldPopup : MonoBehaviour
 
 	private PopupOpenAnim m_PopupAnim = null;
 
-	void Start()
+	void Awake()
 	{
 		for (int i = 0; i < m_BonusTextArray.Length; ++i)
 			m_BonusTextArray[i].gameObject.SetActiveRecursively(false);

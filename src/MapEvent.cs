@@ -1237,8 +1237,8 @@ public class MapEvent
 
 	/// <summary>
 	/// Picks at random the country where the event happens, or -1 for none. An attack needs a
-	/// candidate country holding an army of the side on turn; reinforcements need a candidate
-	/// country of the side on turn with no army but its own.
+	/// candidate country holding an army, of either side; reinforcements need a candidate country
+	/// held by a side, with no army but its own.
 	/// </summary>
 	public int ComputeMapEvent(MapSpec mapSpec)
 	{
@@ -1246,7 +1246,6 @@ public class MapEvent
 			return -1;
 
 		MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
-		ARMY_SIDE turnSide = mapSpec.GetTurnSide();
 		// MapSpec takes event 2 for the reinforcement and the others for attacks.
 		bool bIsRenfort = (mapSpec.GetActualEvent() == 2);
 		List<int> targetList = new List<int>();
@@ -1254,12 +1253,13 @@ public class MapEvent
 		foreach (int nId in CountryIdArray)
 		{
 			MapArmyInfo army = mapSpec.GetArmyByCountry(nId);
+			ARMY_SIDE owner = mapInfo.GetCountrySide(nId);
 			if (bIsRenfort)
 			{
-				if (mapInfo.GetCountrySide(nId) == turnSide && (army.nId == -1 || army.AInfo.nSide == turnSide))
+				if (owner != ARMY_SIDE.AS_Neutral && (army.nId == -1 || army.AInfo.nSide == owner))
 					targetList.Add(nId);
 			}
-			else if (army.nId != -1 && army.AInfo.nSide == turnSide)
+			else if (army.nId != -1)
 			{
 				targetList.Add(nId);
 			}

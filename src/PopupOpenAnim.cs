@@ -29,10 +29,14 @@ public class PopupOpenAnim
 
 	/// <summary>
 	/// Enters the state and gives the position where the popup stands at its beginning: a slide
-	/// starts from the other end.
+	/// starts from the other end, unless the popup already stands at the end it slides to.
 	/// </summary>
 	public Vector3 SetState(POPUP_ANIM_STATE nNewState)
 	{
+		if (nNewState == POPUP_ANIM_STATE.POPST_CLOSING && m_State == POPUP_ANIM_STATE.POPST_CLOSE)
+			return m_vClose;
+		if (nNewState == POPUP_ANIM_STATE.POPST_OPENING && m_State == POPUP_ANIM_STATE.POPST_OPEN)
+			return m_vOpen;
 		m_State = nNewState;
 		m_fStartTime = Time.time;
 		return (nNewState == POPUP_ANIM_STATE.POPST_OPEN || nNewState == POPUP_ANIM_STATE.POPST_CLOSING) ? m_vOpen : m_vClose;

@@ -8,6 +8,6 @@ public enum ShopItemList
 	SI_CannonAmmunition = 1,
 	SI_ShootSpeed = 2,
 	SI_LiveUp = 3,
-	SI_IndianProtect = 4,
-	SI_Umbrella = 5
+	SI_Umbrella = 4,
+	SI_IndianProtect = 5
 }

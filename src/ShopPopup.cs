@@ -228,10 +228,10 @@ public class ShopPopup : MonoBehaviour
 				nEnvMask = GameSingleton.Instance.GetMapInfo().nEnvironmentMask;
 			}
 
-			// Weather bits: 1 rain, 2 sand, 8 arctic.
+			// Weather bits: 1 rain, 2 sand. No map is arctic: the value 8 is the treasures' option.
 			bool bIsRain = (nEnvMask & 1) != 0;
 			bool bIsSand = (nEnvMask & 2) != 0;
-			bool bIsNotArctic = (nEnvMask & 8) == 0;
+			bool bIsNotArctic = true;
 
 			for(int i = 0 ; i < gconfig.MapBonusInfoArray.Length ; i++)
 			{

@@ -8,15 +8,20 @@ using Xunit;
 /// <summary>
 /// Each test plays the game from the start (host/) with its own player data folder.
 /// </summary>
-public abstract class GameTest
+public abstract class GameTest : IDisposable
 {
 	protected readonly StringWriter Output = new StringWriter();
+	private readonly string m_sUserData = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
 	protected GameTest()
 	{
-		string sUserData = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(sUserData);
-		Environment.SetEnvironmentVariable("GAME_USER_DATA", sUserData);
+		Directory.CreateDirectory(m_sUserData);
+		Environment.SetEnvironmentVariable("GAME_USER_DATA", m_sUserData);
+	}
+
+	public void Dispose()
+	{
+		Directory.Delete(m_sUserData, true);
 	}
 
 	/// <summary>Starts the program at the scene and runs the commands.</summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +39,18 @@ public class MapTests : GameTest
 		Assert.Contains(sText, Screen);
 	}
 
+	/// <summary>A game of these settings resumed at the turn of the side in Data/MapSave_Turn.xml, the storm
+	/// over the country given.</summary>
+	private void Resume(ARMY_SIDE side, int nStormMapId, string sModeButton, params string[] settings)
+	{
+		NewGame(sModeButton, settings);
+		Profile.LoadFile("tests/Game.Tests/Data/MapSave_Turn");
+		Profile.nSideTurn = side;
+		Profile.nMeteoMapId = nStormMapId;
+		Game.Save(true);
+		Start("Title", "press CloseButton", "press ContinueButton");
+	}
+
 	private static MapSpec Map
 	{
 		get { return (MapSpec)Object.FindObjectOfType(typeof(MapSpec)); }
@@ -58,6 +71,9 @@ public class MapTests : GameTest
 		Run("press HelpOk", "wait 1");
 		Assert.Contains("text InfoText: 1862: the war spreads", Screen);
 		Run("press InfoYes");
+		WaitFor("text Transition: The trains of The North are running.");
+		WaitFor("train over ");
+		WaitFor("text Transition: The railways pay The North their gold.");
 		WaitFor("country Kentucky (6): North, army North big (8 inf, 4 cav, 2 art), highlighted");
 		Assert.Contains("text Turn: The North", Screen);
 		Assert.Contains("text Date: April 1862", Screen);
@@ -251,5 +267,180 @@ public class MapTests : GameTest
 			foreach (ArmyInfo army in info.ArmyArray)
 				Assert.Equal(army.nSide, info.GetCountrySide(army.nMapId));
 		}
+	}
+
+	[Fact]
+	public void AnAmbushOfTheFreeEditionIsRefusedAndLostAndTheTrainRunsOnToPayItsSide()
+	{
+		Resume(ARMY_SIDE.AS_South, 0, "LocalButton", QUIET);
+		WaitFor("text InfoText: Attacking trains is part of the full game. Get it now?");
+		Assert.Contains("train over North Carolina", Screen);
+		Run("press InfoNo");
+		Assert.Equal(TrainResult.TR_Att_Defeat, Game.gameContext.m_TrainInfo.Tr);
+		// A gold for each of the South's stations: Tennessee, Virginia and Georgia.
+		WaitFor("text SouthGold: 3");
+		Assert.Contains("text NorthGold: 20", Screen);
+		// The buttons turned off keep the closed shop where it is.
+		float fClosed = Map.GetShopPopup().transform.localPosition.x;
+		Map.EnableButtons(false, false, false);
+		Assert.Equal(fClosed, Map.GetShopPopup().transform.localPosition.x);
+	}
+
+	[Fact]
+	public void TheComputersAmbushIsSettledByTheDiceOrAsksForTheTrainAttackScene()
+	{
+		string[] settings = new[] { "press SouthControlHuman" }.Concat(QUIET).ToArray();
+		Resume(ARMY_SIDE.AS_South, 0, "SoloButton", settings);
+		WaitFor("text AttackChance: Chance of success: ");
+		WaitFor("text Transition: The South: move your armies.");
+		bool bRobbed = Game.gameContext.m_TrainInfo.Tr == TrainResult.TR_Att_Complete;
+		Assert.Equal(bRobbed ? 23 : 20, Game.GetArmyMoney(ARMY_SIDE.AS_North));
+		Assert.Equal(bRobbed ? 0 : 3, Game.GetArmyMoney(ARMY_SIDE.AS_South));
+
+		System.IO.TextWriter stderr = System.Console.Error;
+		System.IO.StringWriter errors = new System.IO.StringWriter();
+		System.Console.SetError(errors);
+		Resume(ARMY_SIDE.AS_South, 0, "SoloButton", "press SouthControlHuman", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
+		WaitFor("text Transition: An enemy army ambushes the train of The South!");
+		Run("wait 6");
+		System.Console.SetError(stderr);
+		Assert.Contains("Level 'TrainAttack' (-1) couldn't be loaded", errors.ToString());
+	}
+
+	[Fact]
+	public void ATreasureIsPaidToTheArmyThatFindsIt()
+	{
+		Resume(ARMY_SIDE.AS_North, 0, "LocalButton", "press AdvancedButton", "press WeatherOff", "press TreasureOn", "press ValidateButton");
+		WaitFor("country Missouri (5): North, army North small (5 inf, 2 cav, 1 art), highlighted");
+		int nTreasures = Profile.TreasureInfoArray.Length;
+		Run(MISSOURI, "wait 0.5", KANSAS);
+		WaitFor("text Transition: The North find a treasure: 2 gold!");
+		WaitFor("text NorthGold: 24");
+		Assert.Equal(nTreasures - 1, Profile.TreasureInfoArray.Length);
+		// The treasures' option leaves the shop whole.
+		WaitFor("button ShopButton [NORMAL]");
+		Run("press ShopButton", "wait 1");
+		Assert.Contains("\"Cannon ammunition\"", Screen);
+	}
+
+	[Fact]
+	public void TheShopSellsEachItemAtItsPriceAndRefusesWhatTheGoldCannotPay()
+	{
+		Resume(ARMY_SIDE.AS_North, 0, "LocalButton", "press AdvancedButton", "press ReinforcementOff", "press ValidateButton");
+		WaitFor("country Maryland (8): North, army North standard (6 inf, 3 cav, 2 art), highlighted");
+		Assert.Contains("text NorthGold: 22", Screen);
+		Run("press ShopButton", "wait 1", "press ShopHelp(Clone)#4");
+		Assert.Contains("text InfoText: The storm is sent away from your army.", Screen);
+		Run("press InfoYes", "press ShopBuy(Clone)", "wait 1");
+		Assert.Contains("text InfoText: Tap a free region of yours to place the new army.", Screen);
+		Run("press InfoYes", "wait 1", "tap 522 639");
+		WaitFor("country Ohio (2): North, army North");
+		int nGold = 19;
+		foreach (string sItem in new[] { "#1", "#2", "#3", "#4", "#5" })
+		{
+			Run("wait 1", "press ShopButton", "wait 1", "press ShopBuy(Clone)" + sItem, "wait 1");
+			Assert.Contains("button InfoYes", Screen);
+			Run("press InfoYes");
+			nGold -= new[] { 4, 2, 5, 2, 3 }[sItem[1] - '1'];
+			Assert.Equal(nGold, Game.GetArmyMoney(ARMY_SIDE.AS_North));
+		}
+		Assert.Equal(1, Profile.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_CannonAmmunition));
+		Assert.Equal(1, Profile.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_ShootSpeed));
+		Assert.Equal(1, Profile.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_LiveUp));
+		Run("wait 1", "press ShopButton", "wait 1");
+		Assert.Contains("text NorthUmbrella: Umbrella", Screen);
+		Assert.Contains("text NorthProtection: Protection", Screen);
+		// Three gold left: the cannon ammunition (4) and the extra life (5) are refused, and the umbrella and the
+		// protection are held already.
+		Assert.Contains("button ShopBuy(Clone)#1 [DISABLED]", Screen);
+		Assert.Contains("button ShopBuy(Clone)#2 [NORMAL]", Screen);
+		Assert.Contains("button ShopBuy(Clone)#3 [DISABLED]", Screen);
+		Assert.Contains("button ShopBuy(Clone)#4 [DISABLED]", Screen);
+		Assert.Contains("button ShopBuy(Clone)#5 [DISABLED]", Screen);
+	}
+
+	[Fact]
+	public void AnArmyUnderTheStormLosesItsTurnUntilAnUmbrellaSendsTheStormOn()
+	{
+		Resume(ARMY_SIDE.AS_North, 5, "LocalButton", "press AdvancedButton", "press AttacksOff", "press ReinforcementOff", "press ValidateButton");
+		WaitFor("country Maryland (8): North, army North standard (6 inf, 3 cav, 2 art), highlighted");
+		Assert.Contains("country Missouri (5): North, army North small (5 inf, 2 cav, 1 art) played, storm", Screen);
+		Run("press ShopButton", "wait 1", "press ShopBuy(Clone)#4");
+		WaitFor("country Missouri (5): North, army North small (5 inf, 2 cav, 1 art), highlighted");
+		Assert.Contains(Profile.nMeteoMapId, Map.GetCountry(5).m_Infos.m_nNeighbourgArray);
+
+		// Kansas has Missouri alone for neighbour: the storm goes there, and the umbrella held sends it on.
+		Resume(ARMY_SIDE.AS_North, 0, "LocalButton", "press AdvancedButton", "press AttacksOff", "press ReinforcementOff", "press ValidateButton");
+		Profile.AddBonus(ARMY_SIDE.AS_North, ShopItemList.SI_Umbrella, 1);
+		WaitFor("country Maryland (8): North, army North standard (6 inf, 3 cav, 2 art), highlighted");
+		Run("press SkipButton");
+		WaitFor("text Turn: The South");
+		Assert.Equal(0, Profile.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_Umbrella));
+		Assert.Contains(Profile.nMeteoMapId, Map.GetCountry(5).m_Infos.m_nNeighbourgArray);
+	}
+
+	[Fact]
+	public void AfterTheSouthsTurnTheProtectionStopsAnAttackAnotherCostsABattlesWorthAndReinforcementsCome()
+	{
+		Resume(ARMY_SIDE.AS_South, 0, "LocalButton", "press AdvancedButton", "press WeatherOff", "press ValidateButton");
+		Profile.AddBonus(ARMY_SIDE.AS_North, ShopItemList.SI_IndianProtect, 1);
+		WaitFor("text InfoText: Attacking trains is part of the full game.");
+		Run("press InfoNo");
+		WaitFor("country Virginia (11): South, army South standard (6 inf, 3 cav, 2 art), station, highlighted");
+		Run("press SkipButton");
+		WaitFor("text Transition: Indian warriors attack an army!");
+		WaitFor("text Transition: The army's protection has driven the warriors back.");
+		Assert.Equal(0, Profile.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_IndianProtect));
+		Assert.Contains("country Missouri (5): North, army North small (5 inf, 2 cav, 1 art)", Screen);
+		WaitFor("text Transition: A Mexican raid strikes an army!");
+		// Six infantry, three cavalry and two artillery: one battle's worth, the whole army of Mississippi.
+		WaitFor("text Transition: The raid has cost the army part of its troops.");
+		Assert.DoesNotContain("country Mississippi (13): South, army", Screen);
+		Assert.Equal(1, Profile.playerInfoArray[(int)ARMY_SIDE.AS_South].nDeathArmy);
+		int nArmies = Profile.ArmyArray.Length, nStrength = Profile.ArmyArray.Sum(army => army.GetArmyStrength());
+		WaitFor("text Transition: The reinforcements have joined the army.");
+		// Units for an army of the region's owner, or a new army.
+		Assert.True(Profile.ArmyArray.Length > nArmies || Profile.ArmyArray.Sum(army => army.GetArmyStrength()) > nStrength);
+		WaitFor("text Turn: The North");
+	}
+
+	[Fact]
+	public void ThePauseMenuResumesShowsTheHelpAndQuitsWithTheGoldInFlightPaidAndSaved()
+	{
+		Resume(ARMY_SIDE.AS_North, 0, "LocalButton", QUIET);
+		WaitFor("country Maryland (8): North, army North standard (6 inf, 3 cav, 2 art), highlighted");
+		Run("press MenuButton", "press MenuHelp", "wait 1");
+		Assert.Contains("text HelpText: Tap one of your highlighted armies", Screen);
+		Run("press HelpOk", "press MenuResume", "wait 1");
+		Assert.Contains("button MenuButton [NORMAL]", Screen);
+		Assert.DoesNotContain("MenuResume", Screen);
+		Run("press SkipButton");
+		WaitFor("text InfoText: Attacking trains is part of the full game.");
+		Run("press InfoNo");
+		WaitFor("country Virginia (11): South, army South standard (6 inf, 3 cav, 2 art), station, highlighted");
+		Run("press SkipButton");
+		// The North's next turn: the menu is opened while the first of its two gold bags is paid.
+		WaitFor("text Transition: The railways pay The North their gold.");
+		for (int i = 0; i < 100 && Game.GetArmyMoney(ARMY_SIDE.AS_North) == 22; i++)
+			Run("wait 0.1");
+		Assert.Equal(23, Game.GetArmyMoney(ARMY_SIDE.AS_North));
+		Map.OpenMenu(true);
+		Run("press MenuQuit");
+		Assert.Equal("Title", Application.loadedLevelName);
+		Assert.Contains("button ContinueButton", Screen);
+		SaveData saved = SaveLoad.Load();
+		Assert.Equal(24, saved.m_MapInfoArray[saved.m_OptionsInfo.nSelectedProfile].nNorthGold);
+	}
+
+	[Fact]
+	public void TheSuccessScreenShowsTheStatesCapturedAndTheArmiesLost()
+	{
+		Resume(ARMY_SIDE.AS_North, 0, "LocalButton", QUIET);
+		WaitFor("country Missouri (5): North, army North small (5 inf, 2 cav, 1 art), highlighted");
+		Run(MISSOURI, "wait 0.5", KANSAS);
+		WaitFor("country Kansas (0): North, army North small (5 inf, 2 cav, 1 art) played");
+		Run("wait 1", "press MenuButton", "press MenuQuit", "press SuccessButton");
+		Assert.Contains("States captured: 1", Screen);
+		Assert.Contains("text StatText: The North: 0 armies lost, 0 forts taken, 0 trains robbed in this war / The South: 0 armies lost", Screen);
 	}
 }

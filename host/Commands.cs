@@ -153,6 +153,7 @@ public static class Commands
 		foreach (string sDrawn in GUI.Drawn)
 			screen.WriteLine("gui " + sDrawn);
 		MapScreen.Show(screen);
+		BattleScreen.Show(screen);
 		return screen.ToString();
 	}
 

@@ -10,7 +10,13 @@ public static class Prefabs
 	{
 		// The shop sells the six items of ShopItemList: the umbrella and the protection follow the four
 		// of the script's defaults.
-		Player.RegisterPrefab("GameConfig", Make<GameConfig>("GameConfig", config => config.MapBonusInfoArray = new MapBonusInfo[6] { new MapBonusInfo(0, 3), new MapBonusInfo(1, 4), new MapBonusInfo(2, 2), new MapBonusInfo(3, 5), new MapBonusInfo(4, 2), new MapBonusInfo(5, 3) }).gameObject);
+		// The units' values of the battle are the scene's (Scenes.BattleUnitInfos).
+		Player.RegisterPrefab("GameConfig", Make<GameConfig>("GameConfig", config =>
+		{
+			config.MapBonusInfoArray = new MapBonusInfo[6] { new MapBonusInfo(0, 3), new MapBonusInfo(1, 4), new MapBonusInfo(2, 2), new MapBonusInfo(3, 5), new MapBonusInfo(4, 2), new MapBonusInfo(5, 3) };
+			config.UnitInfoArray = Scenes.BattleUnitInfos();
+		}).gameObject);
+		Player.RegisterPrefab("BattleAssetHolder", Scenes.BattleAssetHolderPrefab().gameObject);
 		Player.RegisterPrefab("AssetHolder", Make<AssetHolder>("AssetHolder", holder =>
 		{
 			// The music of each scene: GameConfig.MusicIdByScene names ids 0 to 4.

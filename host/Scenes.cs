@@ -20,6 +20,7 @@ public static partial class Scenes
 		new KeyValuePair<string, Action>("Scenario", BuildScenario),
 		new KeyValuePair<string, Action>("Success", BuildSuccess),
 		new KeyValuePair<string, Action>("Map", BuildMap),
+		new KeyValuePair<string, Action>("Battle", BuildBattle),
 		new KeyValuePair<string, Action>("Ending", BuildEnding),
 	};
 

@@ -412,7 +412,7 @@ public class Army
         
         BattleSingleton.Instance.SetRetreatTransition(GetArmySide());
         
-        if(m_Battle.m_NetBehavior == Battle.NetworkBehavior.Server)
+        if(m_Battle.m_NetBehavior == NetworkBehavior.Server)
         {
             m_Battle.m_NetInterface.CallRetreat(GetArmySide());
         }
@@ -586,6 +586,7 @@ public class Army
 
         GameConfig gameConfig = GameSingleton.Instance.gameConfig;
 
+        int nYPos = m_RegimentArray[nId].m_nYPosition;
         int nTrp = -1;
         switch(uType)
         {
@@ -620,9 +621,8 @@ public class Army
         if (nTrp>0)
         {  
             m_RegimentArray[nId].SetArmyInfos(this);
-            // m_nYPosition is read from the new object before Initialize runs, so it holds
-            // whatever the constructor leaves there rather than the destroyed regiment's row.
-            m_RegimentArray[nId].Initialize(nTrp, m_RegimentArray[nId].m_nYPosition, m_Battle);
+            // The new regiment takes the destroyed regiment's row, read before it was replaced.
+            m_RegimentArray[nId].Initialize(nTrp, nYPos, m_Battle);
             if (nId == m_nSelectedRegiment)
             {
                 SetSelection (m_nSelectedRegiment, true);
@@ -690,7 +690,7 @@ public class Army
         {
             m_Hud.SetHudCannonValue(fPercent);
             // synchro server interface
-            if(m_Battle.m_NetBehavior == Battle.NetworkBehavior.Server)
+            if(m_Battle.m_NetBehavior == NetworkBehavior.Server)
             {
                 m_Battle.m_NetInterface.SetHudCannonValue(m_TInfos.Bs,fPercent);   
             }
@@ -702,7 +702,7 @@ public class Army
         {
             m_Hud.SetHudCannonAmmunition(nAmmu);
             // synchro server interface
-            if(m_Battle.m_NetBehavior == Battle.NetworkBehavior.Server)
+            if(m_Battle.m_NetBehavior == NetworkBehavior.Server)
             {
                 m_Battle.m_NetInterface.SetHudCannonAmmunition(m_TInfos.Bs,nAmmu);   
             }
@@ -715,7 +715,7 @@ public class Army
         {
             m_Hud.RegIcon.PlayAnim((int)uType);
             // synchro server interface
-            if(m_Battle.m_NetBehavior == Battle.NetworkBehavior.Server)
+            if(m_Battle.m_NetBehavior == NetworkBehavior.Server)
             {
                 m_Battle.m_NetInterface.SetHudRegimentType(m_TInfos.Bs,uType);
             }            

@@ -78,13 +78,13 @@ public class Artillery : Regiment
         ApplyBattleSpeed();
         
         // +++++++ Add Ammunitions with team abilities (shop and City vision) +++++++
-        int nShopBonusAmmu = GameSingleton.Instance.GetBonusCount(aSide, ShopItemList.eName.SI_CannonAmmunition);
+        int nShopBonusAmmu = GameSingleton.Instance.GetBonusCount(aSide, ShopItemList.SI_CannonAmmunition);
         // Starting ammunition is the unit's base amount plus the shop bonus for this side.
         m_nAmmunition = m_UnitInfo.nAmmunition + nShopBonusAmmu;
         m_Army.SetHudCannonAmmunition(m_nAmmunition);
         // ------- Add Ammunitions with team abilities (shop and City vision) -------
         
-        if(battle.m_NetBehavior == Battle.NetworkBehavior.Server)
+        if(battle.m_NetBehavior == NetworkBehavior.Server)
         {
             SetRootParentInServer(battle); 
         }

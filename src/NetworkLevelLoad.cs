@@ -245,4 +245,33 @@ public class NetworkLevelLoad : MonoBehaviour
 	{
 		GameSingleton.Instance.AddAchievement((GameCenterAchievement)nAch, nAdd);
 	}
+
+	/// <summary>
+	/// A sprite's animation started on the server, started on the client's copy.
+	/// </summary>
+	public void PlayPsAnim(GameObject obj, int nAnim)
+	{
+		if (GameSingleton.Instance.m_bIsOnlineGame)
+			Send("RpcPlayPsAnim", obj.GetComponent<NetworkView>().viewID, nAnim);
+	}
+
+	[RPC]
+	void RpcPlayPsAnim(NetworkViewID viewID, int nAnim)
+	{
+		NetworkView.Find(viewID).GetComponent<PackedSprite>().PlayAnim(nAnim);
+	}
+
+	/// <summary>
+	/// An object that the server parented under the main camera, parented the same way on the client.
+	/// </summary>
+	public void SetChildrenToMainCamera(NetworkViewID viewID)
+	{
+		Send("RpcSetChildrenToMainCamera", viewID);
+	}
+
+	[RPC]
+	void RpcSetChildrenToMainCamera(NetworkViewID viewID)
+	{
+		Tools.SetParentCamera(NetworkView.Find(viewID).gameObject, Camera.mainCamera.gameObject);
+	}
 }

@@ -10,6 +10,7 @@ namespace UnityEngine
 		Escape = 27,
 		A = 97,
 		C = 99,
+		D = 100,
 		F = 102,
 		S = 115,
 		W = 119,
@@ -127,9 +128,21 @@ namespace UnityEngine
 		}
 
 		/// <summary>No axis is moved here.</summary>
+		/// <summary>The axes of the input settings: the arrows for "Horizontal" and "Vertical", the keys
+		/// D/A and W/S for the second player's ("Player2_Horizontal", "Player2_Vertical").</summary>
 		public static float GetAxis(string axisName)
 		{
+			bool bPlayer2 = axisName.StartsWith("Player2_");
+			if (axisName.EndsWith("Horizontal"))
+				return Axis(bPlayer2 ? "D" : "RightArrow", bPlayer2 ? "A" : "LeftArrow");
+			if (axisName.EndsWith("Vertical"))
+				return Axis(bPlayer2 ? "W" : "UpArrow", bPlayer2 ? "S" : "DownArrow");
 			return 0f;
+		}
+
+		private static float Axis(string sPlus, string sMinus)
+		{
+			return (Held(sPlus) ? 1f : 0f) - (Held(sMinus) ? 1f : 0f);
 		}
 
 		public static bool GetMouseButton(int button)

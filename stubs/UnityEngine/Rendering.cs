@@ -42,10 +42,29 @@ namespace UnityEngine
 			m_nHeight = height;
 		}
 
-		/// <summary>A blank texture: every pixel is clear.</summary>
+		private Color[] m_Pixels;
+
+		/// <summary>The pixel that SetPixel put there (coordinates outside the texture are clamped to
+		/// its edge); a texture that nothing was set in is blank: every pixel is clear.</summary>
 		public Color GetPixel(int x, int y)
 		{
-			return new Color(0f, 0f, 0f, 0f);
+			if (m_Pixels == null || m_nWidth <= 0 || m_nHeight <= 0)
+				return new Color(0f, 0f, 0f, 0f);
+			return m_Pixels[System.Math.Min(System.Math.Max(y, 0), m_nHeight - 1) * m_nWidth + System.Math.Min(System.Math.Max(x, 0), m_nWidth - 1)];
+		}
+
+		/// <summary>What an imported texture holds: the host fills the masks that the game reads.</summary>
+		public void SetPixel(int x, int y, Color color)
+		{
+			if (x < 0 || y < 0 || x >= m_nWidth || y >= m_nHeight)
+				return;
+			if (m_Pixels == null)
+				m_Pixels = new Color[m_nWidth * m_nHeight];
+			m_Pixels[y * m_nWidth + x] = color;
+		}
+
+		public void Apply()
+		{
 		}
 	}
 

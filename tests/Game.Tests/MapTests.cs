@@ -128,17 +128,21 @@ public class MapTests : GameTest
 		WaitFor("text AttackChance: Chance of success: ");
 		WaitFor("text Transition: The fort holds out against The North!");
 
-		// With automatic battles off the map loads the battle scene, which is not in the build yet.
-		System.IO.TextWriter stderr = System.Console.Error;
-		System.IO.StringWriter errors = new System.IO.StringWriter();
-		System.Console.SetError(errors);
+		// With automatic battles off the map loads the battle scene: the attacker on the left. Its
+		// retreat gives the battle to the defender, and the army goes back where it came from.
 		NewGame("SoloButton", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
 		FirstTurn();
 		Run(KENTUCKY, "wait 0.5", TENNESSEE);
 		WaitFor("text Transition: The North attack: battle!");
-		Run("wait 4");
-		System.Console.SetError(stderr);
-		Assert.Contains("Level 'Battle' (-1) couldn't be loaded", errors.ToString());
+		WaitFor("army left (attacker) North: ");
+		Assert.Equal("Battle", Application.loadedLevelName);
+		Assert.Contains("army right (defender) South: ", Screen);
+		Assert.Contains("field 4: river, bridge at y 150", Screen);
+		Run("press Tact_RetreatButton");
+		WaitFor("text Transition: The North lose the battle!");
+		Assert.Equal(BattleResult.BR_Att_Retreat, Game.gameContext.m_BattleInfo.Br);
+		WaitFor("country Kentucky (6): North, army North");
+		Assert.Contains("country Tennessee (10): South, army South", Screen);
 	}
 
 	[Theory]

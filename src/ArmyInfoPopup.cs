@@ -39,7 +39,8 @@ public class ArmyInfoPopup : MonoBehaviour
 	public void SetInfo(ArmyInfo info, Country country, int nFrame)
 	{
 		SetSide(nFrame);
-		LangManager.GetInstance().SetText(m_PlaceText, country.m_Infos.m_sName);
+		// BattleSimulator gives no country.
+		LangManager.GetInstance().SetText(m_PlaceText, country != null ? country.m_Infos.m_sName : string.Empty);
 		m_StartInfo.nInf = info.nInf;
 		m_StartInfo.nCav = info.nCav;
 		m_StartInfo.nArt = info.nArt;

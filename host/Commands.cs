@@ -4,7 +4,8 @@
 //                Where several active controls share a name, show calls the second NAME#1, and so on
 //   tap X Y      a touch and mouse press at a screen point (1024x768, origin bottom left), released on
 //                the next frame
-//   key K        presses the key K (a KeyCode name, or a named button such as Fire1) for one frame
+//   key K [S]    presses the key K (a KeyCode name, or a named button such as Fire1) for one frame,
+//                or holds it S seconds
 //   wait S       runs S seconds of game time
 //   show         prints the screen as text
 //   quit         ends the program
@@ -37,9 +38,17 @@ public static class Commands
 					Tap(x, y);
 				break;
 			case "key":
-				Input.Set(sArg, true);
+				string[] keyArgs = sArg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+				float fHold = 0f;
+				if (keyArgs.Length == 0 || (keyArgs.Length > 1 && !float.TryParse(keyArgs[1], NumberStyles.Float, CultureInfo.InvariantCulture, out fHold)))
+				{
+					output.WriteLine("usage: key K [SECONDS]");
+					break;
+				}
+				Input.Set(keyArgs[0], true);
 				RunFrame();
-				Input.Set(sArg, false);
+				Wait(fHold);
+				Input.Set(keyArgs[0], false);
 				break;
 			case "wait":
 				float fSeconds;

@@ -90,14 +90,16 @@ public abstract class BattleController
 	/// <summary>
 	/// The nearest point where the regiment's centre must stand for its shots to reach one of the
 	/// rects (the target's units): the shot's height on the rect's middle, its reach on the rect's
-	/// middle, along the ways the regiment can take now (GetFreeMoveMask) and not in the river.
-	/// False when no rect can be reached so.
+	/// middle, along the ways the regiment may take (GetFieldMoveMask: the river is no wall, its
+	/// units cross by a bridge). A point in the river goes to the bank on the rect's side, the
+	/// regiment's whole width out of the water. False when no rect can be reached so.
 	/// </summary>
 	public bool ComputeNearestPositionToShoot(Regiment pRegiment, BATTLE_SIDE bSide, Rect[] ArrayRect, ref Vector2 vMoveTarget, BattleField map, Regiment pTarget)
 	{
 		Rect[] aFire = pRegiment.GetRangeOfFire();
 		Vector2 vCenter = pRegiment.GetCenter();
-		int nFree = pRegiment.GetFreeMoveMask(map);
+		int nFree = pRegiment.GetFieldMoveMask();
+		float fHalfWidth = pRegiment.GetHalfWidth();
 		bool bFound = false;
 		float fBest = 0.0f;
 		foreach (Rect fire in aFire)
@@ -121,9 +123,8 @@ public abstract class BattleController
 				if ((fDx > 0.0f && (nFree & 1) == 0) || (fDx < 0.0f && (nFree & 2) == 0))
 					continue;
 
-				Vector2 vPos = vCenter + new Vector2(fDx, fDy);
-				if (map.IsInRiver(vPos))
-					continue;
+				Vector2 vPos = map.GetBankPoint(vCenter + new Vector2(fDx, fDy), zone.x + zone.width / 2.0f, fHalfWidth);
+				fDx = vPos.x - vCenter.x;
 
 				float fDist = fDx * fDx + fDy * fDy;
 				if (!bFound || fDist < fBest)

@@ -83,6 +83,19 @@ public class BattleField
 	}
 
 	/// <summary>
+	/// The point, when it stands in the water or within fMargin of it, moved onto the bank on the
+	/// side of fSideX, fMargin from the water; else the point itself.
+	/// </summary>
+	public Vector2 GetBankPoint(Vector2 vPos, float fSideX, float fMargin)
+	{
+		if (m_PsRiver == null || vPos.y < m_RiverRect.y || vPos.y > m_RiverRect.y + m_RiverRect.height)
+			return vPos;
+		if (vPos.x > m_RiverRect.x - fMargin && vPos.x < m_RiverRect.x + m_RiverRect.width + fMargin)
+			vPos.x = (fSideX > m_RiverRect.x + m_RiverRect.width / 2.0f) ? m_RiverRect.x + m_RiverRect.width + fMargin : m_RiverRect.x - fMargin;
+		return vPos;
+	}
+
+	/// <summary>
 	/// MapR_Dead when the point is in the water and on no bridge deck. A point over a bridge but
 	/// off its deck is moved onto the nearest deck row when the bridge has one there (a broken
 	/// bridge has none over its gap). bIsHorse changes nothing here.

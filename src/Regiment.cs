@@ -961,6 +961,29 @@ public abstract class Regiment
 		return nMask;
 	}
 
+	/// <summary>
+	/// The arrow bits that the regiment may take within the field (CanMove), the river aside.
+	/// </summary>
+	public int GetFieldMoveMask()
+	{
+		return CanMove();
+	}
+
+	/// <summary>
+	/// From the living units' centre to the outer edge of the furthest unit, along x.
+	/// </summary>
+	public float GetHalfWidth()
+	{
+		Vector2 vCenter = ComputeRegCenter();
+		float fHalf = 0.0f;
+		for (int i = 0; i < m_UnitArray.Length; i++)
+		{
+			if (m_UnitArray[i] != null)
+				fHalf = Mathf.Max(fHalf, Mathf.Abs(m_UnitArray[i].GetPosX() - vCenter.x) + m_UnitArray[i].GetWidth() / 2.0f);
+		}
+		return fHalf;
+	}
+
 	private static PackedSprite GetUnitPrefab(UNIT_TYPE uType)
 	{
 		BattleAssetHolder assetHolder = BattleSingleton.Instance.AssetHolder;

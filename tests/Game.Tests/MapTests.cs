@@ -447,4 +447,62 @@ public class MapTests : GameTest
 		Assert.Contains("States captured: 1", Screen);
 		Assert.Contains("text StatText: The North: 0 armies lost, 0 forts taken, 0 trains robbed in this war / The South: 0 armies lost", Screen);
 	}
+
+	/// <summary>The line of show that begins with sStart: the first, or for bRight the last (the right army
+	/// comes second).</summary>
+	private static string Line(string sStart, bool bRight)
+	{
+		string[] lines = System.Array.FindAll(Screen.Split('\n'), sLine => sLine.StartsWith(sStart));
+		Assert.NotEmpty(lines);
+		return bRight ? lines[lines.Length - 1] : lines[0];
+	}
+
+	private static string TapOn(string sRegiment, bool bRight)
+	{
+		string sLine = Line("  regiment " + sRegiment + ":", bRight);
+		return "tap " + sLine.Substring(sLine.LastIndexOf("tap ") + 4);
+	}
+
+	[Fact]
+	public void InTheBattleThePlayerSelectsPausesAndOrdersAnAttackThatKills()
+	{
+		NewGame("SoloButton", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
+		FirstTurn();
+		Run(KENTUCKY, "wait 0.5", TENNESSEE);
+		WaitFor("army left (attacker) North: ");
+		Run("wait 2");
+		Run(TapOn("cavalry", false), "wait 0.5");
+		Assert.Contains("hud left: cavalry", Screen);
+		Assert.Contains(", selected", Line("  regiment cavalry:", false));
+
+		Run("press PauseButton");
+		Assert.Contains("paused", Screen);
+		string sField = Screen;
+		Run("wait 2");
+		Assert.Equal(sField.Substring(sField.IndexOf("army left")), Screen.Substring(Screen.IndexOf("army left")));
+		Run("press PauseButton", "wait 0.5");
+		Assert.DoesNotContain("paused", Screen);
+
+		Run(TapOn("infantry", false), "wait 0.5");
+		Run(TapOn("infantry", true));
+		for (int i = 0; i < 120 && Line("army right", true).Contains(": 12 soldiers"); i++)
+			Run("wait 0.5");
+		Assert.DoesNotContain(": 12 soldiers", Line("army right", true));
+	}
+
+	[Fact]
+	public void TheComputerFightsTheBattleToTheEndAndTheMapTakesTheSurvivors()
+	{
+		NewGame("SoloButton", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
+		FirstTurn();
+		Run(KENTUCKY, "wait 0.5", TENNESSEE);
+		WaitFor("army left (attacker) North: ");
+		// The player gives no order: the computer crosses the river by the bridge and destroys the North.
+		WaitFor("text Transition: The North lose the battle!");
+		Assert.Equal(BattleResult.BR_Att_Defeat, Game.gameContext.m_BattleInfo.Br);
+		WaitFor("country Kentucky (6): North; tap");
+		ArmyInfo defender = Profile.ArmyArray[Profile.GetArmyId(10)];
+		Assert.True(defender.GetSoldiersCount() > 0 && defender.GetSoldiersCount() <= 12);
+		Assert.Contains("country Tennessee (10): South, army South", Screen);
+	}
 }

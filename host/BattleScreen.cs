@@ -1,7 +1,8 @@
 // What a player sees of a battle, for show: the field (river, bridges and their state, props), each
 // army (side, attacker or defender, soldiers with the reserve) and each of its regiments (type,
-// soldiers on the field, selected or not, retiring, and the point that `tap X Y` takes to touch it),
-// each side's HUD (the selected type's icon, the cannon's gauge and ammunition) and the pause.
+// soldiers on the field, its formation's id, selected or not, retiring, and the point that `tap X Y`
+// takes to touch it), each side's HUD (the selected type's icon, the cannon's gauge and ammunition)
+// and the pause.
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -35,9 +36,9 @@ public static class BattleScreen
 				for (int i = 0; (reg = army.GetRegimentById(i)) != null; i++)
 				{
 					Vector2 vTap = TapPoint(reg);
-					screen.WriteLine(string.Format(CultureInfo.InvariantCulture, "  regiment {0}: {1} soldiers{2}{3}; tap {4:0} {5:0}",
+					screen.WriteLine(string.Format(CultureInfo.InvariantCulture, "  regiment {0}: {1} soldiers, formation {6}{2}{3}; tap {4:0} {5:0}",
 						TYPES[(int)reg.m_UType], reg.GetSurvivorCount(), i == army.GetActualRegiment() ? ", selected" : string.Empty,
-						reg.GetMoveMode() == RegMoveMode.Move_Retire ? ", retiring" : string.Empty, vTap.x + 512f, vTap.y + 384f));
+						reg.GetMoveMode() == RegMoveMode.Move_Retire ? ", retiring" : string.Empty, vTap.x + 512f, vTap.y + 384f, FormationId(reg)));
 				}
 			}
 			HudInfos hud = battle.GetHud(bs);
@@ -83,6 +84,12 @@ public static class BattleScreen
 			}
 		}
 		return vBest;
+	}
+
+	/// <summary>The id of the formation that the regiment holds (GameConfig's formations of its type).</summary>
+	private static int FormationId(Regiment reg)
+	{
+		return (int)typeof(Regiment).GetField("m_nFormationId", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(reg);
 	}
 
 	/// <summary>The hit box runs from the top left corner to the bottom right one around the unit.</summary>

@@ -54,7 +54,9 @@ public abstract class BattleController
 	/// <summary>
 	/// True when the regiment's shots reach one of the target's units (Regiment.GetRangeOfFire over
 	/// the target's GetZoneOfFire); pt then gets the point aimed at: the nearest such unit's centre,
-	/// within range, at the height of the shot. No target, no line of fire.
+	/// within range, at the height of the shot, its x moved by the gap from the muzzle in line to
+	/// the regiment's point of fire (GetPointOfFire), which Artillery.ComputeFire measures from.
+	/// No target, no line of fire.
 	/// </summary>
 	public bool IsInLineOfFire(Regiment pRegiment, Regiment pTarget, BATTLE_SIDE bSide, ref Vector2 pt)
 	{
@@ -79,7 +81,7 @@ public abstract class BattleController
 					{
 						bFound = true;
 						fBest = fDist;
-						pt = new Vector2(fAimX, fire.y + fire.height / 2.0f);
+						pt = new Vector2(pRegiment.GetPointOfFire().x + fAimX - fMuzzleX, fire.y + fire.height / 2.0f);
 					}
 				}
 			}

@@ -473,7 +473,11 @@ public class MapTests : GameTest
 		Run("wait 2");
 		Run(TapOn("cavalry", false), "wait 0.5");
 		Assert.Contains("hud left: cavalry", Screen);
-		Assert.Contains(", selected", Line("  regiment cavalry:", false));
+		Assert.Contains(", formation 0, selected", Line("  regiment cavalry:", false));
+		// A second tap within 0.3 s: the next formation.
+		string sTap = TapOn("cavalry", false);
+		Run(sTap, "wait 0.1", sTap, "wait 0.1");
+		Assert.Contains(", formation 1, selected", Line("  regiment cavalry:", false));
 
 		Run("press PauseButton");
 		Assert.Contains("paused", Screen);
@@ -504,5 +508,26 @@ public class MapTests : GameTest
 		ArmyInfo defender = Profile.ArmyArray[Profile.GetArmyId(10)];
 		Assert.True(defender.GetSoldiersCount() > 0 && defender.GetSoldiersCount() <= 12);
 		Assert.Contains("country Tennessee (10): South, army South", Screen);
+	}
+
+	[Fact]
+	public void ADestroyedRegimentComesBackFromTheReserveInItsRowUntilTheReserveIsSpent()
+	{
+		NewGame("SoloButton", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
+		FirstTurn();
+		Run(KENTUCKY, "wait 0.5", TENNESSEE);
+		WaitFor("army left (attacker) North: ");
+		// Kentucky's 8 infantry: a regiment of 6 on the field, 2 in reserve.
+		Army army = ((Battle)Object.FindObjectOfType(typeof(Battle))).GetArmy(BATTLE_SIDE.BS_Left);
+		int nId = 0;
+		while (army.GetRegimentById(nId).m_UType != UNIT_TYPE.UType_Infantry)
+			nId++;
+		int nRow = army.GetRegimentById(nId).m_nYPosition;
+		army.GetRegimentById(nId).Destroy();
+		Assert.True(army.RegenerateRegiment(nId, UNIT_TYPE.UType_Infantry));
+		Assert.Equal(2, army.GetRegimentById(nId).GetSurvivorCount());
+		Assert.Equal(nRow, army.GetRegimentById(nId).m_nYPosition);
+		army.GetRegimentById(nId).Destroy();
+		Assert.False(army.RegenerateRegiment(nId, UNIT_TYPE.UType_Infantry));
 	}
 }

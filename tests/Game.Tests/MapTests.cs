@@ -530,4 +530,26 @@ public class MapTests : GameTest
 		army.GetRegimentById(nId).Destroy();
 		Assert.False(army.RegenerateRegiment(nId, UNIT_TYPE.UType_Infantry));
 	}
+
+	[Fact]
+	public void TheArtilleryFiresItsAmmunitionThenRetires()
+	{
+		NewGame(1, "SoloButton", "press SouthEasier", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
+		FirstTurn();
+		Run(KENTUCKY, "wait 0.5", TENNESSEE);
+		WaitFor("army left (attacker) North: ");
+		Run("wait 5");
+		// The guns move up or down only: to the row of the enemy's infantry, which they then attack.
+		Run(TapOn("artillery", false), "wait 0.1");
+		string sEnemy = TapOn("infantry", true);
+		Run("tap 512 " + sEnemy.Substring(sEnemy.LastIndexOf(' ') + 1), "wait 12");
+		Run(TapOn("infantry", true));
+		Assert.Contains("hud left: artillery, cannonballs 5", Screen);
+		for (int i = 0; i < 200 && !Line("hud left", false).Contains("cannonballs 0"); i++)
+			Run("wait 0.5");
+		Assert.Contains("cannonballs 0", Line("hud left", false));
+		Run("wait 1");
+		Assert.Contains(", retiring", Line("  regiment artillery:", false));
+		Assert.DoesNotContain("hud left: artillery", Screen);
+	}
 }

@@ -494,10 +494,13 @@ public class MapTests : GameTest
 		Assert.DoesNotContain(": 12 soldiers", Line("army right", true));
 	}
 
-	[Fact]
-	public void TheComputerFightsTheBattleToTheEndAndTheMapTakesTheSurvivors()
+	[Theory]
+	[InlineData("press SouthEasier")]
+	[InlineData("press SouthHarder")]
+	[InlineData("wait 0")]
+	public void TheComputerFightsTheBattleToTheEndAtEachDifficultyAndTheMapTakesTheSurvivors(string sDifficulty)
 	{
-		NewGame("SoloButton", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
+		NewGame("SoloButton", sDifficulty, "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
 		FirstTurn();
 		Run(KENTUCKY, "wait 0.5", TENNESSEE);
 		WaitFor("army left (attacker) North: ");

@@ -163,6 +163,7 @@ public static class Commands
 			screen.WriteLine("gui " + sDrawn);
 		MapScreen.Show(screen);
 		BattleScreen.Show(screen);
+		FortScreen.Show(screen);
 		return screen.ToString();
 	}
 

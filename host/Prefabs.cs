@@ -17,6 +17,11 @@ public static class Prefabs
 			config.UnitInfoArray = Scenes.BattleUnitInfos();
 		}).gameObject);
 		Player.RegisterPrefab("BattleAssetHolder", Scenes.BattleAssetHolderPrefab().gameObject);
+		// The fort's soldiers, by the Resources paths that the fort scene gives its engine.
+		foreach (string sPath in Scenes.FORT_PLAYER_PATHS)
+			Player.RegisterPrefab(sPath, Scenes.FortPlayerPrefab(sPath.Substring(sPath.IndexOf('/') + 1)).gameObject);
+		foreach (string sPath in Scenes.FORT_ENEMY_PATHS)
+			Player.RegisterPrefab(sPath, Scenes.FortEnemyPrefab(sPath.Substring(sPath.IndexOf('/') + 1)).gameObject);
 		Player.RegisterPrefab("AssetHolder", Make<AssetHolder>("AssetHolder", holder =>
 		{
 			// The music of each scene: GameConfig.MusicIdByScene names ids 0 to 4.

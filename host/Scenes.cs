@@ -21,6 +21,7 @@ public static partial class Scenes
 		new KeyValuePair<string, Action>("Success", BuildSuccess),
 		new KeyValuePair<string, Action>("Map", BuildMap),
 		new KeyValuePair<string, Action>("Battle", BuildBattle),
+		new KeyValuePair<string, Action>("FortCapture", BuildFort),
 		new KeyValuePair<string, Action>("Ending", BuildEnding),
 	};
 

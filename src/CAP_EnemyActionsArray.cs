@@ -168,7 +168,7 @@ public class CAP_EnemyActionsArray : EnemyActionsArray {
 		     if(i!=k && enemy.m_nRankInPlace>0) {
 			enemy.ChangePlace(hpSie, nHPSieIndexSie);  // set local place
 
-			if (cap_engine.m_NetBehavior!=CAP_Engine.NETBEHAVIOR.NB_NONE)
+			if (cap_engine.m_NetBehavior!=NetworkBehavior.None)
 			   cap_engine.m_NetInterface.ChangeEnemyPlace(enemy.GetID(), nHPSieIndexSie);
 		     }
 		  }

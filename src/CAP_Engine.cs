@@ -148,7 +148,7 @@ public class CAP_Engine : Engine
 		InitEnemys();
 		m_bNetInitialized = true;
 		UpdateHeartLifes();
-		InitHeartsLife();
+		InitHeartLifes(m_nHeartLifeCountToInstanciate);
 		InitPlayerBonus(-1);
 		
 		ChangeState(Engine.GAME_STATE.GS_STARTING);
@@ -179,6 +179,7 @@ public class CAP_Engine : Engine
 	protected override void Init()
 	{
 		Debug.Log("#### init ");
+		s_fEnemyPercentDelay = 1;
 		
 		// fond
 		if (m_CapConfig.m_bChangeBkg && m_bkgSprite != null && m_bkgMaterialArray != null && m_bkgMaterialArray.Length == 2)
@@ -601,7 +602,7 @@ public class CAP_Engine : Engine
 	
 	public void ChangeState(GAME_STATE state, bool bForceChange)
 	{
-		if (state == GAME_STATE.GS_LOSE || state == GAME_STATE.GS_WIN && m_shootSprites != null) {
+		if ((state == GAME_STATE.GS_LOSE || state == GAME_STATE.GS_WIN) && m_shootSprites != null) {
 			m_shootSprites.gameObject.SetActiveRecursively(false);
 		}
 		
@@ -624,6 +625,7 @@ public class CAP_Engine : Engine
 			break;
 		
 		case GAME_STATE.GS_STARTING:
+			GameSingleton.Instance.gameContext.m_FortInfo.Fr = m_bIsAttackerHumanPlayer ? FortResult.FR_Att_Defeat : FortResult.FR_Att_Complete;
 			break;
 		
 		case GAME_STATE.GS_SETTINGS:

@@ -12,6 +12,7 @@ namespace UnityEngine
 		C = 99,
 		D = 100,
 		F = 102,
+		P = 112,
 		S = 115,
 		W = 119,
 		X = 120,
@@ -20,7 +21,8 @@ namespace UnityEngine
 		DownArrow = 274,
 		RightArrow = 275,
 		LeftArrow = 276,
-		RightControl = 305
+		RightControl = 305,
+		LeftControl = 306
 	}
 
 	public enum TouchPhase

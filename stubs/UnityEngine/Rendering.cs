@@ -184,6 +184,11 @@ namespace UnityEngine
 			s_Drawing.Add("box: " + text);
 		}
 
+		public static void DrawTexture(Rect position, Texture image)
+		{
+			s_Drawing.Add("texture: " + (image != null ? image.name : string.Empty));
+		}
+
 		public static bool Button(Rect position, string text)
 		{
 			s_Drawing.Add("button: " + text);

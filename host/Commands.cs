@@ -164,6 +164,7 @@ public static class Commands
 		MapScreen.Show(screen);
 		BattleScreen.Show(screen);
 		FortScreen.Show(screen);
+		EditorScreen.Show(screen);
 		return screen.ToString();
 	}
 

@@ -16,6 +16,7 @@ public static class Prefabs
 			config.MapBonusInfoArray = new MapBonusInfo[6] { new MapBonusInfo(0, 3), new MapBonusInfo(1, 4), new MapBonusInfo(2, 2), new MapBonusInfo(3, 5), new MapBonusInfo(4, 2), new MapBonusInfo(5, 3) };
 			config.UnitInfoArray = Scenes.BattleUnitInfos();
 		}).gameObject);
+		Player.RegisterPrefab(Scenes.BOARD_PREFAB, Scenes.BoardPrefab().gameObject);
 		Player.RegisterPrefab("BattleAssetHolder", Scenes.BattleAssetHolderPrefab().gameObject);
 		// The fort's soldiers, by the Resources paths that the fort scene gives its engine.
 		foreach (string sPath in Scenes.FORT_PLAYER_PATHS)

@@ -23,6 +23,7 @@ public static partial class Scenes
 		new KeyValuePair<string, Action>("Battle", BuildBattle),
 		new KeyValuePair<string, Action>("FortCapture", BuildFort),
 		new KeyValuePair<string, Action>("Ending", BuildEnding),
+		new KeyValuePair<string, Action>("MapEditor", BuildMapEditor),
 	};
 
 	private static readonly List<MonoBehaviour> s_RootScripts = new List<MonoBehaviour>();

@@ -90,6 +90,41 @@ public class CountryInfos
 	}
 
 	/// <summary>
+	/// Writes the Country element that ReadFromXml reads.
+	/// </summary>
+	public void WriteToXml(XmlWriter xw)
+	{
+		xw.WriteStartElement("Country");
+		xw.WriteAttributeString("nId", XmlConvert.ToString(m_nId));
+		xw.WriteAttributeString("sName", m_sName);
+		xw.WriteAttributeString("fWidth", XmlConvert.ToString(m_fWidth));
+		xw.WriteAttributeString("fHeight", XmlConvert.ToString(m_fHeight));
+		xw.WriteAttributeString("fRailWayTime", XmlConvert.ToString(m_fRailWayTime));
+		xw.WriteAttributeString("fPlain", XmlConvert.ToString(m_fPlainPercent));
+		xw.WriteAttributeString("fCanyon", XmlConvert.ToString(m_fCanyonPercent));
+		xw.WriteAttributeString("fRiver", XmlConvert.ToString(m_fRiverPercent));
+		WriteVector3(xw, "Position", m_vPosition);
+		WriteVector3(xw, "Pivot", m_vPivot);
+		WriteVector3(xw, "FlagPos", m_vFlagPos);
+		foreach (int nNeighbourg in m_nNeighbourgArray)
+		{
+			xw.WriteStartElement("Neighbourg");
+			xw.WriteAttributeString("nId", XmlConvert.ToString(nNeighbourg));
+			xw.WriteEndElement();
+		}
+		xw.WriteEndElement();
+	}
+
+	private static void WriteVector3(XmlWriter xw, string sName, Vector3 v)
+	{
+		xw.WriteStartElement(sName);
+		xw.WriteElementString("X", XmlConvert.ToString(v.x));
+		xw.WriteElementString("Y", XmlConvert.ToString(v.y));
+		xw.WriteElementString("Z", XmlConvert.ToString(v.z));
+		xw.WriteEndElement();
+	}
+
+	/// <summary>
 	/// Adds the country to the neighbours; false when it is one already.
 	/// </summary>
 	public bool AddNeighbourg(int nId)

@@ -296,7 +296,55 @@ public class MapBoard : MonoBehaviour
 	/// <param name="sFileName">Name of the file.</param>
 	public bool SaveFile(string sFileName)
 	{
-		return false;
+		// Beside Assets/, where LoadFile finds a board file before the one in Resources.
+		XmlWriterSettings settings = new XmlWriterSettings();
+		settings.Indent = true;
+		settings.IndentChars = "\t";
+		settings.Encoding = new System.Text.UTF8Encoding(false);
+		string sPath = Application.dataPath + "/../" + sFileName + ".xml";
+		Directory.CreateDirectory(Path.GetDirectoryName(sPath));
+		using (XmlWriter xw = XmlWriter.Create(sPath, settings))
+		{
+			xw.WriteStartElement("Map");
+			xw.WriteStartElement("Colors");
+			WriteColor(xw, COLORNORTHRAIL, true);
+			foreach (Color color in Country.COUNTRYCOLORARRAY)
+				WriteColor(xw, color, false);
+			xw.WriteEndElement();
+			foreach (Country c in m_CountryList)
+				c.m_Infos.WriteToXml(xw);
+			foreach (RailWay rw in m_RailWayList)
+			{
+				xw.WriteStartElement("RailWay");
+				xw.WriteAttributeString("stepCount", XmlConvert.ToString(rw.CountryArray.Length));
+				xw.WriteAttributeString("RailTime", XmlConvert.ToString(rw.fRailTime));
+				xw.WriteStartElement("RWSTEP_ARRAY");
+				foreach (RailWayCountry step in rw.CountryArray)
+				{
+					xw.WriteStartElement("STP");
+					xw.WriteAttributeString("nId", XmlConvert.ToString(step.nId));
+					xw.WriteAttributeString("fTime", XmlConvert.ToString(step.fTime));
+					xw.WriteEndElement();
+				}
+				xw.WriteEndElement();
+				xw.WriteEndElement();
+			}
+			foreach (MapEvent me in m_MapEvent)
+				me.WriteMapEventToXml(xw);
+			xw.WriteEndElement();
+		}
+		return true;
+	}
+
+	private static void WriteColor(XmlWriter xw, Color color, bool bNorthRail)
+	{
+		xw.WriteStartElement("Color");
+		xw.WriteAttributeString("r", XmlConvert.ToString(color.r));
+		xw.WriteAttributeString("g", XmlConvert.ToString(color.g));
+		xw.WriteAttributeString("b", XmlConvert.ToString(color.b));
+		if (bNorthRail)
+			xw.WriteAttributeString("NorthRail", "true");
+		xw.WriteEndElement();
 	}
 
 	/// <summary>

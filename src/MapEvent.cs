@@ -1228,6 +1228,24 @@ public class MapEvent
 	}
 
 	/// <summary>
+	/// Writes the MapEvent element that ReadMapEventFromXml reads.
+	/// </summary>
+	public void WriteMapEventToXml(XmlWriter xw)
+	{
+		xw.WriteStartElement("MapEvent");
+		xw.WriteAttributeString("bSingular", m_bIsSingular ? "true" : "false");
+		if (m_Sound != MapAudio.Aud_Count)
+			xw.WriteAttributeString("sSound", m_Sound.ToString());
+		foreach (int nId in CountryIdArray)
+		{
+			xw.WriteStartElement("Ctry");
+			xw.WriteAttributeString("nId", XmlConvert.ToString(nId));
+			xw.WriteEndElement();
+		}
+		xw.WriteEndElement();
+	}
+
+	/// <summary>
 	/// Switches the event off for the game: ComputeMapEvent then finds no country.
 	/// </summary>
 	public void DisableMapEvent()

@@ -11,7 +11,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	protected readonly StringWriter Output = new StringWriter();
-	private readonly string m_sUserData = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	protected readonly string m_sUserData = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
 	protected GameTest()
 	{

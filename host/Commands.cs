@@ -5,7 +5,7 @@
 //   tap X Y      a touch and mouse press at a screen point (1024x768, origin bottom left), released on
 //                the next frame
 //   key K [S]    presses the key K (a KeyCode name, or a named button such as Fire1) for one frame,
-//                or holds it S seconds
+//                or holds it S seconds; K1+K2 presses several together
 //   wait S       runs S seconds of game time
 //   show         prints the screen as text
 //   quit         ends the program
@@ -42,13 +42,16 @@ public static class Commands
 				float fHold = 0f;
 				if (keyArgs.Length == 0 || (keyArgs.Length > 1 && !float.TryParse(keyArgs[1], NumberStyles.Float, CultureInfo.InvariantCulture, out fHold)))
 				{
-					output.WriteLine("usage: key K [SECONDS]");
+					output.WriteLine("usage: key K[+K2...] [SECONDS]");
 					break;
 				}
-				Input.Set(keyArgs[0], true);
+				string[] keys = keyArgs[0].Split('+');
+				foreach (string sKey in keys)
+					Input.Set(sKey, true);
 				RunFrame();
 				Wait(fHold);
-				Input.Set(keyArgs[0], false);
+				foreach (string sKey in keys)
+					Input.Set(sKey, false);
 				break;
 			case "wait":
 				float fSeconds;

@@ -42,9 +42,7 @@ public class EditorTests : GameTest
 		Assert.Equal(-199f, Board.GetCountry(1).m_Infos.m_vPosition.x);
 		Run("press Fini", "wait 0.1", "press Flag Position", "wait 0.1", "key UpArrow");
 		Assert.Equal(316f, Board.GetCountry(1).m_Infos.m_vFlagPos.y);
-		Input.Set("RightControl", true);
-		Run("press Fini", "wait 0.1", "press Army Position", "wait 0.1", "key DownArrow");
-		Input.Set("RightControl", false);
+		Run("press Fini", "wait 0.1", "press Army Position", "wait 0.1", "key RightControl+DownArrow");
 		Assert.Equal(245f, Board.GetCountry(1).m_Infos.m_vPivot.y);
 	}
 

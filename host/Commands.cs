@@ -167,6 +167,7 @@ public static class Commands
 		MapScreen.Show(screen);
 		BattleScreen.Show(screen);
 		FortScreen.Show(screen);
+		TrainScreen.Show(screen);
 		EditorScreen.Show(screen);
 		return screen.ToString();
 	}

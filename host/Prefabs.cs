@@ -23,6 +23,11 @@ public static class Prefabs
 			Player.RegisterPrefab(sPath, Scenes.FortPlayerPrefab(sPath.Substring(sPath.IndexOf('/') + 1)).gameObject);
 		foreach (string sPath in Scenes.FORT_ENEMY_PATHS)
 			Player.RegisterPrefab(sPath, Scenes.FortEnemyPrefab(sPath.Substring(sPath.IndexOf('/') + 1)).gameObject);
+		// The train's riders and soldiers, by the Resources paths that the train scene gives its engine.
+		foreach (string sPath in Scenes.TRAIN_PLAYER_PATHS)
+			Player.RegisterPrefab(sPath, Scenes.TrainPlayerPrefab(sPath.Substring(sPath.IndexOf('/') + 1)).gameObject);
+		foreach (string sPath in Scenes.TRAIN_ENEMY_PATHS)
+			Player.RegisterPrefab(sPath, Scenes.TrainEnemyPrefab(sPath.Substring(sPath.IndexOf('/') + 1)).gameObject);
 		Player.RegisterPrefab("AssetHolder", Make<AssetHolder>("AssetHolder", holder =>
 		{
 			// The music of each scene: GameConfig.MusicIdByScene names ids 0 to 4.

@@ -22,6 +22,7 @@ public static partial class Scenes
 		new KeyValuePair<string, Action>("Map", BuildMap),
 		new KeyValuePair<string, Action>("Battle", BuildBattle),
 		new KeyValuePair<string, Action>("FortCapture", BuildFort),
+		new KeyValuePair<string, Action>("TrainAttack", BuildTrain),
 		new KeyValuePair<string, Action>("Ending", BuildEnding),
 		new KeyValuePair<string, Action>("MapEditor", BuildMapEditor),
 	};

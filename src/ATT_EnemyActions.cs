@@ -248,9 +248,9 @@ public class ATT_EnemyActions : EnemyActions
 		ATT_Engine attEngine = ATT_Engine.Instance;
 		
 		// The hit cursor shows only for a mouse-controlled attacker, not the defender.
-		if (attEngine.m_attackerCtrl == InputController.MOUSE && !attEngine.IsDefender())
+		if (attEngine.m_attackerCtrl == GAME_CONTROLLER.GC_P1_MOUSE && !attEngine.IsDefender())
 		{
-			ATT_Engine.Instance.ShowHitCursor = Contains(Tools.GetMousePosition());
+			ATT_Engine.Instance.ShowHitCursor |= Contains(Tools.GetMousePosition());
 		}
 	}
 

@@ -107,7 +107,7 @@ public ATT_EnemyHumanController(ATT_Enemy[] enemies, float fPlayerPosX, GameObje
 						{
 							float fX = m_arrowBtnArray[i].transform.localPosition.x;
 							ATT_Wagon wagon = attEngine.GetWagon(m_nNumFirstArrowWagon);
-							int nMaxPlacement = Mathf.Min(ATT_Engine.m_nEnemyByWagonMax, wagon.GetWindowCount());
+							int nMaxPlacement = Mathf.Min(ATT_Engine.m_nEnemyByWagonMax, wagon.IsWagonWithoutWindows() ? ATT_Engine.m_nEnemyByWagonMax : wagon.GetWindowCount());
 							// Slots past the last window wrap onto the next wagon: with 3
 							// placements, placement 2 plus arrow 1 gives wagon +1, placement 0.
 							int nNumPlacement = (m_nNumFirstArrowPlacement + i) % nMaxPlacement;

@@ -143,6 +143,8 @@ public class UIActionBtn : UIButton
 {
 	public bool bCallbackWhenDisable;
 
+	/// <summary>Host: an enabled button is held down (ACTIVE) through the frame of its tap, and let go
+	/// at the next frame's input.</summary>
 	public override bool Tap()
 	{
 		if (gameObject.active && !controlIsEnabled && bCallbackWhenDisable)
@@ -151,6 +153,18 @@ public class UIActionBtn : UIButton
 			SendInput(POINTER_INFO.INPUT_EVENT.TAP);
 			return true;
 		}
+		if (!gameObject.active || !controlIsEnabled)
+			return false;
+		CONTROL_STATE before = controlState;
+		controlState = CONTROL_STATE.ACTIVE;
+		System.Action release = null;
+		release = () =>
+		{
+			Player.OnInput -= release;
+			if (controlState == CONTROL_STATE.ACTIVE)
+				controlState = before;
+		};
+		Player.OnInput += release;
 		return base.Tap();
 	}
 }

@@ -385,6 +385,8 @@ public class SuperSpriteAnimElement
 public class SuperSpriteAnim
 {
 	public string name = string.Empty;
+	/// <summary>How many times the animation plays again after the first: -1 for ever.</summary>
+	public int loopCycles;
 	public SuperSpriteAnimElement[] spriteAnims = new SuperSpriteAnimElement[0];
 	internal int m_nCurElement;
 
@@ -394,11 +396,13 @@ public class SuperSpriteAnim
 	}
 }
 
-/// <summary>Plays the elements of an animation one after the other, each for its blank 16 frames.</summary>
+/// <summary>Plays the elements of an animation one after the other, each for its blank 16 frames,
+/// again from the first as many times as its loopCycles says.</summary>
 public class SuperSprite : MonoBehaviour
 {
 	public SuperSpriteAnim[] animations = new SuperSpriteAnim[0];
 	private SuperSpriteAnim m_CurAnim;
+	private int m_nLoopsLeft;
 	private float m_fElapsed;
 	private bool m_bAnimating;
 
@@ -433,6 +437,7 @@ public class SuperSprite : MonoBehaviour
 		if (m_CurAnim == null)
 			return;
 		m_CurAnim.m_nCurElement = 0;
+		m_nLoopsLeft = m_CurAnim.loopCycles;
 		m_fElapsed = 0f;
 		m_bAnimating = true;
 		StartElement();
@@ -481,8 +486,14 @@ public class SuperSprite : MonoBehaviour
 		int nElements = Mathf.Max(1, m_CurAnim.spriteAnims.Length);
 		if (m_fElapsed >= nElements * ElementLength)
 		{
-			StopAnim();
-			return;
+			if (m_nLoopsLeft == 0)
+			{
+				StopAnim();
+				return;
+			}
+			if (m_nLoopsLeft > 0)
+				m_nLoopsLeft--;
+			m_fElapsed -= nElements * ElementLength;
 		}
 		int nElement = Mathf.Min((int)(m_fElapsed / ElementLength), nElements - 1);
 		if (nElement != m_CurAnim.m_nCurElement && m_CurAnim.spriteAnims.Length > 0)

@@ -301,14 +301,10 @@ public class MapTests : GameTest
 		Assert.Equal(bRobbed ? 23 : 20, Game.GetArmyMoney(ARMY_SIDE.AS_North));
 		Assert.Equal(bRobbed ? 0 : 3, Game.GetArmyMoney(ARMY_SIDE.AS_South));
 
-		System.IO.TextWriter stderr = System.Console.Error;
-		System.IO.StringWriter errors = new System.IO.StringWriter();
-		System.Console.SetError(errors);
 		Resume(ARMY_SIDE.AS_South, 0, "SoloButton", "press SouthControlHuman", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
 		WaitFor("text Transition: An enemy army ambushes the train of The South!");
-		Run("wait 6");
-		System.Console.SetError(stderr);
-		Assert.Contains("Level 'TrainAttack' (-1) couldn't be loaded", errors.ToString());
+		WaitFor("train: playing, the human defends");
+		Assert.Equal("TrainAttack", Application.loadedLevelName);
 	}
 
 	[Fact]

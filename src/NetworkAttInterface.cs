@@ -7,25 +7,9 @@ using UnityEngine;
 /// launches. Each call goes over the network as an RPC; the [RPC] methods are what the other side
 /// runs on receipt.
 /// </summary>
-[RequireComponent(typeof(NetworkView))]
-public class NetworkAttInterface : MonoBehaviour
+public class NetworkAttInterface : NetworkInterface
 {
 	public ATT_Engine m_Att;
-
-	void Awake()
-	{
-		networkView.viewID = Network.AllocateViewID();
-	}
-
-	private void Send(string sRpc, params object[] args)
-	{
-		networkView.RPC(sRpc, RPCMode.Others, args);
-	}
-
-	private void SendServer(string sRpc, params object[] args)
-	{
-		networkView.RPC(sRpc, RPCMode.Server, args);
-	}
 
 	#region State
 	public void SendServeurImReady()

@@ -6,25 +6,9 @@ using UnityEngine;
 /// input listener. Each call goes over the network as an RPC; the [RPC] methods are what the other
 /// side runs on receipt.
 /// </summary>
-[RequireComponent(typeof(NetworkView))]
-public class NetworkBattleInterface : MonoBehaviour
+public class NetworkBattleInterface : NetworkInterface
 {
 	public Battle m_Battle;
-
-	void Awake()
-	{
-		networkView.viewID = Network.AllocateViewID();
-	}
-
-	private void Send(string sRpc, params object[] args)
-	{
-		networkView.RPC(sRpc, RPCMode.Others, args);
-	}
-
-	private void SendServer(string sRpc, params object[] args)
-	{
-		networkView.RPC(sRpc, RPCMode.Server, args);
-	}
 
 	/// <summary>
 	/// The side As retreats: the client shows the retreat banner.

@@ -6,25 +6,9 @@ using UnityEngine;
 /// sounds); the client sends its readiness, its shots and its player's actions. Each call goes over
 /// the network as an RPC; the [RPC] methods are what the other side runs on receipt.
 /// </summary>
-[RequireComponent(typeof(NetworkView))]
-public class NetworkCapInterface : MonoBehaviour
+public class NetworkCapInterface : NetworkInterface
 {
 	public CAP_Engine m_Cap;
-
-	void Awake()
-	{
-		networkView.viewID = Network.AllocateViewID();
-	}
-
-	private void Send(string sRpc, params object[] args)
-	{
-		networkView.RPC(sRpc, RPCMode.Others, args);
-	}
-
-	private void SendServer(string sRpc, params object[] args)
-	{
-		networkView.RPC(sRpc, RPCMode.Server, args);
-	}
 
 	#region Start
 	public void SendServeurImReady()

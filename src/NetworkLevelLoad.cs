@@ -5,19 +5,8 @@ using UnityEngine;
 /// load, the popups and the presses on them, and the free edition's state. Each call goes over the
 /// network as an RPC; the [RPC] methods are what the other side runs on receipt.
 /// </summary>
-[RequireComponent(typeof(NetworkView))]
-public class NetworkLevelLoad : MonoBehaviour
+public class NetworkLevelLoad : NetworkInterface
 {
-	void Awake()
-	{
-		networkView.viewID = Network.AllocateViewID();
-	}
-
-	private void Send(string sRpc, params object[] args)
-	{
-		networkView.RPC(sRpc, RPCMode.Others, args);
-	}
-
 	private static int ToInt(bool b)
 	{
 		return b ? 1 : 0;

@@ -8,8 +8,7 @@ using System;
 /// an RPC; the [RPC] methods are what the other side runs on receipt. Objects made with
 /// Network.Instantiate are named by the viewID of their NetworkView.
 /// </summary>
-[RequireComponent(typeof(NetworkView))]
-public class NetworkMapInterface : MonoBehaviour
+public class NetworkMapInterface : NetworkInterface
 {
 	public MapSpec m_mapSpec;
 
@@ -18,21 +17,6 @@ public class NetworkMapInterface : MonoBehaviour
 	/// frame until the answer comes, and answers after the first would set the client up again.
 	/// </summary>
 	bool m_bServerReady;
-
-	void Awake()
-	{
-		networkView.viewID = Network.AllocateViewID();
-	}
-
-	private void Send(string sRpc, params object[] args)
-	{
-		networkView.RPC(sRpc, RPCMode.Others, args);
-	}
-
-	private void SendServer(string sRpc, params object[] args)
-	{
-		networkView.RPC(sRpc, RPCMode.Server, args);
-	}
 
 	private static int ToInt(bool b)
 	{

@@ -4,15 +4,9 @@ using UnityEngine;
 /// Links the options screens of the two players of an online game: the client says it is ready and
 /// the server answers with its help setting, and each Back press is told to the other side.
 /// </summary>
-[RequireComponent(typeof(NetworkView))]
-public class NetworkOptInterface : MonoBehaviour
+public class NetworkOptInterface : NetworkInterface
 {
 	public MNU_Options m_MnuOpt;
-
-	void Awake()
-	{
-		networkView.viewID = Network.AllocateViewID();
-	}
 
 	public void SendServeurImReady()
 	{

@@ -15,13 +15,6 @@ public class FortTests : GameTest
 		get { return CAP_Engine.Instance; }
 	}
 
-	private void WaitFor(string sText)
-	{
-		for (int i = 0; i < 400 && !Screen.Contains(sText); i++)
-			Run("wait 0.5");
-		Assert.Contains(sText, Screen);
-	}
-
 	/// <summary>The fort scene started alone (the North attacks, its human shoots), past its help.</summary>
 	private void StartFort(int nSeed)
 	{

@@ -38,6 +38,15 @@ public abstract class GameTest : IDisposable
 		Assert.Empty(Player.Errors);
 	}
 
+	/// <summary>Runs the game, a step of fStep seconds at a time, until the screen shows the text.</summary>
+	protected void WaitFor(string sText, float fStep = 0.5f)
+	{
+		string sWait = "wait " + fStep.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		for (int i = 0; i < 400 && !Screen.Contains(sText); i++)
+			Run(sWait);
+		Assert.Contains(sText, Screen);
+	}
+
 	protected static string Screen
 	{
 		get { return Commands.Show(); }

@@ -32,13 +32,6 @@ public class MapTests : GameTest
 		WaitFor("country Maryland (8): North, army North standard (6 inf, 3 cav, 2 art), highlighted");
 	}
 
-	private void WaitFor(string sText)
-	{
-		for (int i = 0; i < 400 && !Screen.Contains(sText); i++)
-			Run("wait 0.5");
-		Assert.Contains(sText, Screen);
-	}
-
 	/// <summary>A game of these settings resumed at the turn of the side in Data/MapSave_Turn.xml, the storm
 	/// over the country given.</summary>
 	private void Resume(ARMY_SIDE side, int nStormMapId, string sModeButton, params string[] settings)
@@ -49,6 +42,16 @@ public class MapTests : GameTest
 		Profile.nMeteoMapId = nStormMapId;
 		Game.Save(true);
 		Start("Title", "press CloseButton", "press ContinueButton");
+	}
+
+	/// <summary>A new game of these settings with automatic battles off, and the first turn's attack of
+	/// Kentucky on Tennessee: the battle is under way.</summary>
+	private void ToBattle(int nSeed, params string[] settings)
+	{
+		NewGame(nSeed, "SoloButton", settings.Concat(new[] { "press AdvancedButton", "press AutomaticOff", "press ValidateButton" }).ToArray());
+		FirstTurn();
+		Run(KENTUCKY, "wait 0.5", TENNESSEE);
+		WaitFor("army left (attacker) North: ");
 	}
 
 	private static MapSpec Map
@@ -462,10 +465,7 @@ public class MapTests : GameTest
 	[Fact]
 	public void InTheBattleThePlayerSelectsPausesAndOrdersAnAttackThatKills()
 	{
-		NewGame("SoloButton", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
-		FirstTurn();
-		Run(KENTUCKY, "wait 0.5", TENNESSEE);
-		WaitFor("army left (attacker) North: ");
+		ToBattle(5);
 		Run("wait 2");
 		Run(TapOn("cavalry", false), "wait 0.5");
 		Assert.Contains("hud left: cavalry", Screen);
@@ -496,10 +496,7 @@ public class MapTests : GameTest
 	[InlineData("wait 0")]
 	public void TheComputerFightsTheBattleToTheEndAtEachDifficultyAndTheMapTakesTheSurvivors(string sDifficulty)
 	{
-		NewGame("SoloButton", sDifficulty, "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
-		FirstTurn();
-		Run(KENTUCKY, "wait 0.5", TENNESSEE);
-		WaitFor("army left (attacker) North: ");
+		ToBattle(5, sDifficulty);
 		// The player gives no order: the computer crosses the river by the bridge and destroys the North.
 		WaitFor("text Transition: The North lose the battle!");
 		Assert.Equal(BattleResult.BR_Att_Defeat, Game.gameContext.m_BattleInfo.Br);
@@ -512,10 +509,7 @@ public class MapTests : GameTest
 	[Fact]
 	public void ADestroyedRegimentComesBackFromTheReserveInItsRowUntilTheReserveIsSpent()
 	{
-		NewGame("SoloButton", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
-		FirstTurn();
-		Run(KENTUCKY, "wait 0.5", TENNESSEE);
-		WaitFor("army left (attacker) North: ");
+		ToBattle(5);
 		// Kentucky's 8 infantry: a regiment of 6 on the field, 2 in reserve.
 		Army army = ((Battle)Object.FindObjectOfType(typeof(Battle))).GetArmy(BATTLE_SIDE.BS_Left);
 		int nId = 0;
@@ -533,10 +527,7 @@ public class MapTests : GameTest
 	[Fact]
 	public void TheArtilleryFiresItsAmmunitionThenRetires()
 	{
-		NewGame(1, "SoloButton", "press SouthEasier", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
-		FirstTurn();
-		Run(KENTUCKY, "wait 0.5", TENNESSEE);
-		WaitFor("army left (attacker) North: ");
+		ToBattle(1, "press SouthEasier");
 		Run("wait 5");
 		// The guns move up or down only: to the row of the enemy's infantry, which they then attack.
 		Run(TapOn("artillery", false), "wait 0.1");

@@ -13,13 +13,6 @@ public class TrainTests : GameTest
 		get { return ATT_Engine.Instance; }
 	}
 
-	private void WaitFor(string sText)
-	{
-		for (int i = 0; i < 400 && !Screen.Contains(sText); i++)
-			Run("wait 0.1");
-		Assert.Contains(sText, Screen);
-	}
-
 	/// <summary>The first enemy in sight that a shot can hit, in the state asked, or null.</summary>
 	private static string TapOn(string sState)
 	{
@@ -64,8 +57,8 @@ public class TrainTests : GameTest
 		Profile.nMeteoMapId = 0;
 		Game.Save(true);
 		Start("Title", "press CloseButton", "press ContinueButton");
-		WaitFor("text Transition: An enemy army ambushes the train of The South!");
-		WaitFor("train: playing, the human defends");
+		WaitFor("text Transition: An enemy army ambushes the train of The South!", 0.1f);
+		WaitFor("train: playing, the human defends", 0.1f);
 	}
 
 	[Fact]
@@ -112,9 +105,9 @@ public class TrainTests : GameTest
 	public void AnEnemyThatJumpsFallsTowardTheAttackerAndCostsItAHeartWhenItLandsOnIt()
 	{
 		StartTrain(3, ControllerMode.Ctrl_P1, ControllerMode.Ctrl_IA);
-		WaitFor("jump at");
-		WaitFor("off the train: fall at");
-		WaitFor("attacker hearts 2");
+		WaitFor("jump at", 0.1f);
+		WaitFor("off the train: fall at", 0.1f);
+		WaitFor("attacker hearts 2", 0.1f);
 	}
 
 	[Fact]
@@ -151,12 +144,12 @@ public class TrainTests : GameTest
 	public void TheTrainThatPassesTheAttackerIsRobbedAndTheMapPaysTheRobbers()
 	{
 		AmbushFromTheMap();
-		WaitFor("train: win");
+		WaitFor("train: win", 0.1f);
 		Assert.Equal(TrainResult.TR_Att_Complete, Game.gameContext.m_TrainInfo.Tr);
-		WaitFor("text InfoText: The train has been robbed of its gold.");
+		WaitFor("text InfoText: The train has been robbed of its gold.", 0.1f);
 		Run("press InfoYes", "wait 1");
 		Assert.Equal("Map", Application.loadedLevelName);
-		WaitFor("text Transition: The South: move your armies.");
+		WaitFor("text Transition: The South: move your armies.", 0.1f);
 		Assert.Equal(23, Game.GetArmyMoney(ARMY_SIDE.AS_North));
 		Assert.Equal(0, Game.GetArmyMoney(ARMY_SIDE.AS_South));
 	}
@@ -170,10 +163,10 @@ public class TrainTests : GameTest
 		Assert.Contains("train: lose", Screen);
 		Assert.Contains("attacker hearts 0", Screen);
 		Assert.Equal(TrainResult.TR_Att_Defeat, Game.gameContext.m_TrainInfo.Tr);
-		WaitFor("text InfoText: The ambush is beaten off: the train goes on!");
+		WaitFor("text InfoText: The ambush is beaten off: the train goes on!", 0.1f);
 		Run("press InfoYes", "wait 1");
 		Assert.Equal("Map", Application.loadedLevelName);
-		WaitFor("text SouthGold: 3");
+		WaitFor("text SouthGold: 3", 0.1f);
 		Assert.Equal(20, Game.GetArmyMoney(ARMY_SIDE.AS_North));
 	}
 
@@ -239,7 +232,7 @@ public class TrainTests : GameTest
 		Train.ChangeState(Engine.GAME_STATE.GS_WIN);
 		Assert.Equal(TrainResult.TR_Att_Complete, Game.gameContext.m_TrainInfo.Tr);
 		int nWon = Profile.playerInfoArray[(int)ARMY_SIDE.AS_North].nTrainWin;
-		WaitFor("text InfoText: The train is robbed: its gold is yours!");
+		WaitFor("text InfoText: The train is robbed: its gold is yours!", 0.1f);
 		Assert.Equal(nWon + 1, Profile.playerInfoArray[(int)ARMY_SIDE.AS_North].nTrainWin);
 		Train.OnEndPopupPress();
 		Assert.Equal(SceneFrom.From_Train, Game.gameContext.m_FromScene);

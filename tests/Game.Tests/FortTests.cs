@@ -215,13 +215,19 @@ public class FortTests : GameTest
 		Assert.Equal(FortResult.FR_Att_Defeat, Game.gameContext.m_FortInfo.Fr);
 	}
 
-	[Fact]
-	public void TheDebugMenuOpensTheTuningPanelBeforeThePlay()
+	/// <summary>The fort scene started alone with the debug menu on, which no setting can turn on.</summary>
+	private void StartWithDebugMenu()
 	{
 		Random.seed = 3;
 		Start("FortCapture", "wait 0.5");
 		Game.m_GameSetting.bIsDebugMenu = true;
 		Reload();
+	}
+
+	[Fact]
+	public void TheDebugMenuOpensTheTuningPanelBeforeThePlay()
+	{
+		StartWithDebugMenu();
 		Run("press HelpOk");
 		Assert.Contains("fort: settings", Screen);
 		Assert.Contains("gui label: === CAPTURE DU FORT ===", Screen);
@@ -291,10 +297,7 @@ public class FortTests : GameTest
 	[Fact]
 	public void AKillWithNoFreePlaceMovesTheQueueUpInItsOwnPlace()
 	{
-		Random.seed = 3;
-		Start("FortCapture", "wait 0.5");
-		Game.m_GameSetting.bIsDebugMenu = true;
-		Reload();
+		StartWithDebugMenu();
 		// Every place of the five in use: none is free after a kill.
 		Run("press HelpOk", "press +3", "press Restart", "wait 0.5", "press HelpOk", "press Play");
 		Assert.Contains("enemies left 10", Screen);

@@ -38,6 +38,7 @@ public static partial class Scenes
 
 		map.NorthArmyPrefab = ArmyPrefab("NorthArmy");
 		map.SouthArmyPrefab = ArmyPrefab("SouthArmy");
+		map.MapListenerPrefab = Prefabs.Make<MapClientListener>("MapClientListener", null);
 		map.TrainPrefab = Prefabs.Make<PackedSprite>("Train", null);
 		map.GoldPrefab = Prefabs.Make<PackedSprite>("Gold", null);
 		map.WeatherPrefab = Prefabs.Make<PackedSprite>("Weather", null);

@@ -45,6 +45,7 @@ public class GameSingleton : MonoBehaviour
 
 	public GameSetting m_GameSetting = null;
 	public bool m_bClientGame = false;
+	private string m_sJoinedServerInfo;
 	public bool m_bIsOnlineGame = false;
 	public bool m_bDirtyGame = false;
 	public string sNextScene = string.Empty;
@@ -1155,7 +1156,7 @@ public class GameSingleton : MonoBehaviour
 
         	ServerInfo serverInfo	= new ServerInfo( 
 				Network.player.ipAddress.ToString()
-				, clientSide == ARMY_SIDE.AS_North
+				, serverSide == ARMY_SIDE.AS_North
 				, minfo.nEnvironmentMask 
 				, (int)minfo.GetDifficulty(serverSide)
 				, (int)minfo.GetDifficulty(clientSide)
@@ -1192,14 +1193,15 @@ public class GameSingleton : MonoBehaviour
 		if (bFoundOne)
 		{
 			//// start game
-			ServerInfo serverInfo = ServerInfo.DecodeString(sServerInfo);
+			m_bClientGame = !Network.isServer;
+			ServerInfo serverInfo = ServerInfo.DecodeString(m_bClientGame ? m_sJoinedServerInfo : sServerInfo);
 			MapInfo minfo = GetMapInfo(nProfil);
 			minfo.ApplyServerInfo(serverInfo);
 			ShowInfoText(true, OnCancelOnlinePress, "Multi_Wait", 7);
 			ChangeInfoPopupBtnText("str_menus_cancel", 0);
 
 			serverInfo.nGameVersion = m_GameSetting.nNetVersion;
-			gameContext.m_NetInfo.SetInfo(serverInfo, true);
+			gameContext.m_NetInfo.SetInfo(serverInfo, !m_bClientGame);
 			m_bIsWaitingNetwork = true;
 		}
 	}
@@ -1215,6 +1217,7 @@ public class GameSingleton : MonoBehaviour
 		availableServer.info = ServerInfo.DecodeString(serverInfo.sData);
 
 
+		m_sJoinedServerInfo = serverInfo.sData;
 		if (availableServer.info.nGameVersion == m_GameSetting.nNetVersion)
 			return Connect(availableServer.info.ip, availableServer.hostData);
 

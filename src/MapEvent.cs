@@ -190,7 +190,7 @@ public class MapInfo : ISerializable
     public void ApplyServerInfo( ServerInfo info)
     {
         NorthCtrl = info.bJoinNordist ? ControllerMode.Ctrl_IA : ControllerMode.Ctrl_P1;
-        SouthCtrl = info.bJoinNordist ? ControllerMode.Ctrl_IA : ControllerMode.Ctrl_P1;
+        SouthCtrl = info.bJoinNordist ? ControllerMode.Ctrl_P1 : ControllerMode.Ctrl_IA;
         nEnvironmentMask = info.nEventMask;
 
         // The start date goes to the game context and not to nStartDate, so GetWarTime on this

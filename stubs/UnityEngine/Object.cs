@@ -134,6 +134,8 @@ namespace UnityEngine
 			m_Components.Add(m_Transform);
 			if (!m_bIsPrefab)
 				Player.Register(this);
+			else
+				Player.s_AllPrefabs.Add(this);
 		}
 
 		public Transform transform

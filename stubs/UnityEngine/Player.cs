@@ -41,6 +41,12 @@ namespace UnityEngine
 		private static string s_sPendingLevel;
 		private static AsyncOperation s_PendingAsync;
 		private static double s_dTime;
+		private static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
+		private static double s_dNextSlot;
+		internal static readonly List<GameObject> s_AllPrefabs = new List<GameObject>();
+		/// <summary>True from the scene loader's start until its objects have had Awake.</summary>
+		internal static bool LoadingScene;
+		internal static int SceneLoadCount;
 
 		/// <summary>Puts the engine back to its state at start: no objects (those there were are
 		/// destroyed, so that they equal null), no prefabs, time 0.</summary>
@@ -53,6 +59,7 @@ namespace UnityEngine
 			}
 			s_Objects.Clear();
 			s_Prefabs.Clear();
+			s_AllPrefabs.Clear();
 			s_PendingDestroy.Clear();
 			s_Deferred.Clear();
 			s_Coroutines.Clear();
@@ -70,7 +77,7 @@ namespace UnityEngine
 			Application.loadedLevel = -1;
 			Input.Clear();
 			GUI.Clear();
-			Network.Disconnect();
+			Network.Reset();
 		}
 
 		public static void RegisterPrefab(string name, Object prefab)
@@ -87,6 +94,34 @@ namespace UnityEngine
 		internal static void Register(GameObject go)
 		{
 			s_Objects.Add(go);
+		}
+
+		/// <summary>A prefab by name: one registered for Resources, else one that the host built.</summary>
+		internal static Object FindPrefab(string name)
+		{
+			Object found;
+			if (s_Prefabs.TryGetValue(name, out found))
+				return found;
+			return s_AllPrefabs.FindLast(go => go.name == name);
+		}
+
+		/// <summary>True when a level is to load at the end of this frame.</summary>
+		internal static bool LevelPending
+		{
+			get { return s_sPendingLevel != null; }
+		}
+
+		/// <summary>Sends the message to every script of the scene (the engine's network messages).</summary>
+		internal static void SendToAll(string methodName, object[] args)
+		{
+			foreach (GameObject go in s_Objects.ToArray())
+			{
+				if (go.m_bDestroyed || !go.m_bActive)
+					continue;
+				foreach (Component comp in go.m_Components.ToArray())
+					if (comp is MonoBehaviour b && b.enabled && !comp.m_bDestroyed)
+						Send(comp, methodName, args);
+			}
 		}
 
 		#region Messages
@@ -406,6 +441,18 @@ namespace UnityEngine
 		/// <summary>Runs one frame of game time.</summary>
 		public static void Frame()
 		{
+			// While a network game is open, a frame runs no sooner than its real-time slot, so that the
+			// two programs keep the same pace.
+			if (Network.IsOpen)
+			{
+				double dNow = s_Clock.Elapsed.TotalSeconds;
+				if (s_dNextSlot > dNow)
+					System.Threading.Thread.Sleep(TimeSpan.FromSeconds(s_dNextSlot - dNow));
+				s_dNextSlot = Math.Max(s_dNextSlot, dNow) + FrameStep;
+			}
+			else
+				s_dNextSlot = 0;
+			Network.Poll();
 			if (FrameCount > 0)
 				s_dTime += FrameStep * Time.timeScale;
 			Time.time = (float)s_dTime;
@@ -491,6 +538,8 @@ namespace UnityEngine
 			int nIndex = Array.IndexOf(Scenes, name);
 			Application.loadedLevelName = name;
 			Application.loadedLevel = nIndex;
+			SceneLoadCount++;
+			LoadingScene = true;
 			s_bDeferring = true;
 			try
 			{
@@ -505,6 +554,7 @@ namespace UnityEngine
 			foreach (Component comp in deferred)
 				if (comp.m_GameObject.m_bActive && !comp.m_bDestroyed)
 					Wake(comp);
+			LoadingScene = false;
 			foreach (GameObject go in s_Objects.ToArray())
 			{
 				if (go.m_bDestroyed || !go.m_bActive)

@@ -13,8 +13,10 @@ public static class MapScreen
 	public static void Show(TextWriter screen)
 	{
 		MapSpec map = (MapSpec)Object.FindObjectOfType(typeof(MapSpec));
-		if (map == null || map.m_MapBoard == null || map.m_MapBoard.m_CountryList == null || GameSingleton.Instance.GetMapInfo().ArmyArray == null)
+		if (map == null || map.m_MapBoard == null || map.m_MapBoard.m_CountryList == null)
 			return;
+		// An online client holds no armies of its own: it sees the server's army sprites.
+		Object[] sprites = GameSingleton.Instance.GetMapInfo().ArmyArray == null ? Object.FindObjectsOfType(typeof(PackedSprite)) : new Object[0];
 		MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
 		HighLightCountry highlight = map.GetHighLightCountry();
 		foreach (Country country in map.m_MapBoard.m_CountryList)
@@ -22,7 +24,10 @@ public static class MapScreen
 			CountryInfos infos = country.m_Infos;
 			int nArmyId = -1;
 			string sLine = "country " + infos.m_sName + " (" + infos.m_nId + "): " + Side(infos.m_ArmySide);
-			if (mapInfo.GetArmyOnMapId(infos.m_nId, ref nArmyId) != ARMY_SIDE.AS_Neutral)
+			foreach (PackedSprite sprite in sprites)
+				if ((sprite.name.StartsWith("NorthArmy") || sprite.name.StartsWith("SouthArmy")) && Vector2.Distance(sprite.transform.localPosition, infos.m_vPivot) < 1f)
+					sLine += ", army " + (sprite.name.StartsWith("North") ? "North" : "South");
+			if (mapInfo.ArmyArray != null && mapInfo.GetArmyOnMapId(infos.m_nId, ref nArmyId) != ARMY_SIDE.AS_Neutral)
 			{
 				ArmyInfo army = mapInfo.ArmyArray[nArmyId];
 				sLine += ", army " + Side(army.nSide) + " " + SIZES[army.GetArmySize()] + " (" + army.nInf + " inf, " + army.nCav + " cav, " + army.nArt + " art)" + (army.bAlreadyPlay ? " played" : string.Empty);

@@ -7,6 +7,8 @@
 //   key K [S]    presses the key K (a KeyCode name, or a named button such as Fire1) for one frame,
 //                or holds it S seconds; K1+K2 presses several together
 //   wait S       runs S seconds of game time
+//   wait S TEXT  runs at most S seconds, until the screen shows TEXT (for two programs that play
+//                together, where the peer's pace decides when a thing shows)
 //   show         prints the screen as text
 //   quit         ends the program
 using System;
@@ -55,10 +57,18 @@ public static class Commands
 				break;
 			case "wait":
 				float fSeconds;
-				if (!float.TryParse(sArg, NumberStyles.Float, CultureInfo.InvariantCulture, out fSeconds))
-					output.WriteLine("usage: wait SECONDS");
-				else
+				string[] waitArgs = sArg.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+				if (waitArgs.Length == 0 || !float.TryParse(waitArgs[0], NumberStyles.Float, CultureInfo.InvariantCulture, out fSeconds))
+					output.WriteLine("usage: wait SECONDS [TEXT]");
+				else if (waitArgs.Length == 1)
 					Wait(fSeconds);
+				else
+				{
+					for (; fSeconds > 0f && !Player.QuitRequested && !Show().Contains(waitArgs[1]); fSeconds -= 0.25f)
+						Wait(0.25f);
+					if (fSeconds <= 0f)
+						output.WriteLine("still no " + waitArgs[1]);
+				}
 				break;
 			case "show":
 				output.Write(Show());

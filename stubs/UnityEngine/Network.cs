@@ -228,7 +228,7 @@ namespace UnityEngine
 
 	public static class Network
 	{
-		private const byte MSG_WELCOME = 1, MSG_RPC = 2, MSG_INSTANTIATE = 3, MSG_DESTROY = 4;
+		private const byte MSG_WELCOME = 1, MSG_RPC = 2, MSG_INSTANTIATE = 3, MSG_DESTROY = 4, MSG_STATE = 5;
 		private const int ALLOCATED = 1 << 30, KEPT_BASE = 1000, SCENE_BASE = 100000, OWNER_BASE = 10000000;
 
 		private sealed class Peer
@@ -255,6 +255,7 @@ namespace UnityEngine
 		private static readonly List<byte[]> s_Buffered = new List<byte[]>();
 		private static readonly List<KeyValuePair<int, byte[]>> s_BufferedOwners = new List<KeyValuePair<int, byte[]>>();
 		private static bool s_bExitHooked;
+		private static readonly Dictionary<int, Vector3[]> s_SentStates = new Dictionary<int, Vector3[]>();
 
 		public static bool isMessageQueueRunning = true;
 
@@ -366,6 +367,7 @@ namespace UnityEngine
 			s_PeerType = NetworkPeerType.Disconnected;
 			s_Buffered.Clear();
 			s_BufferedOwners.Clear();
+			s_SentStates.Clear();
 			while (s_Inbox.TryDequeue(out _))
 			{
 			}
@@ -445,6 +447,7 @@ namespace UnityEngine
 		/// stopping after a message that loads a level.</summary>
 		internal static void Poll()
 		{
+			SendStates();
 			if (s_Listener != null && s_PeerType == NetworkPeerType.Server && s_Listener.Pending())
 			{
 				TcpClient tcp = s_Listener.AcceptTcpClient();
@@ -524,6 +527,19 @@ namespace UnityEngine
 						Spawn(prefab, nViewId, pos, rot);
 					break;
 				}
+				case MSG_STATE:
+				{
+					NetworkView view = NetworkView.Find(new NetworkViewID { m_nId = reader.ReadInt32() });
+					Vector3 pos = (Vector3)ReadValue(reader), scale = (Vector3)ReadValue(reader);
+					Quaternion rot = (Quaternion)ReadValue(reader);
+					if (view != null)
+					{
+						view.transform.localPosition = pos;
+						view.transform.localScale = scale;
+						view.transform.localRotation = rot;
+					}
+					break;
+				}
 				case MSG_DESTROY:
 				{
 					NetworkViewID id = new NetworkViewID { m_nId = reader.ReadInt32() };
@@ -535,6 +551,36 @@ namespace UnityEngine
 			}
 		}
 		#endregion
+
+		/// <summary>The state of the views that this side made with Network.Instantiate: their transform
+		/// (local position, scale and rotation), sent to the other side whenever it has changed, as the
+		/// engine's NetworkView observing its Transform does.</summary>
+		private static void SendStates()
+		{
+			if (!IsConnected)
+				return;
+			int nBase = OWNER_BASE * (s_Me.m_nIndex + 1);
+			foreach (GameObject go in Player.SceneObjects)
+				foreach (Component comp in go.m_Components)
+				{
+					if (!(comp is NetworkView view) || comp.m_bDestroyed || view.m_ViewID.m_nId < nBase || view.m_ViewID.m_nId >= nBase + OWNER_BASE)
+						continue;
+					Transform t = go.transform;
+					Vector3[] state = new Vector3[] { t.localPosition, t.localScale, new Vector3(t.localRotation.x, t.localRotation.y, t.localRotation.z), new Vector3(t.localRotation.w, 0f, 0f) };
+					Vector3[] sent;
+					if (s_SentStates.TryGetValue(view.m_ViewID.m_nId, out sent) && Array.TrueForAll(new int[] { 0, 1, 2, 3 }, i => sent[i] == state[i]))
+						continue;
+					s_SentStates[view.m_ViewID.m_nId] = state;
+					MemoryStream ms = new MemoryStream();
+					BinaryWriter writer = new BinaryWriter(ms);
+					writer.Write(MSG_STATE);
+					writer.Write(view.m_ViewID.m_nId);
+					WriteValue(writer, t.localPosition);
+					WriteValue(writer, t.localScale);
+					WriteValue(writer, t.localRotation);
+					Write(s_Peer, ms.ToArray());
+				}
+		}
 
 		#region View ids
 		public static NetworkViewID AllocateViewID()

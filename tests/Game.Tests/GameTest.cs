@@ -19,7 +19,7 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("GAME_USER_DATA", m_sUserData);
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
 		Directory.Delete(m_sUserData, true);
 	}

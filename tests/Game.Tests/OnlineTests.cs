@@ -2,59 +2,83 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The online game between two programs on this machine: this test process hosts, a second Host
-/// program joins over loopback, as two terminals would. Then the rules they rest on.
+/// The online game between two programs on this machine: the test process plays one side, a second
+/// Host program (the peer) the other over loopback, as two terminals would.
 /// </summary>
-public class OnlineTests : GameTest
+public abstract class OnlineTest : GameTest
 {
 	private readonly string m_sMasterServer = Path.Combine(Path.GetTempPath(), "game-ms-" + Guid.NewGuid().ToString("N"));
+	private Process m_Peer;
+	private readonly StringBuilder m_PeerOutput = new StringBuilder();
 
+	protected OnlineTest()
+	{
+		Environment.SetEnvironmentVariable("GAME_MASTER_SERVER", m_sMasterServer);
+	}
+
+	/// <summary>Starts the peer at the Title with its own player data, running the commands.</summary>
+	protected void StartPeer(params string[] commands)
+	{
+		string sScript = Path.Combine(m_sUserData, "peer.txt");
+		File.WriteAllLines(sScript, commands);
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" Title --script \"" + sScript + "\"");
+		start.WorkingDirectory = Directory.GetCurrentDirectory();
+		start.RedirectStandardOutput = true;
+		start.Environment["GAME_USER_DATA"] = Path.Combine(m_sUserData, "peer");
+		start.Environment["GAME_MASTER_SERVER"] = m_sMasterServer;
+		m_Peer = Process.Start(start);
+		m_Peer.OutputDataReceived += (s, e) => { if (e.Data != null) lock (m_PeerOutput) m_PeerOutput.AppendLine(e.Data); };
+		m_Peer.BeginOutputReadLine();
+	}
+
+	/// <summary>What the peer has printed so far.</summary>
+	protected string PeerOutput
+	{
+		get { lock (m_PeerOutput) return m_PeerOutput.ToString(); }
+	}
+
+	/// <summary>Runs this side's frames until the peer has ended (at most fSeconds).</summary>
+	protected void RunUntilPeerEnds(float fSeconds)
+	{
+		for (int i = (int)(fSeconds * 30); i > 0 && !m_Peer.HasExited; i--)
+			Player.Frame();
+		Assert.True(m_Peer.WaitForExit(10000));
+		m_Peer.WaitForExit();
+	}
+
+	public override void Dispose()
+	{
+		if (m_Peer != null && !m_Peer.HasExited)
+			m_Peer.Kill();
+		Network.Disconnect();
+		Environment.SetEnvironmentVariable("GAME_MASTER_SERVER", null);
+		if (Directory.Exists(m_sMasterServer))
+			Directory.Delete(m_sMasterServer, true);
+		base.Dispose();
+	}
+}
+
+/// <summary>Host and join, then the rules that the online game rests on.</summary>
+public class OnlineTests : OnlineTest
+{
 	[Fact]
 	public void HostAndJoinReachTheMap()
 	{
-		Environment.SetEnvironmentVariable("GAME_MASTER_SERVER", m_sMasterServer);
-		string sJoinData = m_sUserData + "-join";
-		string sScript = Path.Combine(m_sUserData, "join.txt");
-		File.WriteAllLines(sScript, new[] { "wait 3", "press CloseButton", "press JoinButton", "wait 20", "show", "quit" });
-		try
-		{
-			Start("Title", "wait 3", "press CloseButton", "press HostButton", "press GoButton", "press ScenarioButton#1", "wait 11");
-			Assert.True(Network.isServer);
-			ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" Title --script \"" + sScript + "\"");
-			start.WorkingDirectory = Directory.GetCurrentDirectory();
-			start.RedirectStandardOutput = true;
-			start.Environment["GAME_USER_DATA"] = sJoinData;
-			start.Environment["GAME_MASTER_SERVER"] = m_sMasterServer;
-			using (Process joiner = Process.Start(start))
-			{
-				string sJoined = null;
-				joiner.OutputDataReceived += (s, e) => { if (e.Data != null) lock (this) sJoined += e.Data + "\n"; };
-				joiner.BeginOutputReadLine();
-				for (int i = 0; i < 40 * 30 && !joiner.HasExited; i++)
-					Player.Frame();
-				Assert.True(joiner.WaitForExit(30000));
-				joiner.WaitForExit();
-				Assert.Equal("Map", Application.loadedLevelName);
-				Assert.Equal(ControllerMode.Ctrl_P1, GameSingleton.Instance.GetMapInfo().NorthCtrl);
-				Assert.Equal(ARMY_SIDE.AS_North, GameSingleton.Instance.gameContext.m_NetInfo.GetServerSide());
-				Assert.Contains("-- Map", sJoined);
-				Assert.Contains("text Turn: The North", sJoined);
-				Assert.Contains("text Date: April 1862", sJoined);
-			}
-		}
-		finally
-		{
-			Network.Disconnect();
-			Environment.SetEnvironmentVariable("GAME_MASTER_SERVER", null);
-			if (Directory.Exists(sJoinData))
-				Directory.Delete(sJoinData, true);
-			if (Directory.Exists(m_sMasterServer))
-				Directory.Delete(m_sMasterServer, true);
-		}
+		Start("Title", "wait 3", "press CloseButton", "press HostButton", "press GoButton", "press ScenarioButton#1", "wait 11");
+		Assert.True(Network.isServer);
+		StartPeer("wait 3", "press CloseButton", "press JoinButton", "wait 20", "show", "quit");
+		RunUntilPeerEnds(40);
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.Equal(ControllerMode.Ctrl_P1, Profile.NorthCtrl);
+		Assert.Equal(ARMY_SIDE.AS_North, Game.gameContext.m_NetInfo.GetServerSide());
+		Assert.Contains("-- Map", PeerOutput);
+		Assert.Contains("text Turn: The North", PeerOutput);
+		Assert.Contains("text Date: April 1862", PeerOutput);
 	}
 
 	[Fact]

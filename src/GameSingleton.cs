@@ -1197,6 +1197,14 @@ public class GameSingleton : MonoBehaviour
 			ServerInfo serverInfo = ServerInfo.DecodeString(m_bClientGame ? m_sJoinedServerInfo : sServerInfo);
 			MapInfo minfo = GetMapInfo(nProfil);
 			minfo.ApplyServerInfo(serverInfo);
+			// ApplyServerInfo sets the joiner's controllers: with no game listed, this program hosts
+			// and plays the server's side.
+			if (!m_bClientGame)
+			{
+				ControllerMode serverCtrl = minfo.SouthCtrl;
+				minfo.SouthCtrl = minfo.NorthCtrl;
+				minfo.NorthCtrl = serverCtrl;
+			}
 			ShowInfoText(true, OnCancelOnlinePress, "Multi_Wait", 7);
 			ChangeInfoPopupBtnText("str_menus_cancel", 0);
 

@@ -110,6 +110,16 @@ public class OnlineTests : OnlineTest
 	}
 
 	[Fact]
+	public void AJoinWithNoGameListedHostsAndPlaysTheServerSide()
+	{
+		Start("Title", "wait 3", "press CloseButton", "press JoinButton");
+		Assert.True(Network.isServer);
+		ARMY_SIDE serverSide = Game.gameContext.m_NetInfo.GetServerSide();
+		Assert.Equal(ControllerMode.Ctrl_P1, serverSide == ARMY_SIDE.AS_North ? Profile.NorthCtrl : Profile.SouthCtrl);
+		Assert.Equal(ControllerMode.Ctrl_IA, serverSide == ARMY_SIDE.AS_North ? Profile.SouthCtrl : Profile.NorthCtrl);
+	}
+
+	[Fact]
 	public void RpcArgumentsRoundTrip()
 	{
 		Type network = typeof(Network);

@@ -41,11 +41,14 @@ public class ServerInfo
 	}
 
 	/// <summary>
-	/// A new online game with random sides, events, difficulties and start year, for a quick game.
+	/// A new online game with random sides, events, difficulties and start year, for a quick game,
+	/// with this build's network version, which a joiner checks.
 	/// </summary>
 	public static string GenerateRandomServerInfo(string sIp)
 	{
 		int nMask = MapInfo.GetRandomEnvironmentMask() | ((int)MultiMode.Online << MapInfo.nMultiShift);
-		return new ServerInfo(sIp, UnityEngine.Random.Range(0, 2) == 1, nMask, UnityEngine.Random.Range(0, 3), UnityEngine.Random.Range(0, 3), UnityEngine.Random.Range(0, 4), true).GetEncodedString();
+		ServerInfo info = new ServerInfo(sIp, UnityEngine.Random.Range(0, 2) == 1, nMask, UnityEngine.Random.Range(0, 3), UnityEngine.Random.Range(0, 3), UnityEngine.Random.Range(0, 4), true);
+		info.nGameVersion = GameSingleton.Instance.m_GameSetting.nNetVersion;
+		return info.GetEncodedString();
 	}
 }

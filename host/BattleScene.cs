@@ -140,7 +140,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>A unit: the animations of UNIT_ANIM (idle and run loop), up to the remains (index
-	/// 10), so that corpses stay; it is spawned over the network online.</summary>
+	/// 10), so that corpses stay; it is spawned over the network online, where its place on the field
+	/// goes to the other side (NetworkRigidbody).</summary>
 	private static PackedSprite UnitPrefab(string sName, Vector2 vSize)
 	{
 		return Prefabs.Make<PackedSprite>(sName, ps =>
@@ -152,7 +153,7 @@ public static partial class Scenes
 			ps.animations = Animations(names);
 			ps.animations[(int)UNIT_ANIM.Anim_Idle].loopCycles = -1;
 			ps.animations[(int)UNIT_ANIM.Anim_Run].loopCycles = -1;
-			ps.gameObject.AddComponent<NetworkView>();
+			ps.gameObject.AddComponent<NetworkView>().observed = ps.gameObject.AddComponent<NetworkRigidbody>();
 		});
 	}
 

@@ -1,6 +1,7 @@
 // Stand-ins for the outside scripts and services that the game calls, beside the kit. The ad, social,
 // test-flight and contact wrappers are plain: an ad shows nothing and a post is not made (each says
-// so on standard output). SplineController and FractalNoise do their real maths.
+// so on standard output). SplineController and FractalNoise do their real maths; NetworkRigidbody sends
+// its body's place to the other side.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -93,9 +94,24 @@ public class CrumbleMesh : MonoBehaviour
 	public float scrollSpeed_y;
 }
 
-/// <summary>Smooths a networked body's moves; offline there is nothing to smooth.</summary>
+/// <summary>The networking example's body: the view that observes it sends its place in the world
+/// (not under its parent, which the other side may lack) to the other side's copy, which takes it at
+/// once; nothing is smoothed, so Reset has nothing to clear.</summary>
 public class NetworkRigidbody : MonoBehaviour
 {
+	void OnSerializeNetworkView(BitStream stream, NetworkMessageInfo info)
+	{
+		Vector3 pos = transform.position;
+		Quaternion rot = transform.rotation;
+		stream.Serialize(ref pos);
+		stream.Serialize(ref rot);
+		if (stream.isReading)
+		{
+			transform.position = pos;
+			transform.rotation = rot;
+		}
+	}
+
 	public void Reset()
 	{
 	}

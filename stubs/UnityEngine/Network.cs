@@ -6,7 +6,8 @@
 // its arguments (int, float, bool, string, Vector2/3, Quaternion, NetworkViewID, NetworkPlayer), on
 // the scripts of the NetworkView of the same view id on the other side; the Buffered modes are kept by
 // the server and sent to a peer that connects later; Network.Instantiate and Network.Destroy act on
-// both sides with the same view id. What arrives is read once a frame (Player.Frame), and a message
+// both sides with the same view id; a view sends its state to the other side's copy (its Transform, local
+// values, or the script that it observes, through OnSerializeNetworkView). What arrives is read once a frame (Player.Frame), and a message
 // that loads a level holds the rest until the level is loaded, as the engine's message queue does.
 //
 // View ids: an id allocated while a scene loads (a script's Awake in the scene) is the same on both
@@ -109,6 +110,51 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>The state of an observed script, written on the side that owns the view and read on
+	/// the other.</summary>
+	public class BitStream
+	{
+		private readonly BinaryWriter m_Writer;
+		private readonly BinaryReader m_Reader;
+
+		internal BitStream(BinaryWriter writer, BinaryReader reader)
+		{
+			m_Writer = writer;
+			m_Reader = reader;
+		}
+
+		public bool isWriting
+		{
+			get { return m_Writer != null; }
+		}
+
+		public bool isReading
+		{
+			get { return m_Reader != null; }
+		}
+
+		public void Serialize(ref Vector3 value)
+		{
+			if (isWriting)
+				Network.WriteValue(m_Writer, value);
+			else
+				value = (Vector3)Network.ReadValue(m_Reader);
+		}
+
+		public void Serialize(ref Quaternion value)
+		{
+			if (isWriting)
+				Network.WriteValue(m_Writer, value);
+			else
+				value = (Quaternion)Network.ReadValue(m_Reader);
+		}
+	}
+
+	public struct NetworkMessageInfo
+	{
+		public NetworkView networkView;
+	}
+
 	public enum NetworkConnectionError
 	{
 		NoError = 0,
@@ -204,6 +250,10 @@ namespace UnityEngine
 	{
 		internal NetworkViewID m_ViewID;
 
+		/// <summary>What the view sends to the other side: null for its Transform, else a script whose
+		/// OnSerializeNetworkView(BitStream, NetworkMessageInfo) writes and reads the state.</summary>
+		public Component observed;
+
 		/// <summary>An allocated id is settled when it is given to a view (see the top of the file).</summary>
 		public NetworkViewID viewID
 		{
@@ -228,7 +278,7 @@ namespace UnityEngine
 
 	public static class Network
 	{
-		private const byte MSG_WELCOME = 1, MSG_RPC = 2, MSG_INSTANTIATE = 3, MSG_DESTROY = 4, MSG_STATE = 5;
+		private const byte MSG_WELCOME = 1, MSG_RPC = 2, MSG_INSTANTIATE = 3, MSG_DESTROY = 4, MSG_STATE = 5, MSG_SERIALIZE = 6;
 		private const int ALLOCATED = 1 << 30, KEPT_BASE = 1000, SCENE_BASE = 100000, OWNER_BASE = 10000000;
 
 		private sealed class Peer
@@ -256,6 +306,7 @@ namespace UnityEngine
 		private static readonly List<KeyValuePair<int, byte[]>> s_BufferedOwners = new List<KeyValuePair<int, byte[]>>();
 		private static bool s_bExitHooked;
 		private static readonly Dictionary<int, Vector3[]> s_SentStates = new Dictionary<int, Vector3[]>();
+		private static readonly Dictionary<int, byte[]> s_SentSerialized = new Dictionary<int, byte[]>();
 
 		public static bool isMessageQueueRunning = true;
 
@@ -368,6 +419,7 @@ namespace UnityEngine
 			s_Buffered.Clear();
 			s_BufferedOwners.Clear();
 			s_SentStates.Clear();
+			s_SentSerialized.Clear();
 			while (s_Inbox.TryDequeue(out _))
 			{
 			}
@@ -540,6 +592,13 @@ namespace UnityEngine
 					}
 					break;
 				}
+				case MSG_SERIALIZE:
+				{
+					NetworkView view = NetworkView.Find(new NetworkViewID { m_nId = reader.ReadInt32() });
+					if (view != null && view.observed != null)
+						Serialize(view, new BitStream(null, reader));
+					break;
+				}
 				case MSG_DESTROY:
 				{
 					NetworkViewID id = new NetworkViewID { m_nId = reader.ReadInt32() };
@@ -565,6 +624,11 @@ namespace UnityEngine
 				{
 					if (!(comp is NetworkView view) || comp.m_bDestroyed || view.m_ViewID.m_nId < nBase || view.m_ViewID.m_nId >= nBase + OWNER_BASE)
 						continue;
+					if (view.observed != null)
+					{
+						SendSerialized(view);
+						continue;
+					}
 					Transform t = go.transform;
 					Vector3[] state = new Vector3[] { t.localPosition, t.localScale, new Vector3(t.localRotation.x, t.localRotation.y, t.localRotation.z), new Vector3(t.localRotation.w, 0f, 0f) };
 					Vector3[] sent;
@@ -580,6 +644,30 @@ namespace UnityEngine
 					WriteValue(writer, t.localRotation);
 					Write(s_Peer, ms.ToArray());
 				}
+		}
+
+		/// <summary>The state that the observed script writes, sent when it has changed.</summary>
+		private static void SendSerialized(NetworkView view)
+		{
+			MemoryStream state = new MemoryStream();
+			Serialize(view, new BitStream(new BinaryWriter(state), null));
+			byte[] sent, data = state.ToArray();
+			if (s_SentSerialized.TryGetValue(view.m_ViewID.m_nId, out sent) && ((ReadOnlySpan<byte>)sent).SequenceEqual(data))
+				return;
+			s_SentSerialized[view.m_ViewID.m_nId] = data;
+			MemoryStream ms = new MemoryStream();
+			BinaryWriter writer = new BinaryWriter(ms);
+			writer.Write(MSG_SERIALIZE);
+			writer.Write(view.m_ViewID.m_nId);
+			writer.Write(data);
+			Write(s_Peer, ms.ToArray());
+		}
+
+		private static void Serialize(NetworkView view, BitStream stream)
+		{
+			MethodInfo method = FindRpc(view.observed.GetType(), "OnSerializeNetworkView", 2);
+			if (method != null)
+				method.Invoke(view.observed, new object[] { stream, new NetworkMessageInfo { networkView = view } });
 		}
 
 		#region View ids

@@ -2,7 +2,8 @@
 // army (side, attacker or defender, soldiers with the reserve) and each of its regiments (type,
 // soldiers on the field, its formation's id, selected or not, retiring, and the point that `tap X Y`
 // takes to touch it), each side's HUD (the selected type's icon, the cannon's gauge and ammunition)
-// and the pause.
+// and the pause. An online client runs no fight of its own: it shows the server's soldiers, the copies
+// made over the network, by side and type (the standing ones and the point to tap one of them).
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -25,6 +26,8 @@ public static class BattleScreen
 				sLine += ", bridge at y " + field.m_BridgeArray[i].transform.localPosition.y.ToString("0", CultureInfo.InvariantCulture) + " " + State(field.m_BridgeArray[i].GetState());
 			screen.WriteLine(sLine + ", " + field.m_PropsArray.Length + " props");
 		}
+		if (battle.m_NetBehavior == NetworkBehavior.Client)
+			ShowServerSoldiers(screen);
 		for (BATTLE_SIDE bs = BATTLE_SIDE.BS_Left; bs <= BATTLE_SIDE.BS_Right; bs++)
 		{
 			Army army = battle.GetArmy(bs);
@@ -53,6 +56,39 @@ public static class BattleScreen
 		}
 		if (BattleSingleton.Instance.m_bPause)
 			screen.WriteLine("paused");
+	}
+
+	/// <summary>The client's copies of the server's soldiers: the prefab's name tells the side and the
+	/// type, Anim_Dead (played over the network) a fallen one; the tap point is the standing soldier
+	/// nearest the middle of its kind.</summary>
+	private static void ShowServerSoldiers(TextWriter screen)
+	{
+		string[] sides = { "North", "South" }, prefabs = { "Inf", "Cav", "Art" };
+		foreach (string sSide in sides)
+		{
+			for (int i = 0; i < prefabs.Length; i++)
+			{
+				System.Collections.Generic.List<Vector2> standing = new System.Collections.Generic.List<Vector2>();
+				foreach (PackedSprite ps in Object.FindObjectsOfType(typeof(PackedSprite)))
+				{
+					if (ps.name == sSide + prefabs[i] + "(Clone)" && ps.CurAnimIndex != (int)UNIT_ANIM.Anim_Dead && ps.CurAnimIndex != (int)UNIT_ANIM.Anim_Remains)
+						standing.Add(ps.transform.position);
+				}
+				if (standing.Count == 0)
+					continue;
+				Vector2 vMiddle = Vector2.zero;
+				foreach (Vector2 vPos in standing)
+					vMiddle += vPos;
+				vMiddle = (1f / standing.Count) * vMiddle;
+				Vector2 vTap = standing[0];
+				foreach (Vector2 vPos in standing)
+				{
+					if (Vector2.Distance(vPos, vMiddle) < Vector2.Distance(vTap, vMiddle))
+						vTap = vPos;
+				}
+				screen.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1}: {2} soldiers; tap {3:0} {4:0}", sSide, TYPES[i], standing.Count, vTap.x + 512f, vTap.y + 384f));
+			}
+		}
 	}
 
 	/// <summary>The middle of the hit box of a soldier that the regiment answers to (the one nearest

@@ -1098,8 +1098,8 @@ public abstract class Regiment
 	}
 
 	/// <summary>
-	/// The unit falls (Anim_Dead) and the army keeps its corpse. A rider's horse (map given) runs
-	/// off the way the rider faced.
+	/// The unit falls (Anim_Dead, on the online client's copy too) and the army keeps its corpse. A
+	/// rider's horse (map given) runs off the way the rider faced.
 	/// </summary>
 	private void KillUnit(int nUnit, BattleField map)
 	{
@@ -1109,6 +1109,7 @@ public abstract class Regiment
 		Transform field = m_Root.transform.parent;
 		unit.Kill(field);
 		unit.PlayAnim(UNIT_ANIM.Anim_Dead);
+		GameSingleton.Instance.m_NetLvlLoad.PlayPsAnim(unit.m_Obj, (int)UNIT_ANIM.Anim_Dead);
 		m_Army.AddDeathUnit(unit);
 
 		if (map != null)

@@ -6,9 +6,10 @@
 // its arguments (int, float, bool, string, Vector2/3, Quaternion, NetworkViewID, NetworkPlayer), on
 // the scripts of the NetworkView of the same view id on the other side; the Buffered modes are kept by
 // the server and sent to a peer that connects later; Network.Instantiate and Network.Destroy act on
-// both sides with the same view id; a view sends its state to the other side's copy (its Transform, local
-// values, or the script that it observes, through OnSerializeNetworkView). What arrives is read once a frame (Player.Frame), and a message
-// that loads a level holds the rest until the level is loaded, as the engine's message queue does.
+// both sides with the same view id; a view sends its state to the other side's copy (its Transform's local
+// values, or what the script that it observes writes in OnSerializeNetworkView). What arrives is read
+// once a frame (Player.Frame), and a message that loads a level holds the rest until the level is
+// loaded, as the engine's message queue does.
 //
 // View ids: an id allocated while a scene loads (a script's Awake in the scene) is the same on both
 // sides (the scene's index and the order of allocation), as the engine's scene views are; one given to
@@ -666,8 +667,15 @@ namespace UnityEngine
 		private static void Serialize(NetworkView view, BitStream stream)
 		{
 			MethodInfo method = FindRpc(view.observed.GetType(), "OnSerializeNetworkView", 2);
-			if (method != null)
-				method.Invoke(view.observed, new object[] { stream, new NetworkMessageInfo { networkView = view } });
+			try
+			{
+				if (method != null)
+					method.Invoke(view.observed, new object[] { stream, new NetworkMessageInfo { networkView = view } });
+			}
+			catch (TargetInvocationException e)
+			{
+				Player.LogException(e.InnerException ?? e);
+			}
 		}
 
 		#region View ids

@@ -9,13 +9,16 @@ using UnityEngine;
 public static class MapScreen
 {
 	private static readonly string[] SIZES = { "small", "standard", "big" };
+	// The animations of an army sprite that show its size (MapSpec.PlayArmySizeAnim).
+	private static readonly int[] SIZE_ANIMS = { 0, 2, 3 };
 
 	public static void Show(TextWriter screen)
 	{
 		MapSpec map = (MapSpec)Object.FindObjectOfType(typeof(MapSpec));
 		if (map == null || map.m_MapBoard == null || map.m_MapBoard.m_CountryList == null)
 			return;
-		// An online client holds no armies of its own: it sees the server's army sprites.
+		// An online client holds no armies of its own: it sees the server's army and storm sprites, each
+		// over the country nearest to it.
 		Object[] sprites = GameSingleton.Instance.GetMapInfo().ArmyArray == null ? Object.FindObjectsOfType(typeof(PackedSprite)) : new Object[0];
 		MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
 		HighLightCountry highlight = map.GetHighLightCountry();
@@ -25,8 +28,12 @@ public static class MapScreen
 			int nArmyId = -1;
 			string sLine = "country " + infos.m_sName + " (" + infos.m_nId + "): " + Side(infos.m_ArmySide);
 			foreach (PackedSprite sprite in sprites)
-				if ((sprite.name.StartsWith("NorthArmy") || sprite.name.StartsWith("SouthArmy")) && Vector2.Distance(sprite.transform.localPosition, infos.m_vPivot) < 1f)
-					sLine += ", army " + (sprite.name.StartsWith("North") ? "North" : "South");
+				if ((sprite.name.StartsWith("NorthArmy") || sprite.name.StartsWith("SouthArmy")) && Nearest(map, sprite.transform.localPosition) == country)
+				{
+					Transform played = sprite.transform.Find("PlayedArmy");
+					int nSize = System.Array.IndexOf(SIZE_ANIMS, sprite.CurAnimIndex);
+					sLine += ", army " + (sprite.name.StartsWith("North") ? "North" : "South") + (nSize >= 0 ? " " + SIZES[nSize] : string.Empty) + (played != null && played.gameObject.active ? " played" : string.Empty);
+				}
 			if (mapInfo.ArmyArray != null && mapInfo.GetArmyOnMapId(infos.m_nId, ref nArmyId) != ARMY_SIDE.AS_Neutral)
 			{
 				ArmyInfo army = mapInfo.ArmyArray[nArmyId];
@@ -36,6 +43,9 @@ public static class MapScreen
 				sLine += ", station";
 			if (mapInfo.IsEnvironmentInfoEnable(MapEventInfo.Me_Weather) && mapInfo.GetWeatherMapId() == infos.m_nId)
 				sLine += ", storm";
+			foreach (PackedSprite sprite in sprites)
+				if (sprite.name.StartsWith("Weather") && sprite.renderer.enabled && Nearest(map, sprite.transform.localPosition) == country)
+					sLine += ", storm";
 			if (highlight.bIsEnable && highlight.CtryList != null && highlight.CtryList.Contains(country))
 				sLine += ", highlighted";
 			Vector3 vTap = (map.m_PinchManager != null) ? map.m_PinchManager.GetInputPosFromMap(infos.m_vPivot) : infos.m_vPivot;
@@ -43,13 +53,17 @@ public static class MapScreen
 		}
 		PackedSprite train = (PackedSprite)typeof(MapSpec).GetField("m_PsTrain", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(map);
 		if (train != null && train.renderer.enabled)
-		{
-			Country near = null;
-			foreach (Country country in map.m_MapBoard.m_CountryList)
-				if (near == null || Vector2.Distance(country.m_Infos.m_vPivot, train.transform.localPosition) < Vector2.Distance(near.m_Infos.m_vPivot, train.transform.localPosition))
-					near = country;
-			screen.WriteLine("train over " + near.m_Infos.m_sName);
-		}
+			screen.WriteLine("train over " + Nearest(map, train.transform.localPosition).m_Infos.m_sName);
+	}
+
+	/// <summary>The country whose pivot is nearest the point of the map.</summary>
+	private static Country Nearest(MapSpec map, Vector2 vPos)
+	{
+		Country near = null;
+		foreach (Country country in map.m_MapBoard.m_CountryList)
+			if (near == null || Vector2.Distance(country.m_Infos.m_vPivot, vPos) < Vector2.Distance(near.m_Infos.m_vPivot, vPos))
+				near = country;
+		return near;
 	}
 
 	private static string Side(ARMY_SIDE side)

@@ -77,6 +77,16 @@ public class TransitionPopup : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// On an online client no map runs the banner (its MapSpec only mirrors the server), so the
+	/// other player's transition hides itself in time.
+	/// </summary>
+	void Update()
+	{
+		if (Network.isClient)
+			UpdateInTime();
+	}
+
 	public bool IsEnable()
 	{
 		return m_bIsEnable;

@@ -11,7 +11,7 @@ public class OnlineMapTests : OnlineTest
 			"press ReinforcementOff", "press ValidateButton", "press GoButton", "press ScenarioButton#1", "wait 11");
 		// The peer (South) presses the shared popups, then on its turn moves Mississippi to the neutral Arkansas and ends it.
 		StartPeer("wait 3", "press CloseButton", "press JoinButton", "wait 40 -- Map", "wait 10 HelpOk", "press HelpOk", "wait 20 InfoYes", "wait 6", "press InfoYes",
-			"wait 90 SkipButton [NORMAL]", "show", "tap 322 99", "wait 0.5", "tap 122 279", "wait 8", "press SkipButton", "wait 30 Turn: The North", "show", "quit");
+			"wait 90 SkipButton [NORMAL]", "show", "tap 322 99", "wait 0.5", "tap 122 279", "wait 8", "show", "press SkipButton", "wait 30 Turn: The North", "show", "quit");
 		WaitFor("-- Map");
 		WaitFor("button HelpOk");
 		Run("press HelpOk");
@@ -30,7 +30,10 @@ public class OnlineMapTests : OnlineTest
 		Assert.Equal(11, Profile.ArmyArray.Single(army => army.nSide == ARMY_SIDE.AS_South && army.nInf == 6).nMapId);
 		Assert.Contains("country Pennsylvania (3): North, army North standard;", PeerOutput);
 		Assert.Contains("button SkipButton [NORMAL]", PeerOutput);
-		Assert.Contains("country Arkansas (9): South, army South small;", PeerOutput);
+		// After its move, the peer's screen shows the army played there and no longer the turn's transition banner.
+		string sAfterMove = PeerOutput.Split("-- Map")[2];
+		Assert.Contains("country Arkansas (9): South, army South small played;", sAfterMove);
+		Assert.DoesNotContain("text Transition:", sAfterMove);
 		Assert.Contains("text Date: May 1862", PeerOutput);
 	}
 }

@@ -8,6 +8,9 @@
 // the server and sent to a peer that connects later; Network.Instantiate and Network.Destroy act on
 // both sides with the same view id. What arrives is read once a frame (Player.Frame), and a message
 // that loads a level holds the rest until the level is loaded, as the engine's message queue does.
+// Network.Disconnect, and the end of the program, tell the other side before closing: its client gets
+// OnDisconnectedFromServer(Disconnected); a connection that ends untold (the peer's program killed)
+// gives LostConnection. The side that disconnects gets OnDisconnectedFromServer too, server or client.
 //
 // View ids: an id allocated while a scene loads (a script's Awake in the scene) is the same on both
 // sides (the scene's index and the order of allocation), as the engine's scene views are; one given to
@@ -228,7 +231,7 @@ namespace UnityEngine
 
 	public static class Network
 	{
-		private const byte MSG_WELCOME = 1, MSG_RPC = 2, MSG_INSTANTIATE = 3, MSG_DESTROY = 4, MSG_STATE = 5;
+		private const byte MSG_WELCOME = 1, MSG_RPC = 2, MSG_INSTANTIATE = 3, MSG_DESTROY = 4, MSG_STATE = 5, MSG_BYE = 6;
 		private const int ALLOCATED = 1 << 30, KEPT_BASE = 1000, SCENE_BASE = 100000, OWNER_BASE = 10000000;
 
 		private sealed class Peer
@@ -237,6 +240,7 @@ namespace UnityEngine
 			public Stream m_Stream;
 			public NetworkPlayer m_Player;
 			public bool m_bClosed;
+			public bool m_bTold;
 		}
 
 		private sealed class Incoming
@@ -356,10 +360,9 @@ namespace UnityEngine
 		public static void Disconnect()
 		{
 			MasterServer.UnregisterHost();
-			bool bWasOpen = s_PeerType != NetworkPeerType.Disconnected;
-			bool bWasClient = s_PeerType == NetworkPeerType.Client;
+			bool bWasOpen = s_PeerType == NetworkPeerType.Server || s_PeerType == NetworkPeerType.Client;
 			if (s_Peer != null)
-				Close(s_Peer);
+				Leave(s_Peer);
 			s_Peer = null;
 			if (s_Listener != null)
 				s_Listener.Stop();
@@ -371,7 +374,7 @@ namespace UnityEngine
 			while (s_Inbox.TryDequeue(out _))
 			{
 			}
-			if (bWasOpen && bWasClient)
+			if (bWasOpen)
 				Player.SendToAll("OnDisconnectedFromServer", new object[] { NetworkDisconnection.Disconnected });
 		}
 
@@ -380,7 +383,7 @@ namespace UnityEngine
 			if (s_bExitHooked)
 				return;
 			s_bExitHooked = true;
-			AppDomain.CurrentDomain.ProcessExit += (s, e) => { MasterServer.UnregisterHost(); if (s_Peer != null) Close(s_Peer); };
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => { MasterServer.UnregisterHost(); if (s_Peer != null) Leave(s_Peer); };
 		}
 
 		private static Peer Open(TcpClient tcp, NetworkPlayer who)
@@ -391,6 +394,13 @@ namespace UnityEngine
 			reader.IsBackground = true;
 			reader.Start();
 			return peer;
+		}
+
+		/// <summary>Tells the other side that this one leaves, then closes.</summary>
+		private static void Leave(Peer peer)
+		{
+			Write(peer, new byte[] { MSG_BYE });
+			Close(peer);
 		}
 
 		private static void Close(Peer peer)
@@ -489,7 +499,7 @@ namespace UnityEngine
 			else if (s_PeerType == NetworkPeerType.Client)
 			{
 				s_PeerType = NetworkPeerType.Disconnected;
-				Player.SendToAll("OnDisconnectedFromServer", new object[] { NetworkDisconnection.LostConnection });
+				Player.SendToAll("OnDisconnectedFromServer", new object[] { peer.m_bTold ? NetworkDisconnection.Disconnected : NetworkDisconnection.LostConnection });
 			}
 		}
 
@@ -501,6 +511,9 @@ namespace UnityEngine
 				case MSG_WELCOME:
 					s_PeerType = NetworkPeerType.Client;
 					Player.SendToAll("OnConnectedToServer", null);
+					break;
+				case MSG_BYE:
+					from.m_bTold = true;
 					break;
 				case MSG_RPC:
 				{

@@ -73,6 +73,12 @@ public class MapClientListener : MonoBehaviour
 		Debug.Log("Clean up after player " + player);
 		Network.RemoveRPCs(player);
 		Network.DestroyPlayerObjects(player);
+		GameSingleton.Instance.m_NetLvlLoad.OnOtherPlayerLeft();
+	}
+
+	void OnDisconnectedFromServer(NetworkDisconnection info)
+	{
+		GameSingleton.Instance.m_NetLvlLoad.OnOtherPlayerLeft();
 	}
 
 

@@ -263,4 +263,31 @@ public class NetworkLevelLoad : NetworkInterface
 	{
 		Tools.SetParentCamera(NetworkView.Find(viewID).gameObject, Camera.mainCamera.gameObject);
 	}
+
+	/// <summary>
+	/// The other player has left the online game (its program quit or the connection was lost):
+	/// the map stops, the server repairs and saves the game as it stands, the network is closed
+	/// and the player is told, then goes back to the title. A disconnection that the game made
+	/// itself (the end of the war, a cancelled wait) has already turned the online flag off.
+	/// </summary>
+	public void OnOtherPlayerLeft()
+	{
+		GameSingleton gs = GameSingleton.Instance;
+		if (!gs.m_bIsOnlineGame)
+			return;
+		gs.m_bDirtyGame = true;
+		if (gs.IsServer())
+		{
+			gs.CleanSaveWithDisconnect();
+			gs.Save(true);
+		}
+		gs.CleanOnlineDisconnect();
+		gs.ShowInfoText(true, OnOtherPlayerLeftPress, "Multi_Disconnect", GameSingleton.POPUPMASK_TXTID);
+	}
+
+	void OnOtherPlayerLeftPress()
+	{
+		GameSingleton.OnClosePopup();
+		GameSingleton.Instance.LoadScene("Title");
+	}
 }

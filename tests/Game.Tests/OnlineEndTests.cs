@@ -1,0 +1,66 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The end of an online game: the war won by a move, and a program that quits mid-game. This process
+/// hosts the 1862 scenario as the North, the peer joins as the South.
+/// </summary>
+public class OnlineEndTests : OnlineTest
+{
+	/// <summary>Hosts, puts the save (if any) in the waiting host's profile (a game resumed: no help, no
+	/// intro), and lets the peer join with the commands; returns once this side is on the map.</summary>
+	private void HostAndJoin(string sSave, params string[] peerCommands)
+	{
+		Random.seed = 3;
+		Start("Title", "wait 3", "press CloseButton", "press HostButton", "press GoButton", "press ScenarioButton#1", "wait 11");
+		if (sSave != null)
+			Profile.LoadFile(sSave);
+		StartPeer(new[] { "wait 3", "press CloseButton", "press JoinButton", "wait 40 -- Map" }.Concat(peerCommands).ToArray());
+		WaitFor("-- Map");
+	}
+
+	/// <summary>Data/MapSave_End.xml (as in MapTests): the South's last army, 1 infantry in Tennessee,
+	/// next to the North's big army of Kentucky; the South has no train and no gold.</summary>
+	[Fact]
+	public void TheWinningMoveTakesBothToTheEndingTheHostWonThePeerLost()
+	{
+		HostAndJoin("tests/Game.Tests/Data/MapSave_End", "wait 60 -- Ending", "wait 1", "show", "quit");
+		WaitFor("ShopButton [NORMAL]");
+		Run("tap 322 459", "wait 0.5", "tap 422 279");
+		WaitFor("-- Ending");
+		Assert.Contains("text InfoText: Victory! The North has won the war", Screen);
+		RunUntilPeerEnds(30);
+		Assert.Contains("text InfoText: Defeat! The South has lost the war", PeerOutput);
+		Assert.DoesNotContain("has left", PeerOutput);
+	}
+
+	[Fact]
+	public void WhenThePeerQuitsTheMapTheHostIsToldAndGoesBackToTheTitle()
+	{
+		HostAndJoin(null, "wait 5", "quit");
+		WaitFor("text InfoText: The other player has left the game.");
+		RunUntilPeerEnds(5);
+		Assert.True(Game.m_bDirtyGame);
+		Assert.False(Game.m_bIsOnlineGame);
+		Assert.False(Network.isServer);
+		Run("press InfoYes", "wait 0.1");
+		Assert.Equal("Title", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void WhenTheHostQuitsTheMapThePeerIsTold()
+	{
+		StartPeer("wait 3", "press CloseButton", "press HostButton", "press GoButton", "press ScenarioButton#1", "wait 40 -- Map", "wait 5", "quit");
+		Start("Title", "wait 3", "press CloseButton");
+		for (int i = 0; i < 300 && Game.GetAvailableServer().Length == 0; i++)
+			System.Threading.Thread.Sleep(100);
+		Run("press JoinButton");
+		WaitFor("-- Map");
+		WaitFor("text InfoText: The other player has left the game.");
+		RunUntilPeerEnds(5);
+		Assert.False(Network.isClient);
+		Run("press InfoYes", "wait 0.1");
+		Assert.Equal("Title", Application.loadedLevelName);
+	}
+}

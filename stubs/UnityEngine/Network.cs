@@ -8,9 +8,10 @@
 // the server and sent to a peer that connects later; Network.Instantiate and Network.Destroy act on
 // both sides with the same view id. What arrives is read once a frame (Player.Frame), and a message
 // that loads a level holds the rest until the level is loaded, as the engine's message queue does.
-// Network.Disconnect, and the end of the program, tell the other side before closing: its client gets
-// OnDisconnectedFromServer(Disconnected); a connection that ends untold (the peer's program killed)
-// gives LostConnection. The side that disconnects gets OnDisconnectedFromServer too, server or client.
+// Network.Disconnect, and the end of the program, tell the other side before closing: a client so told
+// gets OnDisconnectedFromServer(Disconnected), a server OnPlayerDisconnected; a connection that ends
+// untold (the peer's program killed) gives the client LostConnection. The side that disconnects gets
+// OnDisconnectedFromServer(Disconnected) too, server or client.
 //
 // View ids: an id allocated while a scene loads (a script's Awake in the scene) is the same on both
 // sides (the scene's index and the order of allocation), as the engine's scene views are; one given to

@@ -10,6 +10,10 @@
 // values, or what the script that it observes writes in OnSerializeNetworkView). What arrives is read
 // once a frame (Player.Frame), and a message that loads a level holds the rest until the level is
 // loaded, as the engine's message queue does.
+// Network.Disconnect, and the end of the program, tell the other side before closing: a client so told
+// gets OnDisconnectedFromServer(Disconnected), a server OnPlayerDisconnected; a connection that ends
+// untold (the peer's program killed) gives the client LostConnection. The side that disconnects gets
+// OnDisconnectedFromServer(Disconnected) too, server or client.
 //
 // View ids: an id allocated while a scene loads (a script's Awake in the scene) is the same on both
 // sides (the scene's index and the order of allocation), as the engine's scene views are; one given to
@@ -279,7 +283,7 @@ namespace UnityEngine
 
 	public static class Network
 	{
-		private const byte MSG_WELCOME = 1, MSG_RPC = 2, MSG_INSTANTIATE = 3, MSG_DESTROY = 4, MSG_STATE = 5, MSG_SERIALIZE = 6;
+		private const byte MSG_WELCOME = 1, MSG_RPC = 2, MSG_INSTANTIATE = 3, MSG_DESTROY = 4, MSG_STATE = 5, MSG_SERIALIZE = 6, MSG_BYE = 7;
 		private const int ALLOCATED = 1 << 30, KEPT_BASE = 1000, SCENE_BASE = 100000, OWNER_BASE = 10000000;
 
 		private sealed class Peer
@@ -288,6 +292,7 @@ namespace UnityEngine
 			public Stream m_Stream;
 			public NetworkPlayer m_Player;
 			public bool m_bClosed;
+			public bool m_bTold;
 		}
 
 		private sealed class Incoming
@@ -408,10 +413,9 @@ namespace UnityEngine
 		public static void Disconnect()
 		{
 			MasterServer.UnregisterHost();
-			bool bWasOpen = s_PeerType != NetworkPeerType.Disconnected;
-			bool bWasClient = s_PeerType == NetworkPeerType.Client;
+			bool bWasOpen = s_PeerType == NetworkPeerType.Server || s_PeerType == NetworkPeerType.Client;
 			if (s_Peer != null)
-				Close(s_Peer);
+				Leave(s_Peer);
 			s_Peer = null;
 			if (s_Listener != null)
 				s_Listener.Stop();
@@ -424,7 +428,7 @@ namespace UnityEngine
 			while (s_Inbox.TryDequeue(out _))
 			{
 			}
-			if (bWasOpen && bWasClient)
+			if (bWasOpen)
 				Player.SendToAll("OnDisconnectedFromServer", new object[] { NetworkDisconnection.Disconnected });
 		}
 
@@ -433,7 +437,7 @@ namespace UnityEngine
 			if (s_bExitHooked)
 				return;
 			s_bExitHooked = true;
-			AppDomain.CurrentDomain.ProcessExit += (s, e) => { MasterServer.UnregisterHost(); if (s_Peer != null) Close(s_Peer); };
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => { MasterServer.UnregisterHost(); if (s_Peer != null) Leave(s_Peer); };
 		}
 
 		private static Peer Open(TcpClient tcp, NetworkPlayer who)
@@ -444,6 +448,13 @@ namespace UnityEngine
 			reader.IsBackground = true;
 			reader.Start();
 			return peer;
+		}
+
+		/// <summary>Tells the other side that this one leaves, then closes.</summary>
+		private static void Leave(Peer peer)
+		{
+			Write(peer, new byte[] { MSG_BYE });
+			Close(peer);
 		}
 
 		private static void Close(Peer peer)
@@ -542,7 +553,7 @@ namespace UnityEngine
 			else if (s_PeerType == NetworkPeerType.Client)
 			{
 				s_PeerType = NetworkPeerType.Disconnected;
-				Player.SendToAll("OnDisconnectedFromServer", new object[] { NetworkDisconnection.LostConnection });
+				Player.SendToAll("OnDisconnectedFromServer", new object[] { peer.m_bTold ? NetworkDisconnection.Disconnected : NetworkDisconnection.LostConnection });
 			}
 		}
 
@@ -554,6 +565,9 @@ namespace UnityEngine
 				case MSG_WELCOME:
 					s_PeerType = NetworkPeerType.Client;
 					Player.SendToAll("OnConnectedToServer", null);
+					break;
+				case MSG_BYE:
+					from.m_bTold = true;
 					break;
 				case MSG_RPC:
 				{

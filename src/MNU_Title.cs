@@ -73,7 +73,11 @@ public class MNU_Title : MNU_Common
 		if (gs.IsSavedGame())
 		{
 			PlaySfx((int)SOUNDS.S_OK);
-			gs.LoadScene("Map");
+			// A saved online game is hosted again, from its date, for the other player to join.
+			if (gs.GetMapInfo().GetMultiMode() == MultiMode.Online)
+				gs.StartOnlineGame(gs.saveData.m_OptionsInfo.nSelectedProfile, false);
+			else
+				gs.LoadScene("Map");
 		}
 	}
 

@@ -36,7 +36,7 @@ public class OnlineEndTests : OnlineTest
 	}
 
 	[Fact]
-	public void WhenThePeerQuitsTheMapTheHostIsToldAndGoesBackToTheTitle()
+	public void WhenThePeerQuitsTheMapTheHostIsToldAndCanHostTheSavedGameAgain()
 	{
 		HostAndJoin(null, "wait 5", "quit");
 		WaitFor("text InfoText: The other player has left the game.");
@@ -46,6 +46,10 @@ public class OnlineEndTests : OnlineTest
 		Assert.False(Network.isServer);
 		Run("press InfoYes", "wait 0.1");
 		Assert.Equal("Title", Application.loadedLevelName);
+		// The saved game is hosted again for the other player to join.
+		Run("press ContinueButton", "wait 0.1");
+		Assert.True(Network.isServer);
+		Assert.Contains("text InfoText: Waiting for the other player...", Screen);
 	}
 
 	[Fact]

@@ -28,7 +28,7 @@ public class OnlineBattleTests : OnlineTest
 		Assert.Contains("South cavalry: 1 soldiers; tap 819 352", PeerOutput);
 		Assert.Contains("hud right: cavalry", PeerOutput);
 		Assert.Contains("text BattleTransition: The South retreat!", PeerOutput);
-		Assert.Contains("country Tennessee (10): North, army North, station", PeerOutput);
-		Assert.Contains("country Mississippi (13): South, army South;", PeerOutput);
+		Assert.Contains("country Tennessee (10): North, army North small", PeerOutput);
+		Assert.Contains("country Mississippi (13): South, army South small", PeerOutput);
 	}
 }

@@ -15,7 +15,9 @@ public static class TrainScreen
 			return;
 		screen.WriteLine("train: " + att.GetState().ToString().Substring(3).ToLowerInvariant() + (att.IsMenuShown() ? ", menu" : string.Empty)
 			+ (att.IsDefender() ? ", the human defends" : ", the human attacks"));
-		screen.WriteLine("attacker hearts " + att.GetHeartLifeCount() + ", bullets " + att.GetBulletCount() + ", cursor " + (att.ShowHitCursor ? "hit" : "aim")
+		// Online the attacker's bullets and cursor are on the other side only.
+		bool bOtherShoots = att.m_NetBehavior != NetworkBehavior.None && att.IsDefender();
+		screen.WriteLine("attacker hearts " + att.GetHeartLifeCount() + (bOtherShoots ? string.Empty : ", bullets " + att.GetBulletCount() + ", cursor " + (att.ShowHitCursor ? "hit" : "aim"))
 			+ ", launched " + att.GetLaunchCount());
 		for (int i = 0; i < att.GetWagonCount(); i++)
 		{

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -21,10 +22,23 @@ public class NetworkLevelLoad : NetworkInterface
 		Application.LoadLevel(sName);
 	}
 
+	/// <summary>
+	/// What follows is for the new level's scripts: the messages wait until it is loaded and its
+	/// scripts have started.
+	/// </summary>
 	[RPC]
 	void RpcLoadLevel(string sName)
 	{
+		Network.isMessageQueueRunning = false;
 		Application.LoadLevel(sName);
+		StartCoroutine(ResumeMessages());
+	}
+
+	private IEnumerator ResumeMessages()
+	{
+		yield return null;
+		yield return null;
+		Network.isMessageQueueRunning = true;
 	}
 
 	public void ShowHelpPopup(bool bIsShow, SceneFrom Sce, bool bQuitEnable)

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -48,6 +49,7 @@ public class OnlineMiniGameTests : OnlineTest
 		Assert.Contains("fort: playing, the human defends", PeerOutput);
 		Assert.Contains(sEnd + ", the human defends", PeerOutput);
 		Assert.Contains(sGeorgia + ",", PeerOutput.Substring(PeerOutput.LastIndexOf("-- Map")));
+		Assert.DoesNotContain("Exception", PeerOutput);
 	}
 
 	[Fact]
@@ -63,5 +65,35 @@ public class OnlineMiniGameTests : OnlineTest
 		Assert.Equal(TrainResult.TR_Att_Defeat, Game.gameContext.m_TrainInfo.Tr);
 		Assert.Contains("text InfoText: The other player cannot attack trains in the free edition.\nbutton InfoYes [DISABLED]", PeerOutput.Replace("\r", ""));
 		Assert.Contains("Transition: The railways pay The South their gold.", PeerOutput);
+	}
+
+	[Fact]
+	public void BoughtOnBothSidesTheNorthAmbushesTheTrainAndTheSouthsLaunchesReachIt()
+	{
+		// The purchase, in both players' preferences.
+		Directory.CreateDirectory(Path.Combine(m_sUserData, "peer"));
+		File.WriteAllText(Path.Combine(m_sUserData, "PlayerPrefs.txt"), "FreemiumVersion=0\n");
+		File.WriteAllText(Path.Combine(m_sUserData, "peer", "PlayerPrefs.txt"), "FreemiumVersion=0\n");
+		string[] launches = Enumerable.Repeat(new[] { "press ArrowButton0", "press ArrowButton2", "wait 1" }, 30).SelectMany(c => c).ToArray();
+		HostFromSave(ARMY_SIDE.AS_South, new[] { "wait 90 -- TrainAttack", "wait 2", "show" }.Concat(launches)
+			.Concat(new[] { "wait 60 InfoYes [NORMAL]", "show", "press InfoYes", "wait 30 -- Map", "wait 5", "show", "quit" }).ToArray());
+		WaitFor("-- TrainAttack");
+		// The attacker shoots whatever launched enemy he can hit until the train is robbed or his hearts are out.
+		for (int i = 0; i < 1800 && !Regex.IsMatch(Screen, "train: (win|lose)"); i++)
+		{
+			Match tap = Regex.Match(Screen, @"(jump|fall|ground)[^;\n]*; (tap \d+ \d+)");
+			Run(tap.Success ? tap.Groups[2].Value : "wait 0.1");
+		}
+		string sEnd = Regex.Match(Screen, "train: (win|lose)").Value;
+		Assert.True(ATT_Engine.Instance.GetLaunchCount() > 0);
+		WaitFor("InfoYes [NORMAL]");
+		Run("press InfoYes");
+		WaitFor("-- Map");
+		RunUntilPeerEnds(60);
+
+		Assert.Contains("train: playing, the human defends", PeerOutput);
+		Assert.Contains(sEnd + ", the human defends", PeerOutput);
+		Assert.Contains(Regex.Match(Screen, "text NorthGold: \\d+").Value, PeerOutput.Substring(PeerOutput.LastIndexOf("-- Map")));
+		Assert.DoesNotContain("Exception", PeerOutput);
 	}
 }

@@ -29,14 +29,17 @@ public abstract class OnlineTest : GameTest
 		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" Title --script \"" + sScript + "\"");
 		start.WorkingDirectory = Directory.GetCurrentDirectory();
 		start.RedirectStandardOutput = true;
+		start.RedirectStandardError = true;
 		start.Environment["GAME_USER_DATA"] = Path.Combine(m_sUserData, "peer");
 		start.Environment["GAME_MASTER_SERVER"] = m_sMasterServer;
 		m_Peer = Process.Start(start);
 		m_Peer.OutputDataReceived += (s, e) => { if (e.Data != null) lock (m_PeerOutput) m_PeerOutput.AppendLine(e.Data); };
+		m_Peer.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (m_PeerOutput) m_PeerOutput.AppendLine(e.Data); };
 		m_Peer.BeginOutputReadLine();
+		m_Peer.BeginErrorReadLine();
 	}
 
-	/// <summary>What the peer has printed so far.</summary>
+	/// <summary>What the peer has printed so far, its errors too.</summary>
 	protected string PeerOutput
 	{
 		get { lock (m_PeerOutput) return m_PeerOutput.ToString(); }

@@ -58,7 +58,8 @@ public class OnlineMiniGameTests : OnlineTest
 		HostFromSave(ARMY_SIDE.AS_South, "wait 60 cannot attack trains", "show", "wait 40 Transition: The railways pay", "show", "quit");
 		WaitFor("InfoNo [NORMAL]");
 		Assert.Contains("Attacking trains is part of the full game", Screen);
-		Run("press InfoNo");
+		// The peer looks at its screen now and then: the popup stays long enough for it to see.
+		Run("wait 2", "press InfoNo");
 		RunUntilPeerEnds(60);
 
 		Assert.Equal("Map", Application.loadedLevelName);

@@ -736,7 +736,9 @@ namespace UnityEngine
 		{
 			NetworkViewID id = view.viewID;
 			bool bLocal = mode == RPCMode.All || mode == RPCMode.AllBuffered || (mode == RPCMode.Server && isServer);
-			if (IsConnected && !(mode == RPCMode.Server && isServer))
+			bool bBuffered = ((int)mode & 4) != 0;
+			bool bSend = IsConnected && !(mode == RPCMode.Server && isServer);
+			if (bSend || (isServer && bBuffered))
 			{
 				MemoryStream ms = new MemoryStream();
 				BinaryWriter writer = new BinaryWriter(ms);
@@ -748,23 +750,11 @@ namespace UnityEngine
 					WriteValue(writer, arg);
 				writer.Write((byte)mode);
 				byte[] data = ms.ToArray();
-				if (((int)mode & 4) != 0 && isServer)
+				// A buffered call is kept by the server for a client that connects later.
+				if (bBuffered && isServer)
 					s_Buffered.Add(data);
-				Write(s_Peer, data);
-			}
-			else if (isServer && ((int)mode & 4) != 0)
-			{
-				// Buffered with no client yet: kept for the one that connects.
-				MemoryStream ms = new MemoryStream();
-				BinaryWriter writer = new BinaryWriter(ms);
-				writer.Write(MSG_RPC);
-				writer.Write(id.m_nId);
-				writer.Write(sName);
-				writer.Write(args.Length);
-				foreach (object arg in args)
-					WriteValue(writer, arg);
-				writer.Write((byte)mode);
-				s_Buffered.Add(ms.ToArray());
+				if (bSend)
+					Write(s_Peer, data);
 			}
 			if (bLocal)
 				Call(id.m_nId, sName, args);

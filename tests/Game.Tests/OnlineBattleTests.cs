@@ -12,10 +12,8 @@ public class OnlineBattleTests : OnlineTest
 	public void TheClientRetreatsFromTheServersAttack()
 	{
 		Random.seed = 2;
-		Start("Title", "wait 3", "press CloseButton", "press HostButton", "press AdvancedButton", "press AttacksOff", "press WeatherOff",
-			"press ReinforcementOff", "press AutomaticOff", "press ValidateButton", "press GoButton", "press ScenarioButton#1", "wait 9");
-		Profile.LoadFile("tests/Game.Tests/Data/MapSave_Battle");
-		StartPeer("wait 3", "press CloseButton", "press JoinButton", "wait 40 Tact_RetreatButton", "wait 5", "show", "tap 819 352", "wait 1",
+		HostAndJoin(new[] { "press AdvancedButton", "press AttacksOff", "press WeatherOff", "press ReinforcementOff", "press AutomaticOff", "press ValidateButton" }, "tests/Game.Tests/Data/MapSave_Battle",
+			"wait 40 Tact_RetreatButton", "wait 5", "show", "tap 819 352", "wait 1",
 			"press Tact_RetreatButton", "wait 1", "show", "wait 30 TurnSide", "wait 2", "show", "quit");
 		WaitFor("highlighted");
 		Run("tap 322 459", "wait 0.5", "tap 422 279");

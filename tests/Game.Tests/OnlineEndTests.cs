@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -8,24 +7,13 @@ using Xunit;
 /// </summary>
 public class OnlineEndTests : OnlineTest
 {
-	/// <summary>Hosts, puts the save (if any) in the waiting host's profile (a game resumed: no help, no
-	/// intro), and lets the peer join with the commands; returns once this side is on the map.</summary>
-	private void HostAndJoin(string sSave, params string[] peerCommands)
-	{
-		Random.seed = 3;
-		Start("Title", "wait 3", "press CloseButton", "press HostButton", "press GoButton", "press ScenarioButton#1", "wait 11");
-		if (sSave != null)
-			Profile.LoadFile(sSave);
-		StartPeer(new[] { "wait 3", "press CloseButton", "press JoinButton", "wait 40 -- Map" }.Concat(peerCommands).ToArray());
-		WaitFor("-- Map");
-	}
-
 	/// <summary>Data/MapSave_End.xml (as in MapTests): the South's last army, 1 infantry in Tennessee,
 	/// next to the North's big army of Kentucky; the South has no train and no gold.</summary>
 	[Fact]
 	public void TheWinningMoveTakesBothToTheEndingTheHostWonThePeerLost()
 	{
-		HostAndJoin("tests/Game.Tests/Data/MapSave_End", "wait 60 -- Ending", "wait 1", "show", "quit");
+		Random.seed = 3;
+		HostAndJoin(new string[0], "tests/Game.Tests/Data/MapSave_End", "wait 60 -- Ending", "wait 1", "show", "quit");
 		WaitFor("ShopButton [NORMAL]");
 		Run("tap 322 459", "wait 0.5", "tap 422 279");
 		WaitFor("-- Ending");
@@ -38,7 +26,7 @@ public class OnlineEndTests : OnlineTest
 	[Fact]
 	public void WhenThePeerQuitsTheMapTheHostIsToldAndCanHostTheSavedGameAgain()
 	{
-		HostAndJoin(null, "wait 5", "quit");
+		HostAndJoin(new string[0], null, "wait 5", "quit");
 		WaitFor("text InfoText: The other player has left the game.");
 		RunUntilPeerEnds(5);
 		Assert.True(Game.m_bDirtyGame);

@@ -7,10 +7,9 @@ public class OnlineMapTests : OnlineTest
 	[Fact]
 	public void EachSideMovesOnItsOwnTurnAndTheOtherSeesTheMove()
 	{
-		Start("Title", "wait 3", "press CloseButton", "press HostButton", "press AdvancedButton", "press AttacksOff", "press WeatherOff", "press TreasureOff",
-			"press ReinforcementOff", "press ValidateButton", "press GoButton", "press ScenarioButton#1", "wait 11");
 		// The peer (South) presses the shared popups, then on its turn moves Mississippi to the neutral Arkansas and ends it.
-		StartPeer("wait 3", "press CloseButton", "press JoinButton", "wait 40 -- Map", "wait 10 HelpOk", "press HelpOk", "wait 20 InfoYes", "wait 6", "press InfoYes",
+		HostAndJoin(new[] { "press AdvancedButton", "press AttacksOff", "press WeatherOff", "press TreasureOff", "press ReinforcementOff", "press ValidateButton" }, null,
+			"wait 10 HelpOk", "press HelpOk", "wait 20 InfoYes", "wait 6", "press InfoYes",
 			"wait 90 SkipButton [NORMAL]", "show", "tap 322 99", "wait 0.5", "tap 122 279", "wait 8", "show", "press SkipButton", "wait 30 Turn: The North", "show", "quit");
 		WaitFor("-- Map");
 		WaitFor("button HelpOk");

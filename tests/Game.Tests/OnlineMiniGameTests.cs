@@ -15,11 +15,8 @@ public class OnlineMiniGameTests : OnlineTest
 	/// and runs the commands.</summary>
 	private void HostFromSave(ARMY_SIDE side, params string[] peerCommands)
 	{
-		Start("Title", "wait 3", "press CloseButton", "press HostButton", "press AdvancedButton", "press AutomaticOff", "press ValidateButton",
-			"press GoButton", "press ScenarioButton#1");
-		Profile.LoadFile("tests/Game.Tests/Data/MapSave_Turn");
+		HostAndJoin(new[] { "press AdvancedButton", "press AutomaticOff", "press ValidateButton" }, "tests/Game.Tests/Data/MapSave_Turn", peerCommands);
 		Profile.nSideTurn = side;
-		StartPeer(new[] { "wait 3", "press CloseButton", "press JoinButton", "wait 60 -- Map" }.Concat(peerCommands).ToArray());
 	}
 
 	[Fact]

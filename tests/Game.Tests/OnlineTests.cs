@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -39,6 +40,20 @@ public abstract class OnlineTest : GameTest
 		m_Peer.BeginErrorReadLine();
 	}
 
+	/// <summary>Hosts the 1862 scenario (the North) with the settings' presses between Host and Go, puts
+	/// the save (if any) in the waiting host's profile (a game resumed: no help, no intro), lets the
+	/// peer join (the South) and run the commands once on the map.</summary>
+	protected void HostAndJoin(string[] settings, string sSave, params string[] peerCommands)
+	{
+		Start("Title", "wait 3", "press CloseButton", "press HostButton");
+		Run(settings);
+		Run("press GoButton", "press ScenarioButton#1", "wait 11");
+		Assert.True(Network.isServer);
+		if (sSave != null)
+			Profile.LoadFile(sSave);
+		StartPeer(new[] { "wait 3", "press CloseButton", "press JoinButton", "wait 60 -- Map" }.Concat(peerCommands).ToArray());
+	}
+
 	/// <summary>What the peer has printed so far, its errors too.</summary>
 	protected string PeerOutput
 	{
@@ -72,9 +87,7 @@ public class OnlineTests : OnlineTest
 	[Fact]
 	public void HostAndJoinReachTheMap()
 	{
-		Start("Title", "wait 3", "press CloseButton", "press HostButton", "press GoButton", "press ScenarioButton#1", "wait 11");
-		Assert.True(Network.isServer);
-		StartPeer("wait 3", "press CloseButton", "press JoinButton", "wait 20", "show", "quit");
+		HostAndJoin(new string[0], null, "wait 2", "show", "quit");
 		RunUntilPeerEnds(40);
 		Assert.Equal("Map", Application.loadedLevelName);
 		Assert.Equal(ControllerMode.Ctrl_P1, Profile.NorthCtrl);

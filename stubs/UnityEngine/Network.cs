@@ -283,7 +283,7 @@ namespace UnityEngine
 
 	public static class Network
 	{
-		private const byte MSG_WELCOME = 1, MSG_RPC = 2, MSG_INSTANTIATE = 3, MSG_DESTROY = 4, MSG_STATE = 5, MSG_SERIALIZE = 6, MSG_BYE = 7;
+		private const byte MSG_WELCOME = 1, MSG_RPC = 2, MSG_INSTANTIATE = 3, MSG_DESTROY = 4, MSG_STATE = 5, MSG_BYE = 6;
 		private const int ALLOCATED = 1 << 30, KEPT_BASE = 1000, SCENE_BASE = 100000, OWNER_BASE = 10000000;
 
 		private sealed class Peer
@@ -311,8 +311,7 @@ namespace UnityEngine
 		private static readonly List<byte[]> s_Buffered = new List<byte[]>();
 		private static readonly List<KeyValuePair<int, byte[]>> s_BufferedOwners = new List<KeyValuePair<int, byte[]>>();
 		private static bool s_bExitHooked;
-		private static readonly Dictionary<int, Vector3[]> s_SentStates = new Dictionary<int, Vector3[]>();
-		private static readonly Dictionary<int, byte[]> s_SentSerialized = new Dictionary<int, byte[]>();
+		private static readonly Dictionary<int, byte[]> s_SentStates = new Dictionary<int, byte[]>();
 
 		public static bool isMessageQueueRunning = true;
 
@@ -424,7 +423,6 @@ namespace UnityEngine
 			s_Buffered.Clear();
 			s_BufferedOwners.Clear();
 			s_SentStates.Clear();
-			s_SentSerialized.Clear();
 			while (s_Inbox.TryDequeue(out _))
 			{
 			}
@@ -597,20 +595,7 @@ namespace UnityEngine
 				case MSG_STATE:
 				{
 					NetworkView view = NetworkView.Find(new NetworkViewID { m_nId = reader.ReadInt32() });
-					Vector3 pos = (Vector3)ReadValue(reader), scale = (Vector3)ReadValue(reader);
-					Quaternion rot = (Quaternion)ReadValue(reader);
 					if (view != null)
-					{
-						view.transform.localPosition = pos;
-						view.transform.localScale = scale;
-						view.transform.localRotation = rot;
-					}
-					break;
-				}
-				case MSG_SERIALIZE:
-				{
-					NetworkView view = NetworkView.Find(new NetworkViewID { m_nId = reader.ReadInt32() });
-					if (view != null && view.observed != null)
 						Serialize(view, new BitStream(null, reader));
 					break;
 				}
@@ -626,9 +611,8 @@ namespace UnityEngine
 		}
 		#endregion
 
-		/// <summary>The state of the views that this side made with Network.Instantiate: their transform
-		/// (local position, scale and rotation), sent to the other side whenever it has changed, as the
-		/// engine's NetworkView observing its Transform does.</summary>
+		/// <summary>The state of the views that this side made with Network.Instantiate, sent to the other
+		/// side whenever it has changed (see Serialize).</summary>
 		private static void SendStates()
 		{
 			if (!IsConnected)
@@ -639,47 +623,34 @@ namespace UnityEngine
 				{
 					if (!(comp is NetworkView view) || comp.m_bDestroyed || view.m_ViewID.m_nId < nBase || view.m_ViewID.m_nId >= nBase + OWNER_BASE)
 						continue;
-					if (view.observed != null)
-					{
-						SendSerialized(view);
+					MemoryStream state = new MemoryStream();
+					Serialize(view, new BitStream(new BinaryWriter(state), null));
+					byte[] sent, data = state.ToArray();
+					if (s_SentStates.TryGetValue(view.m_ViewID.m_nId, out sent) && ((ReadOnlySpan<byte>)sent).SequenceEqual(data))
 						continue;
-					}
-					Transform t = go.transform;
-					Vector3[] state = new Vector3[] { t.localPosition, t.localScale, new Vector3(t.localRotation.x, t.localRotation.y, t.localRotation.z), new Vector3(t.localRotation.w, 0f, 0f) };
-					Vector3[] sent;
-					if (s_SentStates.TryGetValue(view.m_ViewID.m_nId, out sent) && Array.TrueForAll(new int[] { 0, 1, 2, 3 }, i => sent[i] == state[i]))
-						continue;
-					s_SentStates[view.m_ViewID.m_nId] = state;
+					s_SentStates[view.m_ViewID.m_nId] = data;
 					MemoryStream ms = new MemoryStream();
 					BinaryWriter writer = new BinaryWriter(ms);
 					writer.Write(MSG_STATE);
 					writer.Write(view.m_ViewID.m_nId);
-					WriteValue(writer, t.localPosition);
-					WriteValue(writer, t.localScale);
-					WriteValue(writer, t.localRotation);
+					writer.Write(data);
 					Write(s_Peer, ms.ToArray());
 				}
 		}
 
-		/// <summary>The state that the observed script writes, sent when it has changed.</summary>
-		private static void SendSerialized(NetworkView view)
-		{
-			MemoryStream state = new MemoryStream();
-			Serialize(view, new BitStream(new BinaryWriter(state), null));
-			byte[] sent, data = state.ToArray();
-			if (s_SentSerialized.TryGetValue(view.m_ViewID.m_nId, out sent) && ((ReadOnlySpan<byte>)sent).SequenceEqual(data))
-				return;
-			s_SentSerialized[view.m_ViewID.m_nId] = data;
-			MemoryStream ms = new MemoryStream();
-			BinaryWriter writer = new BinaryWriter(ms);
-			writer.Write(MSG_SERIALIZE);
-			writer.Write(view.m_ViewID.m_nId);
-			writer.Write(data);
-			Write(s_Peer, ms.ToArray());
-		}
-
+		/// <summary>Writes or reads the state of a view: what its observed script writes in
+		/// OnSerializeNetworkView, else its transform's local position, scale and rotation, as the
+		/// engine's NetworkView observing its Transform does.</summary>
 		private static void Serialize(NetworkView view, BitStream stream)
 		{
+			if (view.observed == null)
+			{
+				Transform t = view.transform;
+				stream.Serialize(ref t.localPosition);
+				stream.Serialize(ref t.localScale);
+				stream.Serialize(ref t.localRotation);
+				return;
+			}
 			MethodInfo method = FindRpc(view.observed.GetType(), "OnSerializeNetworkView", 2);
 			try
 			{

@@ -218,7 +218,10 @@ public class GameSingleton : MonoBehaviour
 				_instance.saveData = SaveLoad.Load();
 
 				if (_instance.AssetHolder.HelpPopupPrefab != null)
-				_instance.helpPopup = Instantiate(_instance.AssetHolder.HelpPopupPrefab) as HelpPopup;
+				{
+					_instance.helpPopup = Instantiate(_instance.AssetHolder.HelpPopupPrefab) as HelpPopup;
+					_instance.helpPopup.ShowHide(false, SceneFrom.From_Map);
+				}
 
 				_instance.infoPopup = Instantiate(_instance.AssetHolder.InfoPopupPrefab) as InfoPopup;
 				_instance.infoPopup.ShowHide(false);

@@ -736,10 +736,11 @@ namespace UnityEngine
 			get { return s_Peer != null && !s_Peer.m_bClosed && (s_PeerType == NetworkPeerType.Server || s_PeerType == NetworkPeerType.Client); }
 		}
 
-		/// <summary>Runs the RPC on the scripts of every view of that id that have a method of that
-		/// name and number of arguments.</summary>
+		/// <summary>GAME_NET_TRACE=1 writes each RPC run here on standard error.</summary>
 		private static readonly bool s_bTrace = Environment.GetEnvironmentVariable("GAME_NET_TRACE") == "1";
 
+		/// <summary>Runs the RPC on the scripts of every view of that id that have a method of that
+		/// name and number of arguments.</summary>
 		private static void Call(int nViewId, string sName, object[] args)
 		{
 			if (s_bTrace)

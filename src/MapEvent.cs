@@ -1149,9 +1149,9 @@ public class SaveData : ISerializable
 
 // A map event of the board file (MapBoard.LoadFile), one element from <MapEvent> to its </MapEvent>:
 //
-//	<MapEvent bSingular="false" sSound="Aud_IndianDance">
-//		<Ctry nId="0"/>		one per candidate country
-//	</MapEvent>
+//    <MapEvent bSingular="false" sSound="Aud_IndianDance">
+//        <Ctry nId="0"/>		one per candidate country
+//    </MapEvent>
 //
 // The board holds three, in this order (MapSpec.PlayEvent): 0 the Indian attack, 1 the Mexican
 // attack, 2 the reinforcement. bSingular (default false) tells the transition text that one
@@ -1166,202 +1166,202 @@ public class SaveData : ISerializable
 /// </summary>
 public class MapEvent
 {
-	/// <summary>
-	/// Seconds of game time from Play to the event's resolution.
-	/// </summary>
-	public const float EVENT_TIME = 3.0f;
+    /// <summary>
+    /// Seconds of game time from Play to the event's resolution.
+    /// </summary>
+    public const float EVENT_TIME = 3.0f;
 
-	/// <summary>
-	/// Depth of the event's sprite: in front of the armies, behind the weather.
-	/// </summary>
-	public const float MAP_EVENT_Z = -1500.0f;
+    /// <summary>
+    /// Depth of the event's sprite: in front of the armies, behind the weather.
+    /// </summary>
+    public const float MAP_EVENT_Z = -1500.0f;
 
-	/// <summary>
-	/// The background map, parent of the event's sprite.
-	/// </summary>
-	public GameObject m_ParentGameObject;
+    /// <summary>
+    /// The background map, parent of the event's sprite.
+    /// </summary>
+    public GameObject m_ParentGameObject;
 
-	/// <summary>
-	/// The countries where the event may happen.
-	/// </summary>
-	public int[] CountryIdArray = new int[0];
+    /// <summary>
+    /// The countries where the event may happen.
+    /// </summary>
+    public int[] CountryIdArray = new int[0];
 
-	public bool m_bIsSingular;
+    public bool m_bIsSingular;
 
-	private MapAudio m_Sound = MapAudio.Aud_Count;
-	private bool m_bIsEnable = true;
-	private PackedSprite m_Sprite;
-	private ARMY_SIDE m_Side = ARMY_SIDE.AS_Neutral;
-	private bool m_bLoop;
-	private float m_fStartTime = -1.0f;
-	private bool m_bIsSoundPlayed;
-	private bool m_bIsResolved;
+    private MapAudio m_Sound = MapAudio.Aud_Count;
+    private bool m_bIsEnable = true;
+    private PackedSprite m_Sprite;
+    private ARMY_SIDE m_Side = ARMY_SIDE.AS_Neutral;
+    private bool m_bLoop;
+    private float m_fStartTime = -1.0f;
+    private bool m_bIsSoundPlayed;
+    private bool m_bIsResolved;
 
-	/// <summary>
-	/// Reads a MapEvent element, the reader standing on its start; reads on up to its own end
-	/// element.
-	/// </summary>
-	public void ReadMapEventFromXml(ref XmlReader xr)
-	{
-		m_bIsSingular = Tools.GetXmlBoolAttribute(xr, "bSingular", false);
-		string sSound = xr.GetAttribute("sSound");
-		if (sSound != null)
-			m_Sound = (MapAudio)Enum.Parse(typeof(MapAudio), sSound);
+    /// <summary>
+    /// Reads a MapEvent element, the reader standing on its start; reads on up to its own end
+    /// element.
+    /// </summary>
+    public void ReadMapEventFromXml(ref XmlReader xr)
+    {
+        m_bIsSingular = Tools.GetXmlBoolAttribute(xr, "bSingular", false);
+        string sSound = xr.GetAttribute("sSound");
+        if (sSound != null)
+            m_Sound = (MapAudio)Enum.Parse(typeof(MapAudio), sSound);
 
-		if (xr.IsEmptyElement)
-			return;
+        if (xr.IsEmptyElement)
+            return;
 
-		List<int> countryList = new List<int>();
-		while (xr.Read())
-		{
-			if (xr.NodeType == XmlNodeType.Element)
-			{
-				if (xr.Name.ToUpper() == "CTRY")
-					countryList.Add(int.Parse(xr.GetAttribute("nId")));
-			}
-			else if (xr.NodeType == XmlNodeType.EndElement && xr.Name.ToUpper() == "MAPEVENT")
-			{
-				break;
-			}
-		}
-		CountryIdArray = countryList.ToArray();
-	}
+        List<int> countryList = new List<int>();
+        while (xr.Read())
+        {
+            if (xr.NodeType == XmlNodeType.Element)
+            {
+                if (xr.Name.ToUpper() == "CTRY")
+                    countryList.Add(int.Parse(xr.GetAttribute("nId")));
+            }
+            else if (xr.NodeType == XmlNodeType.EndElement && xr.Name.ToUpper() == "MAPEVENT")
+            {
+                break;
+            }
+        }
+        CountryIdArray = countryList.ToArray();
+    }
 
-	/// <summary>
-	/// Writes the MapEvent element that ReadMapEventFromXml reads.
-	/// </summary>
-	public void WriteMapEventToXml(XmlWriter xw)
-	{
-		xw.WriteStartElement("MapEvent");
-		xw.WriteAttributeString("bSingular", m_bIsSingular ? "true" : "false");
-		if (m_Sound != MapAudio.Aud_Count)
-			xw.WriteAttributeString("sSound", m_Sound.ToString());
-		foreach (int nId in CountryIdArray)
-		{
-			xw.WriteStartElement("Ctry");
-			xw.WriteAttributeString("nId", XmlConvert.ToString(nId));
-			xw.WriteEndElement();
-		}
-		xw.WriteEndElement();
-	}
+    /// <summary>
+    /// Writes the MapEvent element that ReadMapEventFromXml reads.
+    /// </summary>
+    public void WriteMapEventToXml(XmlWriter xw)
+    {
+        xw.WriteStartElement("MapEvent");
+        xw.WriteAttributeString("bSingular", m_bIsSingular ? "true" : "false");
+        if (m_Sound != MapAudio.Aud_Count)
+            xw.WriteAttributeString("sSound", m_Sound.ToString());
+        foreach (int nId in CountryIdArray)
+        {
+            xw.WriteStartElement("Ctry");
+            xw.WriteAttributeString("nId", XmlConvert.ToString(nId));
+            xw.WriteEndElement();
+        }
+        xw.WriteEndElement();
+    }
 
-	/// <summary>
-	/// Switches the event off for the game: ComputeMapEvent then finds no country.
-	/// </summary>
-	public void DisableMapEvent()
-	{
-		m_bIsEnable = false;
-	}
+    /// <summary>
+    /// Switches the event off for the game: ComputeMapEvent then finds no country.
+    /// </summary>
+    public void DisableMapEvent()
+    {
+        m_bIsEnable = false;
+    }
 
-	/// <summary>
-	/// Picks at random the country where the event happens, or -1 for none. An attack needs a
-	/// candidate country holding an army, of either side; reinforcements need a candidate country
-	/// held by a side, with no army but its own.
-	/// </summary>
-	public int ComputeMapEvent(MapSpec mapSpec)
-	{
-		if (!m_bIsEnable)
-			return -1;
+    /// <summary>
+    /// Picks at random the country where the event happens, or -1 for none. An attack needs a
+    /// candidate country holding an army, of either side; reinforcements need a candidate country
+    /// held by a side, with no army but its own.
+    /// </summary>
+    public int ComputeMapEvent(MapSpec mapSpec)
+    {
+        if (!m_bIsEnable)
+            return -1;
 
-		MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
-		// MapSpec takes event 2 for the reinforcement and the others for attacks.
-		bool bIsRenfort = (mapSpec.GetActualEvent() == 2);
-		List<int> targetList = new List<int>();
+        MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
+        // MapSpec takes event 2 for the reinforcement and the others for attacks.
+        bool bIsRenfort = (mapSpec.GetActualEvent() == 2);
+        List<int> targetList = new List<int>();
 
-		foreach (int nId in CountryIdArray)
-		{
-			MapArmyInfo army = mapSpec.GetArmyByCountry(nId);
-			ARMY_SIDE owner = mapInfo.GetCountrySide(nId);
-			if (bIsRenfort)
-			{
-				if (owner != ARMY_SIDE.AS_Neutral && (army.nId == -1 || army.AInfo.nSide == owner))
-					targetList.Add(nId);
-			}
-			else if (army.nId != -1)
-			{
-				targetList.Add(nId);
-			}
-		}
+        foreach (int nId in CountryIdArray)
+        {
+            MapArmyInfo army = mapSpec.GetArmyByCountry(nId);
+            ARMY_SIDE owner = mapInfo.GetCountrySide(nId);
+            if (bIsRenfort)
+            {
+                if (owner != ARMY_SIDE.AS_Neutral && (army.nId == -1 || army.AInfo.nSide == owner))
+                    targetList.Add(nId);
+            }
+            else if (army.nId != -1)
+            {
+                targetList.Add(nId);
+            }
+        }
 
-		if (targetList.Count == 0)
-			return -1;
+        if (targetList.Count == 0)
+            return -1;
 
-		return targetList[UnityEngine.Random.Range(0, targetList.Count)];
-	}
+        return targetList[UnityEngine.Random.Range(0, targetList.Count)];
+    }
 
-	/// <summary>
-	/// Sets up the coming event over a country (MapSpec keeps its id): the sprite, tinted with
-	/// the colour of the side that holds the country, waits hidden at the country's pivot for Play.
-	/// </summary>
-	public void SetMapEventMapId(ARMY_SIDE side, int nEventMapId, Vector2 vPos)
-	{
-		m_Side = side;
-		m_fStartTime = -1.0f;
-		m_bIsSoundPlayed = false;
-		m_bIsResolved = false;
+    /// <summary>
+    /// Sets up the coming event over a country (MapSpec keeps its id): the sprite, tinted with
+    /// the colour of the side that holds the country, waits hidden at the country's pivot for Play.
+    /// </summary>
+    public void SetMapEventMapId(ARMY_SIDE side, int nEventMapId, Vector2 vPos)
+    {
+        m_Side = side;
+        m_fStartTime = -1.0f;
+        m_bIsSoundPlayed = false;
+        m_bIsResolved = false;
 
-		if (m_Sprite == null)
-		{
-			GameObject go = new GameObject("MapEvent");
-			go.transform.parent = m_ParentGameObject.transform;
-			go.transform.localScale = Vector3.one;
-			m_Sprite = go.AddComponent<PackedSprite>();
-		}
+        if (m_Sprite == null)
+        {
+            GameObject go = new GameObject("MapEvent");
+            go.transform.parent = m_ParentGameObject.transform;
+            go.transform.localScale = Vector3.one;
+            m_Sprite = go.AddComponent<PackedSprite>();
+        }
 
-		m_Sprite.transform.localPosition = new Vector3(vPos.x, vPos.y, MAP_EVENT_Z);
-		Color col = Country.COUNTRYCOLORARRAY[(int)m_Side];
-		m_Sprite.SetColor(new Color(col.r, col.g, col.b, 0.0f));
-		m_Sprite.gameObject.active = false;
-	}
+        m_Sprite.transform.localPosition = new Vector3(vPos.x, vPos.y, MAP_EVENT_Z);
+        Color col = Country.COUNTRYCOLORARRAY[(int)m_Side];
+        m_Sprite.SetColor(new Color(col.r, col.g, col.b, 0.0f));
+        m_Sprite.gameObject.active = false;
+    }
 
-	/// <summary>
-	/// Shows the event's sprite and starts its animation and its time; bLoop repeats the
-	/// animation until the event ends.
-	/// </summary>
-	public void Play(bool bLoop)
-	{
-		m_bLoop = bLoop;
-		m_fStartTime = Time.time;
-		m_Sprite.gameObject.active = true;
-		m_Sprite.PlayAnim(0);
-	}
+    /// <summary>
+    /// Shows the event's sprite and starts its animation and its time; bLoop repeats the
+    /// animation until the event ends.
+    /// </summary>
+    public void Play(bool bLoop)
+    {
+        m_bLoop = bLoop;
+        m_fStartTime = Time.time;
+        m_Sprite.gameObject.active = true;
+        m_Sprite.PlayAnim(0);
+    }
 
-	/// <summary>
-	/// Runs the event's animation: the sprite fades in and out over EVENT_TIME. The server or an
-	/// offline game plays the event's sound at the start and, at the end, has MapSpec resolve the
-	/// event once (ResolveRenfort for event 2, ResolveEventAttack otherwise); a client only shows
-	/// it. True once the event is over.
-	/// </summary>
-	public bool UpdateMapEvent(MapSpec mapSpec, bool bIsClient)
-	{
-		if (!bIsClient && !m_bIsSoundPlayed)
-		{
-			m_bIsSoundPlayed = true;
-			if (m_Sound != MapAudio.Aud_Count)
-				MapSpec.PlaySfx(m_Sound, false);
-		}
+    /// <summary>
+    /// Runs the event's animation: the sprite fades in and out over EVENT_TIME. The server or an
+    /// offline game plays the event's sound at the start and, at the end, has MapSpec resolve the
+    /// event once (ResolveRenfort for event 2, ResolveEventAttack otherwise); a client only shows
+    /// it. True once the event is over.
+    /// </summary>
+    public bool UpdateMapEvent(MapSpec mapSpec, bool bIsClient)
+    {
+        if (!bIsClient && !m_bIsSoundPlayed)
+        {
+            m_bIsSoundPlayed = true;
+            if (m_Sound != MapAudio.Aud_Count)
+                MapSpec.PlaySfx(m_Sound, false);
+        }
 
-		float fTime = Time.time - m_fStartTime;
-		if (fTime < EVENT_TIME)
-		{
-			if (m_bLoop && !m_Sprite.IsAnimating())
-				m_Sprite.PlayAnim(0);
+        float fTime = Time.time - m_fStartTime;
+        if (fTime < EVENT_TIME)
+        {
+            if (m_bLoop && !m_Sprite.IsAnimating())
+                m_Sprite.PlayAnim(0);
 
-			Color col = m_Sprite.color;
-			m_Sprite.SetColor(new Color(col.r, col.g, col.b, 1.0f - Mathf.Abs(2.0f * fTime / EVENT_TIME - 1.0f)));
-			return false;
-		}
+            Color col = m_Sprite.color;
+            m_Sprite.SetColor(new Color(col.r, col.g, col.b, 1.0f - Mathf.Abs(2.0f * fTime / EVENT_TIME - 1.0f)));
+            return false;
+        }
 
-		m_Sprite.gameObject.active = false;
+        m_Sprite.gameObject.active = false;
 
-		if (!bIsClient && !m_bIsResolved)
-		{
-			m_bIsResolved = true;
-			if (mapSpec.GetActualEvent() == 2)
-				mapSpec.ResolveRenfort();
-			else
-				mapSpec.ResolveEventAttack();
-		}
-		return true;
-	}
+        if (!bIsClient && !m_bIsResolved)
+        {
+            m_bIsResolved = true;
+            if (mapSpec.GetActualEvent() == 2)
+                mapSpec.ResolveRenfort();
+            else
+                mapSpec.ResolveEventAttack();
+        }
+        return true;
+    }
 }

@@ -43,9 +43,8 @@ namespace UnityEngine
 	public static class Input
 	{
 		// Each pressed name (a key's name, a button's name, "mouse0"...) with the frame it went down;
-		// a released name stays one more frame for its "up".
+		// a released name is up for the next frame.
 		private static readonly Dictionary<string, int> s_Down = new Dictionary<string, int>();
-		private static readonly HashSet<string> s_Released = new HashSet<string>();
 		private static readonly HashSet<string> s_Up = new HashSet<string>();
 		private static List<Touch> s_Touches = new List<Touch>();
 
@@ -54,7 +53,6 @@ namespace UnityEngine
 		internal static void Clear()
 		{
 			s_Down.Clear();
-			s_Released.Clear();
 			s_Up.Clear();
 			s_Touches.Clear();
 			mousePosition = Vector3.zero;
@@ -63,10 +61,10 @@ namespace UnityEngine
 		/// <summary>Host: presses or releases a key, a named button or a mouse button ("mouse0").</summary>
 		public static void Set(string name, bool bDown)
 		{
-			if (bDown && (s_Released.Remove(name) || !s_Down.ContainsKey(name)))
+			if (bDown && !s_Down.ContainsKey(name))
 				s_Down[name] = Player.FrameCount;
-			else if (!bDown && s_Down.ContainsKey(name))
-				s_Released.Add(name);
+			else if (!bDown && s_Down.Remove(name))
+				s_Up.Add(name);
 		}
 
 		/// <summary>Host: the touches of the coming frame.</summary>
@@ -78,12 +76,6 @@ namespace UnityEngine
 		internal static void EndFrame()
 		{
 			s_Up.Clear();
-			foreach (string name in s_Released)
-			{
-				s_Down.Remove(name);
-				s_Up.Add(name);
-			}
-			s_Released.Clear();
 			for (int i = 0; i < s_Touches.Count; i++)
 			{
 				Touch t = s_Touches[i];

@@ -325,11 +325,6 @@ namespace UnityEngine
 			get { return s_PeerType == NetworkPeerType.Client; }
 		}
 
-		public static NetworkPeerType peerType
-		{
-			get { return s_PeerType; }
-		}
-
 		/// <summary>True while a server listens or a client is connected or connecting: the frame loop
 		/// then keeps to real time, so that the two programs meet.</summary>
 		public static bool IsOpen
@@ -736,15 +731,10 @@ namespace UnityEngine
 			get { return s_Peer != null && !s_Peer.m_bClosed && (s_PeerType == NetworkPeerType.Server || s_PeerType == NetworkPeerType.Client); }
 		}
 
-		/// <summary>GAME_NET_TRACE=1 writes each RPC run here on standard error.</summary>
-		private static readonly bool s_bTrace = Environment.GetEnvironmentVariable("GAME_NET_TRACE") == "1";
-
 		/// <summary>Runs the RPC on the scripts of every view of that id that have a method of that
 		/// name and number of arguments.</summary>
 		private static void Call(int nViewId, string sName, object[] args)
 		{
-			if (s_bTrace)
-				Console.Error.WriteLine("[net] " + sName + "(" + string.Join(", ", args) + ") on view " + nViewId);
 			bool bFound = false;
 			foreach (GameObject go in Player.SceneObjects)
 			{

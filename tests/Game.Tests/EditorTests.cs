@@ -37,8 +37,8 @@ public class EditorTests : GameTest
 		Assert.Contains("country Pennsylvania (3): red", Screen);
 		Assert.Contains("country Ohio (2): plain", Screen);
 
-		// An arrow moves by one a frame, ten with the right Ctrl held.
-		Run("press Fini", "wait 0.1", "press Position", "wait 0.1", "key RightArrow");
+		// An arrow moves by one a frame, ten with the right Ctrl held; a key held one frame moves once.
+		Run("press Fini", "wait 0.1", "press Position", "wait 0.1", "key RightArrow", "wait 0.1");
 		Assert.Equal(-199f, Board.GetCountry(1).m_Infos.m_vPosition.x);
 		Run("press Fini", "wait 0.1", "press Flag Position", "wait 0.1", "key UpArrow");
 		Assert.Equal(316f, Board.GetCountry(1).m_Infos.m_vFlagPos.y);

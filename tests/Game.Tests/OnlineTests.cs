@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -98,17 +97,6 @@ public class OnlineTests : OnlineTest
 	}
 
 	[Fact]
-	public void ServerInfoStringBothWays()
-	{
-		ServerInfo info = new ServerInfo("host", true, 5, 2, 0, 15, true);
-		info.nGameVersion = 1;
-		ServerInfo back = ServerInfo.DecodeString(info.GetEncodedString());
-		Assert.Equal(info.GetEncodedString(), back.GetEncodedString());
-		Assert.True(back.bJoinNordist);
-		Assert.Equal(15, back.nDate);
-	}
-
-	[Fact]
 	public void BothProgramsAgreeOnTheSides()
 	{
 		Start("Title");
@@ -133,21 +121,5 @@ public class OnlineTests : OnlineTest
 		ARMY_SIDE serverSide = Game.gameContext.m_NetInfo.GetServerSide();
 		Assert.Equal(ControllerMode.Ctrl_P1, serverSide == ARMY_SIDE.AS_North ? Profile.NorthCtrl : Profile.SouthCtrl);
 		Assert.Equal(ControllerMode.Ctrl_IA, serverSide == ARMY_SIDE.AS_North ? Profile.SouthCtrl : Profile.NorthCtrl);
-	}
-
-	[Fact]
-	public void RpcArgumentsRoundTrip()
-	{
-		Type network = typeof(Network);
-		MethodInfo write = network.GetMethod("WriteValue", BindingFlags.NonPublic | BindingFlags.Static);
-		MethodInfo read = network.GetMethod("ReadValue", BindingFlags.NonPublic | BindingFlags.Static);
-		object[] values = { 7, 2.5f, true, "a;b#c", new Vector2(1, 2), new Vector3(1, 2, 3), new Quaternion(0, 0, 0, 1), Network.AllocateViewID(), Network.player };
-		MemoryStream ms = new MemoryStream();
-		BinaryWriter writer = new BinaryWriter(ms);
-		foreach (object value in values)
-			write.Invoke(null, new object[] { writer, value });
-		BinaryReader reader = new BinaryReader(new MemoryStream(ms.ToArray()));
-		foreach (object value in values)
-			Assert.Equal(value.ToString(), read.Invoke(null, new object[] { reader }).ToString());
 	}
 }

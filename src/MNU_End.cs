@@ -67,13 +67,16 @@ public class MNU_End : MonoBehaviour
 		
 		GameSingleton gameSingleton = GameSingleton.Instance;
 		// The save is erased in offline games and on the hosting side of online games; an online
-		// client keeps its save.
-		if(!gameSingleton.m_bIsOnlineGame || !gameSingleton.m_bClientGame)
-		{
-			EraseGame();
-		}
+		// client keeps its save. The achievements are counted first, from the war as it was played.
+		bool bErase = !gameSingleton.m_bIsOnlineGame || !gameSingleton.m_bClientGame;
 		
 		InitEndSceneWithParameter();
+		
+		if(bErase)
+		{
+			EraseGame();
+			gameSingleton.Save(false);
+		}
 	}
 
 	public void SetParameters(bool IsWin, ARMY_SIDE As, GameDifficulty Diff, int nMonths)

@@ -4658,7 +4658,7 @@ public class MapSpec : MonoBehaviour
 
 	public void	OnTutoResume()
 	{
-		m_MapState = MapState.Map_Play;
+		m_MapState = MapState.Map_Pause;
 	}
 	
 	public void EnableMenuButton(bool bEnable)

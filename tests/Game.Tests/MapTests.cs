@@ -200,6 +200,7 @@ public class MapTests : GameTest
 	{
 		NewGame("SoloButton", QUIET);
 		Profile.LoadFile("tests/Game.Tests/Data/MapSave_End");
+		Profile.SouthDifficulty = GameDifficulty.GDiff_Hard;
 		Game.Save(true);
 		Start("Title", "press CloseButton", "press ContinueButton");
 		WaitFor("country Kentucky (6): North, army North big (12 inf, 6 cav, 4 art), highlighted");
@@ -209,6 +210,13 @@ public class MapTests : GameTest
 		Assert.True(Game.gameContext.m_EndInfo.bIsWin);
 		Run("press SkipButton");
 		Assert.Equal("Title", Application.loadedLevelName);
+
+		// Started again: the war is over, and its win against a strong South was kept.
+		Start("Title", "wait 3", "press CloseButton");
+		Assert.DoesNotContain("ContinueButton", Screen);
+		Run("press SuccessButton");
+		Assert.Contains("Wars won against a strong army: 1", Screen);
+		Assert.Contains("Wars won in a row against a strong army: 1", Screen);
 	}
 
 	[Fact]
@@ -414,7 +422,10 @@ public class MapTests : GameTest
 		WaitFor("country Maryland (8): North, army North standard (6 inf, 3 cav, 2 art), highlighted");
 		Run("press MenuButton", "press MenuHelp", "wait 1");
 		Assert.Contains("text HelpText: Tap one of your highlighted armies", Screen);
-		Run("press HelpOk", "press MenuResume", "wait 1");
+		// The help closed, the map stays paused under the menu.
+		Run("press HelpOk", "wait 1", MARYLAND, "wait 0.5", "tap 722 639", "wait 3");
+		Assert.Contains("country Maryland (8): North, army North standard (6 inf, 3 cav, 2 art)", Screen);
+		Run("press MenuResume", "wait 1");
 		Assert.Contains("button MenuButton [NORMAL]", Screen);
 		Assert.DoesNotContain("MenuResume", Screen);
 		Run("press SkipButton");
@@ -444,7 +455,7 @@ public class MapTests : GameTest
 		WaitFor("country Kansas (0): North, army North small (5 inf, 2 cav, 1 art) played");
 		Run("wait 1", "press MenuButton", "press MenuQuit", "press SuccessButton");
 		Assert.Contains("States captured: 1", Screen);
-		Assert.Contains("text StatText: The North: 0 armies lost, 0 forts taken, 0 trains robbed in this war / The South: 0 armies lost", Screen);
+		Assert.Contains("text StatText: The North: 0 armies lost, 0 fort fights won, 0 train fights won in this war / The South: 0 armies lost", Screen);
 	}
 
 	/// <summary>The line of show that begins with sStart: the first, or for bRight the last (the right army

@@ -33,9 +33,8 @@ public static partial class Scenes
 		att.m_arrowArray = new GameObject[4];
 		for (int i = 0; i < att.m_arrowArray.Length; i++)
 		{
-			GameObject arrow = att.m_arrowArray[i] = Child("Arrow" + i, row);
+			GameObject arrow = att.m_arrowArray[i] = Button<UIActionBtn>("ArrowButton" + i, row, null, null, null).gameObject;
 			arrow.transform.localPosition = new Vector3(0f, 300f, 0f);
-			Button<UIActionBtn>("ArrowButton" + i, arrow.transform, null, null, null);
 			Text("ArrowKey" + i, arrow.transform);
 		}
 

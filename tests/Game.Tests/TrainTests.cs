@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -68,7 +69,7 @@ public class TrainTests : GameTest
 		Assert.Equal("TrainAttack", Application.loadedLevelName);
 		Assert.Equal(ARMY_SIDE.AS_North, Game.gameContext.m_TrainInfo.AttackerSide);
 		Assert.Contains("attacker hearts 3, bullets 5", Screen);
-		Assert.Contains("arrow Arrow0 at x ", Screen);
+		Assert.Contains("arrow ArrowButton0 at x ", Screen);
 	}
 
 	[Fact]
@@ -120,12 +121,18 @@ public class TrainTests : GameTest
 		Assert.Matches(@"enemy \d+ on wagon \d+ (window|roof) \d+: (roof )?jump", Screen);
 		Run("wait 0.5");
 		Assert.Contains("launched 1", Screen);
+		// The ready enemy nearest to the arrow goes.
+		string sBefore = Screen;
+		int nArrowX = int.Parse(Regex.Match(sBefore, @"arrow ArrowButton1 at x (-?\d+)").Groups[1].Value);
+		string sNearest = Regex.Matches(sBefore, @"enemy (\d+) on [^:]+: (roof )?(idle|watch) at (-?\d+)")
+			.OrderBy(m => Mathf.Abs(int.Parse(m.Groups[4].Value) - nArrowX)).First().Groups[1].Value;
 		Run("press ArrowButton1");
 		Assert.Contains("launched 2", Screen);
+		Assert.Matches(@"enemy " + sNearest + @" on [^:]+: (roof )?jump", Screen);
 
 		// Two humans: the attacker has the mouse, the defender the keys that the arrows show.
 		StartTrain(3, ControllerMode.Ctrl_P1, ControllerMode.Ctrl_P2);
-		string sKey = Regex.Match(Screen, @"arrow Arrow0 at x \d+, key (\w+)").Groups[1].Value;
+		string sKey = Regex.Match(Screen, @"arrow ArrowButton0 at x \d+, key (\w+)").Groups[1].Value;
 		Assert.NotEqual(string.Empty, sKey);
 		Run("key " + (sKey.StartsWith("fire") ? "Fire" + sKey.Substring(4) : char.ToUpper(sKey[0]) + sKey.Substring(1) + "Arrow") + " 1");
 		Assert.Contains("launched 1", Screen);
@@ -135,7 +142,7 @@ public class TrainTests : GameTest
 	public void TheComputerDefenderLaunchesByItself()
 	{
 		StartTrain(3, ControllerMode.Ctrl_P1, ControllerMode.Ctrl_IA);
-		Assert.DoesNotContain("arrow Arrow0", Screen);
+		Assert.DoesNotContain("arrow ArrowButton0", Screen);
 		Run("wait 6");
 		Assert.DoesNotContain("launched 0", Screen);
 	}

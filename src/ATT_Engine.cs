@@ -541,6 +541,29 @@ public class ATT_Engine : Engine
 	}
 
 	/// <summary>
+	/// The start shows the train's help page when the help option is on for the train.
+	/// </summary>
+	protected override bool IsHelp()
+	{
+		return GameSingleton.Instance.GetMapInfo().IsHelpShow(SceneFrom.From_Train);
+	}
+
+	/// <summary>
+	/// The pause button opens the menu; at the start, the help page, whose close goes on to play.
+	/// </summary>
+	protected override void ShowHelp(bool bQuitEnable)
+	{
+		if (bQuitEnable)
+		{
+			ShowMenu(true);
+		}
+		else
+		{
+			GameSingleton.Instance.ShowHelp(true, SceneFrom.From_Train, OnResume, false);
+		}
+	}
+
+	/// <summary>
 	/// The menu's help: the train's help page, whose close resumes the game.
 	/// </summary>
 	public override void ShowTuto(bool bByMenuPopup, int nPlayerChar, ARMY_SIDE side)

@@ -306,7 +306,7 @@ public class MapTests : GameTest
 
 		Resume(ARMY_SIDE.AS_South, 0, "SoloButton", "press SouthControlHuman", "press AdvancedButton", "press AutomaticOff", "press ValidateButton");
 		WaitFor("text Transition: An enemy army ambushes the train of The South!");
-		WaitFor("train: playing, the human defends");
+		WaitFor("train: starting, the human defends");
 		Assert.Equal("TrainAttack", Application.loadedLevelName);
 	}
 

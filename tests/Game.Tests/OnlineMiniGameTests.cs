@@ -73,9 +73,11 @@ public class OnlineMiniGameTests : OnlineTest
 		File.WriteAllText(Path.Combine(m_sUserData, "PlayerPrefs.txt"), "FreemiumVersion=0\n");
 		File.WriteAllText(Path.Combine(m_sUserData, "peer", "PlayerPrefs.txt"), "FreemiumVersion=0\n");
 		string[] launches = Enumerable.Repeat(new[] { "press ArrowButton0", "press ArrowButton2", "wait 1" }, 30).SelectMany(c => c).ToArray();
-		HostFromSave(ARMY_SIDE.AS_South, new[] { "wait 90 -- TrainAttack", "wait 2", "show" }.Concat(launches)
+		HostFromSave(ARMY_SIDE.AS_South, new[] { "wait 90 -- TrainAttack", "wait 20 HelpOk [NORMAL]", "press HelpOk", "wait 2", "show" }.Concat(launches)
 			.Concat(new[] { "wait 60 InfoYes [NORMAL]", "show", "press InfoYes", "wait 30 -- Map", "wait 5", "show", "quit" }).ToArray());
 		WaitFor("-- TrainAttack");
+		WaitFor("HelpOk [NORMAL]");
+		Run("press HelpOk");
 		// The attacker shoots whatever launched enemy he can hit until the train is robbed or his hearts are out.
 		for (int i = 0; i < 1800 && !Regex.IsMatch(Screen, "train: (win|lose)"); i++)
 		{

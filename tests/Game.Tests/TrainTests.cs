@@ -30,8 +30,8 @@ public class TrainTests : GameTest
 		return sTap;
 	}
 
-	/// <summary>The train scene started alone: the North attacks; the human plays the sides that
-	/// the map says.</summary>
+	/// <summary>The train scene started alone, past its help: the North attacks; the human plays
+	/// the sides that the map says.</summary>
 	private void StartTrain(int nSeed, ControllerMode north, ControllerMode south)
 	{
 		Random.seed = nSeed;
@@ -40,7 +40,7 @@ public class TrainTests : GameTest
 		Profile.SouthCtrl = south;
 		Game.gameContext.m_TrainInfo.AttackerSide = ARMY_SIDE.AS_North;
 		Application.LoadLevel("TrainAttack");
-		Run("wait 0.2");
+		Run("wait 0.2", "press HelpOk");
 		Assert.Contains("train: playing", Screen);
 	}
 
@@ -59,7 +59,22 @@ public class TrainTests : GameTest
 		Game.Save(true);
 		Start("Title", "press CloseButton", "press ContinueButton");
 		WaitFor("text Transition: An enemy army ambushes the train of The South!", 0.1f);
-		WaitFor("train: playing, the human defends", 0.1f);
+		WaitFor("train: starting, the human defends", 0.1f);
+		Run("press HelpOk");
+		Assert.Contains("train: playing, the human defends", Screen);
+	}
+
+	[Fact]
+	public void TheTrainStartsWithItsHelpWhenTheHelpIsOnAndItsOkStartsPlay()
+	{
+		Start("Title", "wait 3");
+		Assert.True(Profile.IsHelpShow(SceneFrom.From_Train));
+		Application.LoadLevel("TrainAttack");
+		Run("wait 0.2");
+		Assert.Contains("train: starting", Screen);
+		Assert.Contains("text HelpText: Ride past the whole train to rob it", Screen);
+		Run("press HelpOk");
+		Assert.Contains("train: playing", Screen);
 	}
 
 	[Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -29,8 +30,8 @@ public class TrainTests : GameTest
 		return sTap;
 	}
 
-	/// <summary>The train scene started alone: the North attacks; the human plays the sides that
-	/// the map says.</summary>
+	/// <summary>The train scene started alone, past its help: the North attacks; the human plays
+	/// the sides that the map says.</summary>
 	private void StartTrain(int nSeed, ControllerMode north, ControllerMode south)
 	{
 		Random.seed = nSeed;
@@ -39,7 +40,7 @@ public class TrainTests : GameTest
 		Profile.SouthCtrl = south;
 		Game.gameContext.m_TrainInfo.AttackerSide = ARMY_SIDE.AS_North;
 		Application.LoadLevel("TrainAttack");
-		Run("wait 0.2");
+		Run("wait 0.2", "press HelpOk");
 		Assert.Contains("train: playing", Screen);
 	}
 
@@ -58,7 +59,22 @@ public class TrainTests : GameTest
 		Game.Save(true);
 		Start("Title", "press CloseButton", "press ContinueButton");
 		WaitFor("text Transition: An enemy army ambushes the train of The South!", 0.1f);
-		WaitFor("train: playing, the human defends", 0.1f);
+		WaitFor("train: starting, the human defends", 0.1f);
+		Run("press HelpOk");
+		Assert.Contains("train: playing, the human defends", Screen);
+	}
+
+	[Fact]
+	public void TheTrainStartsWithItsHelpWhenTheHelpIsOnAndItsOkStartsPlay()
+	{
+		Start("Title", "wait 3");
+		Assert.True(Profile.IsHelpShow(SceneFrom.From_Train));
+		Application.LoadLevel("TrainAttack");
+		Run("wait 0.2");
+		Assert.Contains("train: starting", Screen);
+		Assert.Contains("text HelpText: Ride past the whole train to rob it", Screen);
+		Run("press HelpOk");
+		Assert.Contains("train: playing", Screen);
 	}
 
 	[Fact]
@@ -68,7 +84,7 @@ public class TrainTests : GameTest
 		Assert.Equal("TrainAttack", Application.loadedLevelName);
 		Assert.Equal(ARMY_SIDE.AS_North, Game.gameContext.m_TrainInfo.AttackerSide);
 		Assert.Contains("attacker hearts 3, bullets 5", Screen);
-		Assert.Contains("arrow Arrow0 at x ", Screen);
+		Assert.Contains("arrow ArrowButton0 at x ", Screen);
 	}
 
 	[Fact]
@@ -120,12 +136,18 @@ public class TrainTests : GameTest
 		Assert.Matches(@"enemy \d+ on wagon \d+ (window|roof) \d+: (roof )?jump", Screen);
 		Run("wait 0.5");
 		Assert.Contains("launched 1", Screen);
+		// The ready enemy nearest to the arrow goes.
+		string sBefore = Screen;
+		int nArrowX = int.Parse(Regex.Match(sBefore, @"arrow ArrowButton1 at x (-?\d+)").Groups[1].Value);
+		string sNearest = Regex.Matches(sBefore, @"enemy (\d+) on [^:]+: (roof )?(idle|watch) at (-?\d+)")
+			.OrderBy(m => Mathf.Abs(int.Parse(m.Groups[4].Value) - nArrowX)).First().Groups[1].Value;
 		Run("press ArrowButton1");
 		Assert.Contains("launched 2", Screen);
+		Assert.Matches(@"enemy " + sNearest + @" on [^:]+: (roof )?jump", Screen);
 
 		// Two humans: the attacker has the mouse, the defender the keys that the arrows show.
 		StartTrain(3, ControllerMode.Ctrl_P1, ControllerMode.Ctrl_P2);
-		string sKey = Regex.Match(Screen, @"arrow Arrow0 at x \d+, key (\w+)").Groups[1].Value;
+		string sKey = Regex.Match(Screen, @"arrow ArrowButton0 at x \d+, key (\w+)").Groups[1].Value;
 		Assert.NotEqual(string.Empty, sKey);
 		Run("key " + (sKey.StartsWith("fire") ? "Fire" + sKey.Substring(4) : char.ToUpper(sKey[0]) + sKey.Substring(1) + "Arrow") + " 1");
 		Assert.Contains("launched 1", Screen);
@@ -135,7 +157,7 @@ public class TrainTests : GameTest
 	public void TheComputerDefenderLaunchesByItself()
 	{
 		StartTrain(3, ControllerMode.Ctrl_P1, ControllerMode.Ctrl_IA);
-		Assert.DoesNotContain("arrow Arrow0", Screen);
+		Assert.DoesNotContain("arrow ArrowButton0", Screen);
 		Run("wait 6");
 		Assert.DoesNotContain("launched 0", Screen);
 	}

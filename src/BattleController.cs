@@ -56,7 +56,10 @@ public abstract class BattleController
 	/// the target's GetZoneOfFire); pt then gets the point aimed at: the nearest such unit's centre,
 	/// within range, at the height of the shot, its x moved by the gap from the muzzle in line to
 	/// the regiment's point of fire (GetPointOfFire), which Artillery.ComputeFire measures from.
-	/// No target, no line of fire.
+	/// The artillery's aim, in line or not (the computer goes on with a shot begun), stays two
+	/// frames of its gauge inside the range: the gauge (Artillery.Fire) wraps a frame short of full,
+	/// and ComputeFire releases only once past the aim's share of the range. No target, no line of
+	/// fire.
 	/// </summary>
 	public bool IsInLineOfFire(Regiment pRegiment, Regiment pTarget, BATTLE_SIDE bSide, ref Vector2 pt)
 	{
@@ -85,6 +88,13 @@ public abstract class BattleController
 					}
 				}
 			}
+		}
+		Artillery pGuns = pRegiment as Artillery;
+		if (pGuns != null)
+		{
+			float fReach = aFire[0].width * (1.0f - 2.0f * Time.deltaTime / pGuns.CANON_JAUGE_TIME);
+			float fFireX = pRegiment.GetPointOfFire().x;
+			pt.x = Mathf.Clamp(pt.x, fFireX - fReach, fFireX + fReach);
 		}
 		return bFound;
 	}

@@ -524,6 +524,20 @@ public class MapTests : GameTest
 		Assert.False(army.RegenerateRegiment(nId, UNIT_TYPE.UType_Infantry));
 	}
 
+	[Theory]
+	[InlineData(12)]
+	[InlineData(1)]
+	public void TheEasierComputersGunsFireTheirLastCannonballAtARiderAtTheEndOfTheirReach(int nSeed)
+	{
+		// The North idle, the guns end on a rider in their line whose middle lies past their reach
+		// (12), or just out of their line once the rider beside him fell while they aimed (1): they
+		// still fire, as far as their gauge goes.
+		ToBattle(nSeed, "press SouthEasier");
+		for (int i = 0; i < 60 && !Line("hud right", true).Contains("cannonballs 0"); i++)
+			Run("wait 1");
+		Assert.Contains("cannonballs 0", Line("hud right", true));
+	}
+
 	[Fact]
 	public void TheArtilleryFiresItsAmmunitionThenRetires()
 	{

@@ -90,7 +90,7 @@ public abstract class BattleController
 			}
 		}
 		Artillery pGuns = pRegiment as Artillery;
-		if (pGuns != null)
+		if (pGuns != null && aFire.Length > 0)
 		{
 			float fReach = aFire[0].width * (1.0f - 2.0f * Time.deltaTime / pGuns.CANON_JAUGE_TIME);
 			float fFireX = pRegiment.GetPointOfFire().x;

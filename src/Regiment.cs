@@ -615,7 +615,8 @@ public abstract class Regiment
 
 	/// <summary>
 	/// Walks so that the units' centre comes to the point, along the directions the regiment may
-	/// take (m_nMoveMask: the artillery only shifts up and down, the cavalry never goes back).
+	/// take (m_nMoveMask: the artillery only shifts up and down, the cavalry never goes back from
+	/// where its riders stand, which a charge's drift may have left behind its place).
 	/// Charge sets a charge; otherwise a charge goes on. bForce takes the order even while halted.
 	/// </summary>
 	public void SetUnitTargetPosition(Vector2 vMoveTarget, bool bForce, ChargeModif charge)
@@ -624,8 +625,9 @@ public abstract class Regiment
 			return;
 
 		Vector2 vPlace = vMoveTarget - GetLivingSlotMean();
-		if (((m_nMoveMask & 1) == 0 && vPlace.x > m_vPosition.x) || ((m_nMoveMask & 2) == 0 && vPlace.x < m_vPosition.x))
-			vPlace.x = m_vPosition.x;
+		float fStandX = ((m_nMoveMask & 3) == 0) ? m_vPosition.x : ComputeRegCenter().x - GetLivingSlotMean().x;
+		if (((m_nMoveMask & 1) == 0 && vPlace.x > fStandX) || ((m_nMoveMask & 2) == 0 && vPlace.x < fStandX))
+			vPlace.x = fStandX;
 		if (((m_nMoveMask & 4) == 0 && vPlace.y > m_vPosition.y) || ((m_nMoveMask & 8) == 0 && vPlace.y < m_vPosition.y))
 			vPlace.y = m_vPosition.y;
 		m_vPosition.x = vPlace.x;

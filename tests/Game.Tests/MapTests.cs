@@ -502,13 +502,16 @@ public class MapTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("press SouthEasier")]
-	[InlineData("press SouthHarder")]
-	[InlineData("wait 0")]
-	public void TheComputerFightsTheBattleToTheEndAtEachDifficultyAndTheMapTakesTheSurvivors(string sDifficulty)
+	[InlineData(5, "press SouthEasier")]
+	[InlineData(5, "press SouthHarder")]
+	[InlineData(5, "wait 0")]
+	[InlineData(12, "press SouthEasier")]
+	public void TheComputerFightsTheBattleToTheEndAtEachDifficultyAndTheMapTakesTheSurvivors(int nSeed, string sDifficulty)
 	{
-		ToBattle(5, sDifficulty);
-		// The player gives no order: the computer crosses the river by the bridge and destroys the North.
+		ToBattle(nSeed, sDifficulty);
+		// The player gives no order: the computer crosses the river by the bridge and destroys the North
+		// (12: the easier one's cavalry, once its guns are out; its charge carries its place on while
+		// its riders wait at the river, yet it rides at the North from where they stand).
 		WaitFor("text Transition: The North lose the battle!");
 		Assert.Equal(BattleResult.BR_Att_Defeat, Game.gameContext.m_BattleInfo.Br);
 		WaitFor("country Kentucky (6): North; tap");

@@ -108,7 +108,7 @@ public class Army
         }
         // On low resolution the ammunition counter is shrunk to 90% and moved to y = -25 so it
         // still fits the screen.
-        if(bResolutionFix && m_Hud.CannonAmmunition != null)
+        if(bResolutionFix && m_Hud != null && m_Hud.CannonAmmunition != null)
         {
             m_Hud.CannonAmmunition.transform.localScale = new Vector3(0.9f,0.9f,0.9f);
             Vector3 pos = m_Hud.CannonAmmunition.transform.localPosition;

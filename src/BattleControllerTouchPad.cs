@@ -238,7 +238,8 @@ public class BattleControllerTouchPad : BattleController
         nArmySelect = armySelection.Length > 0 ? armySelection[0] : -1;
 
 
-        UNIT_TYPE targetType = pArmy.GetRegimentById(nCurrentRegiment).GetTargetRegType();
+        Regiment pCurrentReg = pArmy.GetRegimentById(nCurrentRegiment);
+        UNIT_TYPE targetType = (pCurrentReg != null) ? pCurrentReg.GetTargetRegType() : UNIT_TYPE.UType_Count;
         if(targetType != UNIT_TYPE.UType_Count)
         {
             int nTacticalRegimentTarget = pOpponent.GetRegimentID(targetType);

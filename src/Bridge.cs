@@ -231,9 +231,9 @@ public class Bridge : MonoBehaviour
         public bool
 	IsInBridgeGate(Vector2 vPos, ref RiverSide rSide)
         {
-                // The band check uses only the left gate's Y, so both gates are assumed level; any
-                // broken state but BRI_BROKEN still lets gates be crossed.
-                if (m_Gate != null && GetState() != BRIDGE_State.BRI_BROKEN &&
+                // The band check uses only the left gate's Y, so both gates are assumed level; a
+                // broken bridge (either broken state) lets no gate be crossed.
+                if (m_Gate != null && GetState() == BRIDGE_State.BRI_NORMAL &&
                         vPos.y >= m_Gate.GateLeft.y - m_Gate.fDistance &&
                         vPos.y <= m_Gate.GateLeft.y + m_Gate.fDistance)
                 {

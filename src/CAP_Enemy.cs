@@ -116,7 +116,7 @@ public class CAP_Enemy : Enemy
 				Appear( false ) ;
 			if(bForceAnim) m_sprites.StopAnim () ;
 			m_sprites.PlayAnim("Idle");
-			SendClientAction(CapEnemyAction.Idle, false);
+			SendClientAction(CapEnemyAction.Idle, bForceAnim);
 			return true;
 		}
 	}

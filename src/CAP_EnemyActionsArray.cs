@@ -164,8 +164,8 @@ public class CAP_EnemyActionsArray : EnemyActionsArray {
 		  // Assign a new hiding place to shifted enemies
 		  for(int k=0; k< m_nEnemyCount; k++) {
 		     CAP_Enemy enemy = m_actionArray[k].m_enemy;
-		     // All queued enemies (rank above 0) move, not only the hit one's neighbours.
-		     if(i!=k && enemy.m_nRankInPlace>0) {
+		     // The enemies queued behind the hit one (its place, rank above 0) move.
+		     if(i!=k && enemy.GetNumHidingPlace()==nHPSieIndex && enemy.m_nRankInPlace>0) {
 			enemy.ChangePlace(hpSie, nHPSieIndexSie);  // set local place
 
 			if (cap_engine.m_NetBehavior!=NetworkBehavior.None)

@@ -1061,7 +1061,7 @@ public abstract class Regiment
 			foreach (Bridge candidate in map.m_BridgeArray)
 			{
 				float fGap = Mathf.Abs(candidate.GetGatePos(GATE_TYPE.GateLeft).y - vFromLeg.y);
-				if (candidate.GetGateDistance() > 0.0f && candidate.GetState() != BRIDGE_State.BRI_BROKEN && (bridge == null || fGap < fBest))
+				if (candidate.GetGateDistance() > 0.0f && candidate.GetState() == BRIDGE_State.BRI_NORMAL && (bridge == null || fGap < fBest))
 				{
 					bridge = candidate;
 					fBest = fGap;

@@ -64,7 +64,10 @@ public class BattleTests : GameTest
 		Assert.Equal(134f, vPos.y);
 
 		// A cannonball from x -300 that lands in the middle of the bridge breaks it; a second one
-		// breaks it down, and the middle of the river has no deck left.
+		// breaks it down, and the middle of the river has no deck left. A broken bridge's gates
+		// let nobody in, once broken or twice.
+		RiverSide side = RiverSide.RS_Left;
+		Assert.True(field.m_BridgeArray[0].IsInBridgeGate(field.m_BridgeArray[0].GetGatePos(GATE_TYPE.GateLeft), ref side));
 		ShotContainer shots = new ShotContainer();
 		for (int nShot = 1; nShot <= 2; nShot++)
 		{
@@ -75,6 +78,7 @@ public class BattleTests : GameTest
 			shots.DestroyEndedShots();
 			Assert.Empty(shots.m_ShotList);
 			Assert.Equal(nShot == 1 ? BRIDGE_State.BRI_BROKEN : BRIDGE_State.BRI_BROKEN2, field.m_BridgeArray[0].GetState());
+			Assert.False(field.m_BridgeArray[0].IsInBridgeGate(field.m_BridgeArray[0].GetGatePos(GATE_TYPE.GateLeft), ref side));
 		}
 		Assert.Equal(BRIDGE_State.BRI_NORMAL, field.m_BridgeArray[1].GetState());
 		vPos = new Vector2(30f, 150f);

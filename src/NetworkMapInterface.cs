@@ -703,7 +703,8 @@ public class NetworkMapInterface : NetworkInterface
 	}
 
 	/// <summary>
-	/// The gold and stock (bit i: list row i) of the side on turn, and the client's shop opens.
+	/// The gold and stock (bit i: the item of ShopItemList value i) of the side on turn, and the
+	/// client's shop opens.
 	/// </summary>
 	public void TellClientMoney(int nMoney, ARMY_SIDE TurnSide, int nMask)
 	{

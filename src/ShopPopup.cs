@@ -90,8 +90,8 @@ public class ShopPopup : MonoBehaviour
 	}
 
 	/// <summary>
-	/// nStockMask -1 means read stock from the game state; otherwise bit i tells whether list row i
-	/// is in stock.
+	/// nStockMask -1 means read stock from the game state; otherwise bit i tells whether the item of
+	/// ShopItemList value i is in stock.
 	/// </summary>
 	public void ShowHide(bool bIsShow, bool bIsInit, bool bIsMe, int nMoney, ARMY_SIDE As, int nStockMask)
 	{
@@ -310,7 +310,7 @@ public class ShopPopup : MonoBehaviour
 						}
 						else
 						{
-							bIsInStock = (nStockMask & (1 << i)) != 0;
+							bIsInStock = (nStockMask & (1 << (int)e_ShopType)) != 0;
 						}
 						m_ShopItemArray[i].CheckEnable(nMoney, bIsInStock, !m_bIsMeTheOwner);
 						m_ShopItemArray[i].UpdateForArmy(As);
@@ -337,10 +337,8 @@ public class ShopPopup : MonoBehaviour
 
 	public void BuyItem(ShopItemList Si)
 	{
-		// Uses the item type as a row index, which only lines up when no earlier bonus was
-		// filtered out by weather.
-		int nIndex = (int)Si;
-		if(nIndex < m_ShopItemArray.Length)
+		int nIndex = GetItemIndex(Si);
+		if(nIndex != -1)
 		{
 			m_ShopItemArray[nIndex].BuyItem();
 		}
@@ -348,8 +346,8 @@ public class ShopPopup : MonoBehaviour
 
 	public bool IsItemBlinking(ShopItemList Si)
 	{
-		int nIndex = (int)Si;
-		if(nIndex < m_ShopItemArray.Length)
+		int nIndex = GetItemIndex(Si);
+		if(nIndex != -1)
 		{
 			return m_ShopItemArray[nIndex].IsBlinking();
 		}
@@ -357,11 +355,18 @@ public class ShopPopup : MonoBehaviour
 	}
 	public void SetItemBlinking(ShopItemList Si)
 	{
-		int nIndex = (int)Si;
-		if(nIndex < m_ShopItemArray.Length)
+		int nIndex = GetItemIndex(Si);
+		if(nIndex != -1)
 		{
 			m_ShopItemArray[nIndex].SetBlinking();
 		}
+	}
+
+	// The row of the item of that type, -1 if the map's weather left it out: a row left out moves
+	// the later items up.
+	private int GetItemIndex(ShopItemList Si)
+	{
+		return Array.FindIndex(m_ShopItemArray, item => item != null && item.GetItemType() == Si);
 	}
 
 	public void SetArmyGoldPopup(ArmyGoldPopup pop)

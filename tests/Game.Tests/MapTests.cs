@@ -397,6 +397,13 @@ public class MapTests : GameTest
 		Profile.AddBonus(ARMY_SIDE.AS_North, ShopItemList.SI_IndianProtect, 1);
 		WaitFor("text InfoText: Attacking trains is part of the full game.");
 		Run("press InfoNo");
+		// The storms off leave the umbrella out of the shop: the protection bought online blinks in the fifth row.
+		Map.GetShopPopup().SetItemBlinking(ShopItemList.SI_IndianProtect);
+		Assert.True(Map.GetShopPopup().IsItemBlinking(ShopItemList.SI_IndianProtect));
+		// The server's stock for the client's shop (bit i: item i): the umbrella left, the protection held.
+		Map.GetShopPopup().ShowHide(true, true, true, 20, ARMY_SIDE.AS_North, 0x1F);
+		Assert.Contains("button ShopBuy(Clone)#4 [DISABLED]", Screen);
+		Map.GetShopPopup().ShowHide(false, true, true, 20, ARMY_SIDE.AS_North);
 		WaitFor("country Virginia (11): South, army South standard (6 inf, 3 cav, 2 art), station, highlighted");
 		Run("press SkipButton");
 		WaitFor("text Transition: Indian warriors attack an army!");

@@ -43,6 +43,7 @@ public class ShopItem : MonoBehaviour
 	private ShopItemList m_ItemType;
 
 	private UIButton.CONTROL_STATE m_WaitingControlState;
+	private UIButton.CONTROL_STATE m_WaitingHelpState;
 	private bool m_bIsControlWait = false;
 	private UIScrollList m_ScrollList;
 
@@ -54,7 +55,7 @@ public class ShopItem : MonoBehaviour
 
 	/// <summary>
 	/// Child prefabs are instantiated here, so values set before Start are queued (m_nWaitingAnim,
-	/// m_WaitingControlState) and applied in Update.
+	/// m_WaitingControlState, m_WaitingHelpState) and applied in Update.
 	/// </summary>
 	void Start()
 	{
@@ -239,6 +240,10 @@ public class ShopItem : MonoBehaviour
 		if(m_bIsControlWait && m_BtnShop != null)
 		{
 			m_BtnShop.SetControlState(m_WaitingControlState);
+			if(m_BtnHelp != null)
+			{
+				m_BtnHelp.SetControlState(m_WaitingHelpState);
+			}
 			m_bIsControlWait = false;
 		}
 	}
@@ -471,6 +476,7 @@ public class ShopItem : MonoBehaviour
 		else
 		{
 			m_WaitingControlState = bIsEnable?UIButton.CONTROL_STATE.NORMAL:UIButton.CONTROL_STATE.DISABLED;
+			m_WaitingHelpState = bForceDisable?UIButton.CONTROL_STATE.DISABLED:UIButton.CONTROL_STATE.NORMAL;
 			m_bIsControlWait = true;
 		}
 

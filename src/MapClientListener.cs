@@ -88,8 +88,8 @@ public class MapClientListener : MonoBehaviour
 		if (GameSingleton.Instance.m_bIsOnlineGame == false)
 			return;
 
-		// OthersBuffered keeps the call in the buffer, so peers that join later also receive it.
-		networkView.RPC("SendPressAndPosRPC",RPCMode.OthersBuffered, bPress, (Vector3)vPos);
+		// Sent to the server alone and not buffered: a press is over once the server has read it.
+		networkView.RPC("SendPressAndPosRPC",RPCMode.Server, bPress, (Vector3)vPos);
 	}	
 	
 	// Server side only
@@ -116,7 +116,7 @@ public class MapClientListener : MonoBehaviour
 		if (GameSingleton.Instance.m_bIsOnlineGame == false)
 			return;
 
-		networkView.RPC("SendPinchValueRPC",RPCMode.OthersBuffered, (Vector3)vMove,fZoom);
+		networkView.RPC("SendPinchValueRPC",RPCMode.Server, (Vector3)vMove,fZoom);
 	}	
 	
 	[RPC]

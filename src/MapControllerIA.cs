@@ -183,7 +183,7 @@ public class MapControllerIA : MapController
 			
 			if (bSelectMin)
 			{
-				if ((nCurrentLength < nPathLength) || (nPosToConsider == -1))
+				if ((nCurrentLength != -1 && (nCurrentLength < nPathLength || nPathLength == -1)) || (nPosToConsider == -1))
 				{
 					nPathLength = nCurrentLength;
 					nPosToConsider = i;

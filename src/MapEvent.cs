@@ -133,10 +133,10 @@ public class MapInfo : ISerializable
     }
 
     // MapInfo serialization methods
-    public MapInfo(SerializationInfo info, StreamingContext ctxt)
+    public MapInfo(SerializationInfo info, StreamingContext ctxt) : this()
     {
-        // Any missing key stops reading at that point. The fields that follow keep their default
-        // values and no error is raised.
+        // Any missing key stops reading at that point. The fields that follow keep the values of a
+        // new map and no error is raised.
         try
         {
             ArmyArray           = (ArmyInfo[]) info.GetValue("ArmyArray",           typeof(ArmyInfo[]));

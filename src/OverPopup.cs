@@ -87,14 +87,15 @@ public class OverPopup : MonoBehaviour {
 			}
 			else if(Time.time - m_fShowStartTime > m_fShowTime){
 				// In hint mode it hides m_fShowTime after the last UpdateLastTime, for example 0.2
-				// s after the last call.
+				// s after the last call, then shows a notice that was queued behind the hint.
 				ShowHide(false);
+				UpdateWaitingList();
 			}
 		}
 	}
 
 	/// <summary>
-	/// Notices are shown oldest first, one per finished slide-out.
+	/// Notices are shown oldest first, one per finished slide-out or hidden hint.
 	/// </summary>
 	public void UpdateWaitingList(){
 		if(m_WaitingAch.Count > 0){

@@ -98,6 +98,7 @@ public class ScenePlayer : MonoBehaviour
 			m_SoundArray[ nSndId ] != null && m_AudioSource[ nChannel ] != null ) {
 			
 			m_AudioSource[ nChannel ].clip = m_SoundArray[ nSndId ];
+			m_AudioSource[ nChannel ].volume = GameSingleton.Instance.saveData.m_OptionsInfo.fSfxVolume;
 			m_AudioSource[ nChannel ].loop = bLoop;
 			m_AudioSource[ nChannel ].Play();
 			return nChannel;

@@ -225,14 +225,16 @@ public class Tools
 		}
 		
 		// Result is the midpoint of the part of [v1, v2] inside the rectangle, with y taken back
-		// onto the segment's line. Example: crossings at x = 2 and x = 6 give x = 4.
+		// onto the segment's line (for a vertical segment, the midpoint's y). Example: crossings
+		// at x = 2 and x = 6 give x = 4.
 		if (nNbInter == 2)
 		{
 			Debug.Log(" ComputeCollsionPoint : "+uRect+" ## "+v1+" ## "+v2);
 			Debug.Log(" Intersect Points : "+vInterTab[0]+" ## "+vInterTab[1]);
 			
 			vCollPoint.x = (vInterTab[0].x + vInterTab[1].x ) / 2.0f;
-			computeYwithX(v1, v2, vCollPoint.x, ref vCollPoint.y);
+			if (!computeYwithX(v1, v2, vCollPoint.x, ref vCollPoint.y))
+				vCollPoint.y = (vInterTab[0].y + vInterTab[1].y ) / 2.0f;
 		}
 		else if (nNbInter == 1)
 		{
@@ -242,7 +244,8 @@ public class Tools
 			vInterTab[1] = uRect.Contains(v1) ? v1 : v2;
 			
 			vCollPoint.x = (vInterTab[0].x + vInterTab[1].x ) / 2.0f;
-			computeYwithX(v1, v2, vCollPoint.x, ref vCollPoint.y);
+			if (!computeYwithX(v1, v2, vCollPoint.x, ref vCollPoint.y))
+				vCollPoint.y = (vInterTab[0].y + vInterTab[1].y ) / 2.0f;
 		}
 		// With no crossing the result is (0,0), not v2.
 		return vCollPoint;
@@ -365,9 +368,9 @@ public class Tools
 	{
 		if (xr.Read())
 		{
-			// Reads the element's text node. float.Parse uses the current culture, and bad text
-			// throws rather than returning 0.
-			return float.Parse(xr.Value);
+			// Reads the element's text node in the invariant culture, as the writer writes it; bad
+			// text throws rather than returning 0.
+			return float.Parse(xr.Value, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		
 		return 0.0f;
@@ -475,7 +478,7 @@ public class Tools
 	{
 		try
 		{
-			float fValue = float.Parse(xr.GetAttribute(sName));
+			float fValue = float.Parse(xr.GetAttribute(sName), System.Globalization.CultureInfo.InvariantCulture);
 			return fValue;
 		}
 		catch (System.ArgumentNullException)
@@ -794,7 +797,7 @@ public class Tools
 		WWW download = new WWW(path);
 		yield return download;
 
-		if(download != null) {
+		if(string.IsNullOrEmpty(download.error)) {
 			download.LoadImageIntoTexture(texture);
 			pSprite.gameObject.renderer.material.mainTexture = texture;
 			pSprite.SetUVs(new Rect(0, 0, 1, 1));
@@ -841,6 +844,7 @@ public class Tools
 		// packed inside an Android package.
 		while (!reader.isDone) {}
 		bResult = reader.bytes;
+		reader.Dispose();
 		
 		return bResult;
 	}

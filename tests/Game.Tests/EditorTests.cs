@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -68,10 +69,17 @@ public class EditorTests : GameTest
 		Start("MapEditor", "wait 0.5");
 		string sRoot = Path.GetFullPath(Application.dataPath + "/..");
 		Editor.sMapSaveName = Path.GetRelativePath(sRoot, Path.Combine(m_sUserData, "Board")).Replace('\\', '/');
+		Board.GetCountry(2).m_Infos.m_vPivot.x = 10.5f;
 		Run(ILLINOIS, "wait 0.1", "press Voisins", "wait 0.1", PENNSYLVANIA, "wait 0.1", "press Fini", "wait 0.1", "press Position", "wait 0.1", "key LeftArrow", "key W");
 
+		// Read where the decimal separator is the comma, the board (Ohio's half-unit pivot too) is as it was written.
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
 		MapBoard loaded = ((GameObject)Object.Instantiate(Resources.Load(Scenes.BOARD_PREFAB))).GetComponent<MapBoard>();
-		loaded.Init(Editor.sMapSaveName);
+		try { loaded.Init(Editor.sMapSaveName); }
+		finally { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
 		Assert.Equal(Board.m_CountryList.Count, loaded.m_CountryList.Count);
 		for (int i = 0; i < Board.m_CountryList.Count; i++)
 		{

@@ -441,13 +441,14 @@ public class MNU_Settings : MNU_Common
 
 	/// <summary>
 	/// Validate keeps the current toggle values and refreshes the cache, so a later Cancel reverts
-	/// only to this point; it does not restore the back key handler.
+	/// only to this point; the back key goes back to leaving the settings, as after Cancel.
 	/// </summary>
 	private void OnValidateButton()
 	{
 		UpdateAdvancedSettings();
 		PlaySfx((int)SOUNDS.S_OK);
 		MoveToMainPanel();
+		GameSingleton.Instance.OnBackPressed = OnBackButton;
 	}
 	
 	private void MoveToAdvancedPanel()

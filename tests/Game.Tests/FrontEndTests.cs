@@ -74,6 +74,10 @@ public class FrontEndTests : GameTest
 		Run("press AdvancedButton", "press WeatherOff", "press TreasureOn", "press ValidateButton");
 		Assert.False(Profile.IsEnvironmentInfoEnable(MapEventInfo.Me_Weather));
 		Assert.True(Profile.IsEnvironmentInfoEnable(MapEventInfo.Me_treasure));
+		// After Validate, the back key leaves the settings as after Cancel.
+		Run("key Escape");
+		Assert.Equal("Title", Application.loadedLevelName);
+		Run("press SoloButton");
 
 		Run("press AdvancedButton", "press OnStartDateButton", "press DateHelp");
 		Assert.Equal(1, Game.gameContext.m_nStartDate);

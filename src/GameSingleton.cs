@@ -116,7 +116,7 @@ public class GameSingleton : MonoBehaviour
 						St.SetCamera();
 
 						Vector3 vScale = St.transform.localScale;
-						GameObject parentObj = St.transform.parent.gameObject;
+						GameObject parentObj = St.transform.parent != null ? St.transform.parent.gameObject : null;
 						// The parent of a small-font text that is an action button is enlarged by
 						// 1.2 on x and y. The font no longer matches after the swap, so this
 						// happens once per text.
@@ -845,6 +845,7 @@ public class GameSingleton : MonoBehaviour
 
 			m_MusicAudioSource.ignoreListenerVolume = true;
 			m_MusicAudioSource.Stop();
+			m_MusicAudioSource.clip = null;
 			m_MusicAudioSource.loop = true;
 			m_MusicAudioSource.volume = audioVol;
 			StartCoroutine(gameObject.GetComponent<GameSingleton>().LoadMusic(sName));
@@ -1554,6 +1555,8 @@ public class GameSingleton : MonoBehaviour
 			Debug.Log("### " + aOp.progress);
 			yield return null;
 		}
+		www.assetBundle.Unload(false);
+		www.Dispose();
 	}
 
 	public AvailableServer[] GetServerInfos(lw_NetworkManager.lwServerInfo[] array)

@@ -288,6 +288,11 @@ namespace UnityEngine
 		{
 			return new Object[0];
 		}
+
+		/// <summary>Nothing is held here to release.</summary>
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+		}
 	}
 
 	/// <summary>A download: file:// reads the file at once; any other address fails.</summary>

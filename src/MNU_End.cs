@@ -304,11 +304,11 @@ public class MNU_End : MonoBehaviour
 			
 			if( multiMode == MultiMode.Solo )
 			{
-				// Solo difficulty index: north uses 0 plus its difficulty, south uses 3 plus its
-				// difficulty, so each side has three slots assuming three difficulty values.
+				// Solo difficulty index: north uses 0, south 3, plus the opposing side's difficulty
+				// as for bIsHardGame, so each side has three slots assuming three difficulty values.
 				int suboffset = (winningSide == ARMY_SIDE.HISTORIC_ARMY) ? 0 : 3;
 				
-				suboffset += (int)((winningSide == ARMY_SIDE.HISTORIC_ARMY) ? mapInfo.NorthDifficulty : mapInfo.SouthDifficulty);
+				suboffset += (int)((winningSide == ARMY_SIDE.HISTORIC_ARMY) ? mapInfo.SouthDifficulty : mapInfo.NorthDifficulty);
 				
 				gs.AddAchievement(GameCenterAchievement.GC_DifficultyWon, suboffset);
 			}

@@ -463,12 +463,12 @@ public class MNU_Options : MNU_Common {
 
 		if (GameSingleton.Instance.IsFreeAdmit("str_free_optUna", GameSingleton.OnClosePopup ))
 		{
-			// Flips the mask of each of the six maps separately; 63 turns every help bit on. Maps
-			// whose masks differ stay different after the flip.
+			// Sets the mask of each of the six maps to the toggle's new state; 63 turns every help
+			// bit on.
 			for (int i=0; i<6; i++)
 			{
 				MapInfo mi = GameSingleton.Instance.GetMapInfo(i);
-				if (mi.nShowHelpMask != 0)
+				if (nState != ToggleButtons.STATE_ON)
 				{
 					mi.nShowHelpMask = 0;
 				}

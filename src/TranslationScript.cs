@@ -22,7 +22,7 @@ public class TranslationScript : MonoBehaviour{
 	
 	void Start(){	
 		m_spriteText = GetComponentInChildren<SpriteText>();
-		// Subscribes so the label refreshes whenever the language changes.
+		// Subscribes, until OnDestroy, so the label refreshes whenever the language changes.
 		LangManager.GetInstance().AddLanguageChangedDelegate(new LanguageChangedDelegate(LanguageChangeDelegate));
 		if (!string.IsNullOrEmpty(m_sTextID)) {
 			string sText = LangManager.GetInstance().GetString(m_sTextID);
@@ -32,6 +32,9 @@ public class TranslationScript : MonoBehaviour{
 			}
 		}
 		UpdateText();
+	}
+	void OnDestroy(){
+		LangManager.GetInstance().RemoveLanguageChangedDelegate(new LanguageChangedDelegate(LanguageChangeDelegate));
 	}
 	private void LanguageChangeDelegate() {
 		UpdateText();

@@ -70,6 +70,10 @@ public class MapTests : GameTest
 		Assert.Equal("Map", Application.loadedLevelName);
 		Assert.Equal(15, Profile.nDate);
 		Assert.Equal(1, Game.GetArmyMoney(ARMY_SIDE.AS_North));
+		// A scene sound on the channel that the server sends plays at the player's sound volume.
+		Game.saveData.m_OptionsInfo.fSfxVolume = 0.5f;
+		Assert.Equal(2, Map.m_ScenePlayer.PlaySound(0, false, 2));
+		Assert.Equal(0.5f, Map.m_ScenePlayer.GetComponentsInChildren<AudioSource>()[2].volume);
 		Assert.Contains("text HelpText: Tap one of your highlighted armies", Screen);
 		Run("press HelpOk", "wait 1");
 		Assert.Contains("text InfoText: 1862: the war spreads", Screen);

@@ -122,6 +122,29 @@ public class RulesTests : GameTest
 	}
 
 	[Fact]
+	public void ANoticeThatArrivesDuringAHintShowsOnceTheHintHides()
+	{
+		Start("Success");
+		OverPopup popup = new GameObject("OverPopup").AddComponent<OverPopup>();
+		Placeholders.Fill(popup.gameObject);
+		popup.SetText("hint");
+		popup.UpdateLastTime();
+		popup.ShowHide(true);
+		popup.ShowOnTop("str_success_gamewon", 1);
+		Run("wait 0.5");
+		Assert.Empty(popup.m_WaitingAch);
+		Assert.Equal("str_success_gamewon", popup.m_ActualAch.sId);
+	}
+
+	[Fact]
+	public void TheCollisionPointOfAVerticalMoveLiesOnItInsideTheRect()
+	{
+		Rect rect = new Rect(0, 0, 10, 10);
+		Assert.Equal(new Vector2(5, 5), Tools.ComputeCollsionPoint(rect, new Vector2(5, -5), new Vector2(5, 15)));
+		Assert.Equal(new Vector2(5, 7.5f), Tools.ComputeCollsionPoint(rect, new Vector2(5, 5), new Vector2(5, 15)));
+	}
+
+	[Fact]
 	public void AServerInfoComesBackFromItsAdvertisedString()
 	{
 		ServerInfo info = new ServerInfo("127.0.0.1", true, 71 | (2 << 4), 2, 0, 3, true);

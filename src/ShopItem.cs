@@ -259,29 +259,28 @@ public class ShopItem : MonoBehaviour
 		{
 			Rect3D ClippingRect = m_uiListItem.ClippingRect;
 			Vector3 topLeft = ClippingRect.topLeft;
-			// The right corner is taken from topRight though the variable is named bottomRight;
 			// Rect3D is built from these three corners.
-			Vector3 bottomRight = ClippingRect.topRight;
+			Vector3 topRight = ClippingRect.topRight;
 			Vector3 bottomLeft = ClippingRect.bottomLeft;
 
 			Vector3 pos = gameObject.transform.position;
 
 			topLeft.x = -Screen.width;
 			bottomLeft.x = -Screen.width;
-			bottomRight.x =  Screen.width;
+			topRight.x =  Screen.width;
 
 
 			if(m_LastClipRect[0] != topLeft 
-			|| m_LastClipRect[1] != bottomRight 
+			|| m_LastClipRect[1] != topRight 
 			|| m_LastClipRect[2] != bottomLeft
 			|| m_LastPos != pos)
 			{
 				m_LastClipRect[0] = topLeft;
-				m_LastClipRect[1] = bottomRight;
+				m_LastClipRect[1] = topRight;
 				m_LastClipRect[2] = bottomLeft;
 				m_LastPos = pos;
 
-				Rect3D newClippingRect = new Rect3D(topLeft, bottomRight, bottomLeft);
+				Rect3D newClippingRect = new Rect3D(topLeft, topRight, bottomLeft);
 
 				// A zero-size list rect would hide everything, so children keep their old clip
 				// until the list has a real size.

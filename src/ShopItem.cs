@@ -419,7 +419,7 @@ public class ShopItem : MonoBehaviour
 		}
 	}
 
-	public void Setinformation(int nSpriteId, int nPrice)
+	public void SetInformation(int nSpriteId, int nPrice)
 	{
 		m_nPrice = nPrice;
 		// The sprite id doubles as the item type, so it must match ShopItemList order.

@@ -259,7 +259,7 @@ public class ShopPopup : MonoBehaviour
 				{
 					ShopUIListItem pShopItem = (ShopUIListItem)ShopList.CreateItem(ShopItemListPrefab);
 					m_ShopItemArray[nIndexShopItem] = pShopItem.gameObject.GetComponent<ShopItem>();
-					m_ShopItemArray[nIndexShopItem].Setinformation( gconfig.MapBonusInfoArray[i].nMaskId, gconfig.MapBonusInfoArray[i].nPrice);
+					m_ShopItemArray[nIndexShopItem].SetInformation( gconfig.MapBonusInfoArray[i].nMaskId, gconfig.MapBonusInfoArray[i].nPrice);
 					m_ShopItemArray[nIndexShopItem].SetScrollList(ShopList);
 					if(m_onShopDoneCbk != null)
 					{

@@ -67,11 +67,11 @@ public class MapEditor : MonoBehaviour
 							GameObject.Destroy(viewid);
 							
 							m_ArmyArray[iArmy].transform.parent = m_map.BackGroundMap.transform;
-							Vector3 vFlag = item.m_Infos.m_vPivot;
+							Vector3 vPivot = item.m_Infos.m_vPivot;
 							// The army markers are placed at z = -1100, well in front of the
 							// region sprites at z = -10, so they draw on top.
-							vFlag.z = -1100f;
-							m_ArmyArray[iArmy].gameObject.transform.localPosition = vFlag;
+							vPivot.z = -1100f;
+							m_ArmyArray[iArmy].gameObject.transform.localPosition = vPivot;
 							iArmy++;
 						}
 					}
@@ -151,12 +151,12 @@ public class MapEditor : MonoBehaviour
 		case EditMode.EditArmyPosition:
 			if(m_SelectedCountry != null && MoveVector3(ref m_SelectedCountry.m_Infos.m_vPivot))
 			{
-				Vector3 vFlag = m_SelectedCountry.m_Infos.m_vPivot;
-				vFlag.z = -1100f;
+				Vector3 vPivot = m_SelectedCountry.m_Infos.m_vPivot;
+				vPivot.z = -1100f;
 				// The army array is indexed by m_nId, but Start fills it in m_CountryList order.
 				// The marker moved here is the right one only while each region's id equals its
 				// place in that list.
-				m_ArmyArray[m_SelectedCountry.m_Infos.m_nId].gameObject.transform.localPosition = vFlag;
+				m_ArmyArray[m_SelectedCountry.m_Infos.m_nId].gameObject.transform.localPosition = vPivot;
 			}
 			break;
 		case EditMode.EditTrains:

@@ -61,10 +61,10 @@ public class MapEditor : MonoBehaviour
 						foreach (var item in m_map.m_CountryList)
 						{
 							m_ArmyArray[iArmy] = Object.Instantiate(ArmyPrefab) as PackedSprite;
-							NetworkView viewid = m_ArmyArray[iArmy].gameObject.GetComponent<NetworkView>();
+							NetworkView netView = m_ArmyArray[iArmy].gameObject.GetComponent<NetworkView>();
 							// The NetworkView is removed from each editor copy so these markers do
 							// not take part in networking.
-							GameObject.Destroy(viewid);
+							GameObject.Destroy(netView);
 							
 							m_ArmyArray[iArmy].transform.parent = m_map.BackGroundMap.transform;
 							Vector3 vPivot = item.m_Infos.m_vPivot;

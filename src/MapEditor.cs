@@ -182,7 +182,7 @@ public class MapEditor : MonoBehaviour
 		{
 			// The centre starts at zero and the pinch factor at 1, so the pinch manager is only
 			// fed values when the stand-alone pinch is actually detected.
-			Vector2 vCenter = Vector3.zero;
+			Vector2 vCenter = Vector2.zero;
 			float	fPinch = 1;
 			if(MapControllerPlayer.ComputePinchValueForStandAlone(ref vCenter, ref fPinch))
 			{

@@ -358,7 +358,7 @@ public class ScenePlayer : MonoBehaviour
 		AddBorder();
 
 		// Background height is 150 on low resolution and 105 otherwise.
-		float fOffSetY = Tools.IsLowResolution() ? ArmyMoveSpeed : 105.0f;
+		float fOffSetY = Tools.IsLowResolution() ? 150.0f : 105.0f;
 		Vector3 v = new Vector3( 0, fOffSetY, 20 );
 
 		m_SpriteBkg.transform.localPosition = v;

@@ -837,8 +837,7 @@ public class ScenePlayer : MonoBehaviour
 		Rect rSpriteBkgRect = new Rect( 0, 0, 0, 0 );
 		if ( m_SpriteBkg != null ) {
 
-			float fOffset = m_SpriteBkg.lowerLeftPixel.x;
-			fOffset = fElapsedTime * BkgMoveSpeed;
+			float fOffset = fElapsedTime * BkgMoveSpeed;
 
 			// The background scrolls by moving its texture window BkgMoveSpeed pixels per second
 			// since the scene started.

@@ -544,10 +544,9 @@ public class ScenePlayer : MonoBehaviour
 								break;
 							case 2: {
 									Vector3 vPos = PsArray[ 1 ].transform.position;
-									float fFactor = SOLDIER_SPEED;
 									// In phase 2 the soldier falls from m_fStartY at SOLDIER_SPEED
 									// units per second, so after 0.17 s it has dropped 102 units.
-									vPos.y = m_fStartY - ( fElapsedTime ) * fFactor;
+									vPos.y = m_fStartY - ( fElapsedTime ) * SOLDIER_SPEED;
 									PsArray[ 1 ].transform.position = vPos;
 								}
 								break;
@@ -688,8 +687,7 @@ public class ScenePlayer : MonoBehaviour
 								break;
 							case 2: {
 									Vector3 vPos = PsArray[ 1 ].transform.position;
-									float fFactor = SOLDIER_SPEED;
-									vPos.y = m_fStartY - ( fElapsedTime ) * fFactor;
+									vPos.y = m_fStartY - ( fElapsedTime ) * SOLDIER_SPEED;
 									PsArray[ 1 ].transform.position = vPos;
 								}
 								break;

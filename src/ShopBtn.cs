@@ -25,7 +25,6 @@ public class ShopBtn : MonoBehaviour
 				
 		// fLimite ends up at 1, so a press sways the full m_fMaxAngle, twice the hover sway, at
 		// double speed.
-		fLimite = m_fMaxAngle;
 		fLimite = 1.0f;
 		m_bBalancing = true;
 		m_fSpeed = 10;

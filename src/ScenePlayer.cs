@@ -358,7 +358,7 @@ public class ScenePlayer : MonoBehaviour
 		AddBorder();
 
 		// Background height is 150 on low resolution and 105 otherwise.
-		float fOffSetY = Tools.IsLowResolution() ? ArmyMoveSpeed : 105.0f;
+		float fOffSetY = Tools.IsLowResolution() ? 150.0f : 105.0f;
 		Vector3 v = new Vector3( 0, fOffSetY, 20 );
 
 		m_SpriteBkg.transform.localPosition = v;
@@ -544,10 +544,9 @@ public class ScenePlayer : MonoBehaviour
 								break;
 							case 2: {
 									Vector3 vPos = PsArray[ 1 ].transform.position;
-									float fFactor = SOLDIER_SPEED;
 									// In phase 2 the soldier falls from m_fStartY at SOLDIER_SPEED
 									// units per second, so after 0.17 s it has dropped 102 units.
-									vPos.y = m_fStartY - ( fElapsedTime ) * fFactor;
+									vPos.y = m_fStartY - ( fElapsedTime ) * SOLDIER_SPEED;
 									PsArray[ 1 ].transform.position = vPos;
 								}
 								break;
@@ -688,8 +687,7 @@ public class ScenePlayer : MonoBehaviour
 								break;
 							case 2: {
 									Vector3 vPos = PsArray[ 1 ].transform.position;
-									float fFactor = SOLDIER_SPEED;
-									vPos.y = m_fStartY - ( fElapsedTime ) * fFactor;
+									vPos.y = m_fStartY - ( fElapsedTime ) * SOLDIER_SPEED;
 									PsArray[ 1 ].transform.position = vPos;
 								}
 								break;
@@ -837,8 +835,7 @@ public class ScenePlayer : MonoBehaviour
 		Rect rSpriteBkgRect = new Rect( 0, 0, 0, 0 );
 		if ( m_SpriteBkg != null ) {
 
-			float fOffset = m_SpriteBkg.lowerLeftPixel.x;
-			fOffset = fElapsedTime * BkgMoveSpeed;
+			float fOffset = fElapsedTime * BkgMoveSpeed;
 
 			// The background scrolls by moving its texture window BkgMoveSpeed pixels per second
 			// since the scene started.

@@ -2,8 +2,7 @@
 // inspector values that the code needs, the buttons and toggles that a player presses, the labels
 // (texts by id, through TranslationScript), and a blank placeholder for every other unset public
 // field of an engine or kit type (see Placeholders). Each scene also holds the main camera (with the
-// audio listener) and the kit's UIManager. A scene enters the list with the part of the game that
-// brings its scripts into the build.
+// audio listener) and the kit's UIManager.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -121,7 +121,6 @@ namespace UnityEngine
 			return s_Up.Contains(buttonName);
 		}
 
-		/// <summary>No axis is moved here.</summary>
 		/// <summary>The axes of the input settings: the arrows for "Horizontal" and "Vertical", the keys
 		/// D/A and W/S for the second player's ("Player2_Horizontal", "Player2_Vertical").</summary>
 		public static float GetAxis(string axisName)

@@ -117,7 +117,7 @@ public static partial class Scenes
 		shop.gameObject.AddComponent<BoxCollider>().size = new Vector3(300f, 500f, 1f);
 		shop.ShopList = Child("ShopList", shop.transform).AddComponent<ShopUIScrollList>();
 		shop.ScrollBar = Child("ShopScroll", shop.transform).AddComponent<UISlider>();
-		GameObject item = Child("ShopItem", null);
+		GameObject item = null;
 		Prefabs.Make<ShopUIListItem>("ShopItem", listItem =>
 		{
 			item = listItem.gameObject;

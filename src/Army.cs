@@ -202,7 +202,7 @@ public class Army
         int[] nYPositions = new int[]{0, 1, 2};
         // The three vertical slots are shuffled with the Mix comparer, so regiment types do not
         // always take the same rows.
-        System.Array.Sort(nYPositions, (IComparer)new Mix());
+        System.Array.Sort(nYPositions, new Mix());
 		
         for(int i=0;i<nRegCount;i++)
         {

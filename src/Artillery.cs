@@ -40,7 +40,7 @@ public class Artillery : Regiment
         float fPosY = GetYPos(nYPos);
         
         
-        m_vPosition = new Vector3(fPosX, fPosY, (float)UNIT_Z);
+        m_vPosition = new Vector3(fPosX, fPosY, UNIT_Z);
         InitRoot("Art_Root_" + aSide, m_vPosition, battle);
         
         InitTargetPs();

@@ -560,7 +560,7 @@ public class BattleControllerIA : BattleController
             if(uType == UNIT_TYPE.UType_Cavalry)
                 nModif = pArmy.GetBattleSide() == BATTLE_SIDE.BS_Left ? (int)Direction.Left : (int)Direction.Right;
 
-            pRegiment.Move((int)nModif);
+            pRegiment.Move(nModif);
             // Waiting lasts one update, so a new decision is forced on the next one.
             pRegInfo.m_LastAction = TroupAction.Act_Complete;
         }

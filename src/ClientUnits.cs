@@ -79,7 +79,7 @@ public class ClientUnits : MonoBehaviour
 			m_Lifeinfo.PSArray[i].transform.localScale	    = vScale;
 			
 			// The squares are centred and spaced 8 apart. With nLifeMax 4, x is -12, -4, 4, 12.
-			float	fX									= (-((float)(m_Lifeinfo.nLifeMax - 1.0f)/2.0f) + i) * 8.0f;
+			float	fX									= (-((m_Lifeinfo.nLifeMax - 1.0f)/2.0f) + i) * 8.0f;
 			m_Lifeinfo.PSArray[i].transform.localPosition	= new Vector3(fX, fYStart, -fZ);	
 		}
 	}

@@ -200,7 +200,6 @@ public class BattleSimulator : MonoBehaviour
 		float fRatio = (float)nAttStrenght / (float)nDefStrenght;
 		float fCurRatio = fRatio;
 
-		int nRound = 1;
 		// The fight stops when either side reaches zero or the strength ratio halves or doubles
 		// from its start.
 		while( fCurRatio > fRatio/2.0f && fCurRatio < fRatio*2.0f && nAttStrenght > 0 && nDefStrenght > 0 )
@@ -216,8 +215,6 @@ public class BattleSimulator : MonoBehaviour
 			// Both sides' losses are taken from strengths before the round, so damage is
 			// simultaneous.
 			fCurRatio = (float)nAttStrenght / (float)nDefStrenght;
-
-			++nRound;
 		}
 
 		if( nAttStrenght == 0 && nDefStrenght == 0 )

@@ -63,7 +63,6 @@ public class ClientUnits : MonoBehaviour
 		m_Lifeinfo.nLife	= nLifeMax;
 		m_Lifeinfo.nLifeMax	= nLifeMax;
 
-		float	fXStart		= 0;
 		float	fYStart		= 24; // + size of fight. fight is at 0
 		float	fZ			= (m_Ps != null) ? m_Ps.height : 10.0f;
 

@@ -245,7 +245,7 @@ public class Cavalry : Regiment
             {
                 BATTLE_SIDE bSide		= m_Army.GetBattleSide();
                 ARMY_SIDE	aSide		= m_Army.GetArmySide();
-                float		fAngle		= 0;
+                float		fDuration	= 0;
                 Vector3		vPosition	= sprt.gameObject.transform.localPosition + sprt.transform.parent.localPosition;
                 vPosition.y	+= GetfireOffsetY();
                 vPosition.x	+= (bSide == BATTLE_SIDE.BS_Left) ? GetfireOffsetX() : -GetfireOffsetX();
@@ -260,7 +260,7 @@ public class Cavalry : Regiment
                 rZoneOfFire.height	= m_UnitInfo.fFireRange;
                 rZoneOfFire.x		= (bSide == BATTLE_SIDE.BS_Left) ? vPosition.x : (vPosition.x - rZoneOfFire.width);
                 
-                BattleShot battleShot   = new BattleShot(vPosition, rZoneOfFire, fAngle, aSide, ShotDamageType.Damage_Continue, m_UnitInfo.fFireDamage);
+                BattleShot battleShot   = new BattleShot(vPosition, rZoneOfFire, fDuration, aSide, ShotDamageType.Damage_Continue, m_UnitInfo.fFireDamage);
                 ShotContainer.Instance.AddShot(battleShot);
             }
         }

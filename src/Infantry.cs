@@ -305,8 +305,8 @@ public class Infantry : Regiment
 	// Get the fire zone -> where can inf touch enemy
 	public	override	Rect[]	GetZoneOfFire()
 	{
-		Rect[] aRust	= new Rect[0];
-		int nRustCount	= 0;
+		Rect[] aRect	= new Rect[0];
+		int nRectCount	= 0;
 		
 		for(int i=0; i<m_UnitArray.Length; i++)
 		{
@@ -317,19 +317,19 @@ public class Infantry : Regiment
 				Vector2 vTL		= m_UnitArray[i].GetHitTopLeft();
 				Vector2 vBR		= m_UnitArray[i].GetHitBottomRight();
 				
-				Rect rUnityFire;
-				rUnityFire		= new Rect();
-				rUnityFire.x	= fX + vTL.x;
-				rUnityFire.y	= fY + vBR.y;
-				rUnityFire.width	= vBR.x - vTL.x;
-				rUnityFire.height	= vTL.y - vBR.y;
+				Rect rUnitFire;
+				rUnitFire		= new Rect();
+				rUnitFire.x	= fX + vTL.x;
+				rUnitFire.y	= fY + vBR.y;
+				rUnitFire.width	= vBR.x - vTL.x;
+				rUnitFire.height	= vTL.y - vBR.y;
 				
-				System.Array.Resize(ref aRust, nRustCount + 1);
-				aRust[nRustCount]	= rUnityFire;
-				nRustCount	+= 1;
+				System.Array.Resize(ref aRect, nRectCount + 1);
+				aRect[nRectCount]	= rUnitFire;
+				nRectCount	+= 1;
 			}
 		}
 		
-		return aRust;
+		return aRect;
 	}
 }

@@ -34,14 +34,14 @@ public class Cavalry : Regiment
 		InitTargetPs();
 		
 		m_nFormationId		= 0;
-		PackedSprite tmpPrefab;
+		PackedSprite protoSprite;
 		if(aSide == ARMY_SIDE.AS_Top)
 		{
-			tmpPrefab	= assetHolder.NorthCavPrefab;
+			protoSprite	= assetHolder.NorthCavPrefab;
 		}
 		else
 		{
-			tmpPrefab	= assetHolder.SouthCavPrefab;
+			protoSprite	= assetHolder.SouthCavPrefab;
 		}
 
 		m_nForceUnitCount	= nUnitCount;
@@ -51,7 +51,7 @@ public class Cavalry : Regiment
 
 		for(int i=0; i<nUnitsTotal; i++)
 		{
-			m_UnitArray[i]						= new Units(tmpPrefab, m_Root, bSide, battle, UNIT_TYPE.UType_Cavalry);
+			m_UnitArray[i]						= new Units(protoSprite, m_Root, bSide, battle, UNIT_TYPE.UType_Cavalry);
 			m_UnitArray[i].m_AnimAvailableMask	= 0x3; // Idle-Run available
 			m_UnitArray[i].SetAnimFrameDelegate(OnCavAnimEvent);
 			m_UnitArray[i].m_bBrakeAvailable	= true;

@@ -34,14 +34,14 @@ public class Infantry : Regiment
 		m_nFormationId	= 0;
 		InitTargetPs();
 		
-		PackedSprite tmpPrefab;
+		PackedSprite protoSprite;
 		if(aSide == ARMY_SIDE.AS_Top)
 		{
-			tmpPrefab	= assetHolder.NorthInfPrefab;
+			protoSprite	= assetHolder.NorthInfPrefab;
 		}
 		else
 		{
-			tmpPrefab	= assetHolder.SouthInfPrefab;
+			protoSprite	= assetHolder.SouthInfPrefab;
 		}
 
 		m_nForceUnitCount	= nUnitCount;
@@ -51,7 +51,7 @@ public class Infantry : Regiment
 
 		for(int i=0; i<nUnitsTotal; i++)
 		{
-			m_UnitArray[i]	= new Units(tmpPrefab, m_Root, bSide, battle, UNIT_TYPE.UType_Infantry);
+			m_UnitArray[i]	= new Units(protoSprite, m_Root, bSide, battle, UNIT_TYPE.UType_Infantry);
 			m_UnitArray[i].SetAnimFrameDelegate(OnInfAnimEvent);
 			// Infantry cannot move while firing.
 			m_UnitArray[i].m_bCanMoveWhenFire	= false;

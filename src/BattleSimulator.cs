@@ -206,11 +206,11 @@ public class BattleSimulator : MonoBehaviour
 		{
 			// Each side loses up to 30% of the enemy's current strength, scaled 0.9/1.0/1.1 by
 			// difficulty and at least 1; e.g. 100 strength at 0.2 and difficulty 1.0 removes 20.
-			int nTmpAtt = Mathf.Max( 1, (int)(Random.Range( minNum, maxNum ) * nAttStrenght * afDifficultyArray[nDifficulty1]) );
-			int nTmpDef = Mathf.Max( 1, (int)(Random.Range( minNum, maxNum ) * nDefStrenght * afDifficultyArray[nDifficulty2]) );
+			int nAttDamage = Mathf.Max( 1, (int)(Random.Range( minNum, maxNum ) * nAttStrenght * afDifficultyArray[nDifficulty1]) );
+			int nDefDamage = Mathf.Max( 1, (int)(Random.Range( minNum, maxNum ) * nDefStrenght * afDifficultyArray[nDifficulty2]) );
 
-			nAttStrenght = Mathf.Max( 0, nAttStrenght - nTmpDef );
-			nDefStrenght = Mathf.Max( 0, nDefStrenght - nTmpAtt );
+			nAttStrenght = Mathf.Max( 0, nAttStrenght - nDefDamage );
+			nDefStrenght = Mathf.Max( 0, nDefStrenght - nAttDamage );
 
 			// Both sides' losses are taken from strengths before the round, so damage is
 			// simultaneous.

@@ -334,9 +334,9 @@ public class BattleControllerIA : BattleController
                 {
                     // Cavalry only targets regiments lying ahead in its charge direction: negative
                     // x for the right side, positive x for the left.
-                    bool topCond = (dist.x < 0.0f && bSide == BATTLE_SIDE.BS_Right);
-                    bool botCond = (dist.x > 0.0f && bSide == BATTLE_SIDE.BS_Left);
-                    if(topCond || botCond)
+                    bool rightCond = (dist.x < 0.0f && bSide == BATTLE_SIDE.BS_Right);
+                    bool leftCond = (dist.x > 0.0f && bSide == BATTLE_SIDE.BS_Left);
+                    if(rightCond || leftCond)
                     {
                         float tmpDist = dist.x * dist.x + dist.y*dist.y;
                         if(tmpDist < best || best == -1.0f)

@@ -197,7 +197,7 @@ public class Artillery : Regiment
     /// For the AI: leads the target by its movement during shell flight plus the fire animation,
     /// and releases once the charged range passes the needed distance divided by fFireRange.
     /// </summary>
-    public override RegimentAction ComputeFire(Vector2 vTgt, float m_fHitPrecision, float fSpeed)
+    public override RegimentAction ComputeFire(Vector2 vTgt, float fHitPrecision, float fSpeed)
     {
         BATTLE_SIDE bSide = m_Army.GetBattleSide();        
         float fDistFire = fSpeed * ((m_UnitInfo.fFireRange * m_fCannonValue) / m_UnitInfo.fFireSpeed + CANON_ANIM_FIRE_TIME);

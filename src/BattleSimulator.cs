@@ -192,8 +192,8 @@ public class BattleSimulator : MonoBehaviour
 		float[] afDifficultyArray = { 0.9f, 1.0f, 1.1f };
 		MapInfo pMapInfo = GameSingleton.Instance.GetMapInfo();
 
-		int nDifficulty1 = (int)pMapInfo.NorthDifficulty;
-		int nDifficulty2 = (int)pMapInfo.SouthDifficulty;
+		int nNorthDifficulty = (int)pMapInfo.NorthDifficulty;
+		int nSouthDifficulty = (int)pMapInfo.SouthDifficulty;
 
 		// A defender strength of zero divides to infinity, so the loop never runs and the defender
 		// is taken as defeated.
@@ -206,8 +206,8 @@ public class BattleSimulator : MonoBehaviour
 		{
 			// Each side loses up to 30% of the enemy's current strength, scaled 0.9/1.0/1.1 by
 			// difficulty and at least 1; e.g. 100 strength at 0.2 and difficulty 1.0 removes 20.
-			int nAttDamage = Mathf.Max( 1, (int)(Random.Range( minNum, maxNum ) * nAttStrenght * afDifficultyArray[nDifficulty1]) );
-			int nDefDamage = Mathf.Max( 1, (int)(Random.Range( minNum, maxNum ) * nDefStrenght * afDifficultyArray[nDifficulty2]) );
+			int nAttDamage = Mathf.Max( 1, (int)(Random.Range( minNum, maxNum ) * nAttStrenght * afDifficultyArray[nNorthDifficulty]) );
+			int nDefDamage = Mathf.Max( 1, (int)(Random.Range( minNum, maxNum ) * nDefStrenght * afDifficultyArray[nSouthDifficulty]) );
 
 			nAttStrenght = Mathf.Max( 0, nAttStrenght - nDefDamage );
 			nDefStrenght = Mathf.Max( 0, nDefStrenght - nAttDamage );

@@ -595,12 +595,12 @@ public class BattleControllerIA : BattleController
         if(aliveSoldier > 1) //if only one left large error can happen due to division by 0, so we simple wait the end
         {
     
-            float soldierRatio1 = (float)pArmy.m_nStartUnitCount / (float)pOpponent.m_nStartUnitCount;
-            float soldierRatio2 = (float)aliveSoldier / (float)pOpponent.GetSoldiersCount();
+            float startRatio = (float)pArmy.m_nStartUnitCount / (float)pOpponent.m_nStartUnitCount;
+            float aliveRatio = (float)aliveSoldier / (float)pOpponent.GetSoldiersCount();
     
             // Retreats when the army's strength ratio fell below half its starting ratio, e.g.
             // starting 100 vs 100 (1.0) and now 20 vs 50 (0.4 < 0.5).
-            return soldierRatio1 > 2f * soldierRatio2;
+            return startRatio > 2f * aliveRatio;
         }
         return false;
     }

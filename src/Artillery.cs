@@ -40,7 +40,7 @@ public class Artillery : Regiment
         float fPosY = GetYPos(nYPos);
         
         
-        m_vPosition = new Vector3(fPosX, fPosY, (float)UNIT_Z);
+        m_vPosition = new Vector3(fPosX, fPosY, UNIT_Z);
         InitRoot("Art_Root_" + aSide, m_vPosition, battle);
         
         InitTargetPs();
@@ -197,7 +197,7 @@ public class Artillery : Regiment
     /// For the AI: leads the target by its movement during shell flight plus the fire animation,
     /// and releases once the charged range passes the needed distance divided by fFireRange.
     /// </summary>
-    public override RegimentAction ComputeFire(Vector2 vTgt, float m_fHitPrecision, float fSpeed)
+    public override RegimentAction ComputeFire(Vector2 vTgt, float fHitPrecision, float fSpeed)
     {
         BATTLE_SIDE bSide = m_Army.GetBattleSide();        
         float fDistFire = fSpeed * ((m_UnitInfo.fFireRange * m_fCannonValue) / m_UnitInfo.fFireSpeed + CANON_ANIM_FIRE_TIME);

@@ -334,9 +334,9 @@ public class BattleControllerIA : BattleController
                 {
                     // Cavalry only targets regiments lying ahead in its charge direction: negative
                     // x for the right side, positive x for the left.
-                    bool topCond = (dist.x < 0.0f && bSide == BATTLE_SIDE.BS_Right);
-                    bool botCond = (dist.x > 0.0f && bSide == BATTLE_SIDE.BS_Left);
-                    if(topCond || botCond)
+                    bool rightCond = (dist.x < 0.0f && bSide == BATTLE_SIDE.BS_Right);
+                    bool leftCond = (dist.x > 0.0f && bSide == BATTLE_SIDE.BS_Left);
+                    if(rightCond || leftCond)
                     {
                         float tmpDist = dist.x * dist.x + dist.y*dist.y;
                         if(tmpDist < best || best == -1.0f)
@@ -560,7 +560,7 @@ public class BattleControllerIA : BattleController
             if(uType == UNIT_TYPE.UType_Cavalry)
                 nModif = pArmy.GetBattleSide() == BATTLE_SIDE.BS_Left ? (int)Direction.Left : (int)Direction.Right;
 
-            pRegiment.Move((int)nModif);
+            pRegiment.Move(nModif);
             // Waiting lasts one update, so a new decision is forced on the next one.
             pRegInfo.m_LastAction = TroupAction.Act_Complete;
         }
@@ -595,12 +595,12 @@ public class BattleControllerIA : BattleController
         if(aliveSoldier > 1) //if only one left large error can happen due to division by 0, so we simple wait the end
         {
     
-            float soldierRatio1 = (float)pArmy.m_nStartUnitCount / (float)pOpponent.m_nStartUnitCount;
-            float soldierRatio2 = (float)aliveSoldier / (float)pOpponent.GetSoldiersCount();
+            float startRatio = (float)pArmy.m_nStartUnitCount / (float)pOpponent.m_nStartUnitCount;
+            float aliveRatio = (float)aliveSoldier / (float)pOpponent.GetSoldiersCount();
     
             // Retreats when the army's strength ratio fell below half its starting ratio, e.g.
             // starting 100 vs 100 (1.0) and now 20 vs 50 (0.4 < 0.5).
-            return soldierRatio1 > 2f * soldierRatio2;
+            return startRatio > 2f * aliveRatio;
         }
         return false;
     }

@@ -34,14 +34,14 @@ public class Cavalry : Regiment
 		InitTargetPs();
 		
 		m_nFormationId		= 0;
-		PackedSprite tmpPrefab;
+		PackedSprite protoSprite;
 		if(aSide == ARMY_SIDE.AS_Top)
 		{
-			tmpPrefab	= assetHolder.NorthCavPrefab;
+			protoSprite	= assetHolder.NorthCavPrefab;
 		}
 		else
 		{
-			tmpPrefab	= assetHolder.SouthCavPrefab;
+			protoSprite	= assetHolder.SouthCavPrefab;
 		}
 
 		m_nForceUnitCount	= nUnitCount;
@@ -51,7 +51,7 @@ public class Cavalry : Regiment
 
 		for(int i=0; i<nUnitsTotal; i++)
 		{
-			m_UnitArray[i]						= new Units(tmpPrefab, m_Root, bSide, battle, UNIT_TYPE.UType_Cavalry);
+			m_UnitArray[i]						= new Units(protoSprite, m_Root, bSide, battle, UNIT_TYPE.UType_Cavalry);
 			m_UnitArray[i].m_AnimAvailableMask	= 0x3; // Idle-Run available
 			m_UnitArray[i].SetAnimFrameDelegate(OnCavAnimEvent);
 			m_UnitArray[i].m_bBrakeAvailable	= true;
@@ -245,7 +245,7 @@ public class Cavalry : Regiment
             {
                 BATTLE_SIDE bSide		= m_Army.GetBattleSide();
                 ARMY_SIDE	aSide		= m_Army.GetArmySide();
-                float		fAngle		= 0;
+                float		fDuration	= 0;
                 Vector3		vPosition	= sprt.gameObject.transform.localPosition + sprt.transform.parent.localPosition;
                 vPosition.y	+= GetfireOffsetY();
                 vPosition.x	+= (bSide == BATTLE_SIDE.BS_Left) ? GetfireOffsetX() : -GetfireOffsetX();
@@ -260,7 +260,7 @@ public class Cavalry : Regiment
                 rZoneOfFire.height	= m_UnitInfo.fFireRange;
                 rZoneOfFire.x		= (bSide == BATTLE_SIDE.BS_Left) ? vPosition.x : (vPosition.x - rZoneOfFire.width);
                 
-                BattleShot battleShot   = new BattleShot(vPosition, rZoneOfFire, fAngle, aSide, ShotDamageType.Damage_Continue, m_UnitInfo.fFireDamage);
+                BattleShot battleShot   = new BattleShot(vPosition, rZoneOfFire, fDuration, aSide, ShotDamageType.Damage_Continue, m_UnitInfo.fFireDamage);
                 ShotContainer.Instance.AddShot(battleShot);
             }
         }

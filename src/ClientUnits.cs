@@ -63,7 +63,6 @@ public class ClientUnits : MonoBehaviour
 		m_Lifeinfo.nLife	= nLifeMax;
 		m_Lifeinfo.nLifeMax	= nLifeMax;
 
-		float	fXStart		= 0;
 		float	fYStart		= 24; // + size of fight. fight is at 0
 		float	fZ			= (m_Ps != null) ? m_Ps.height : 10.0f;
 
@@ -79,7 +78,7 @@ public class ClientUnits : MonoBehaviour
 			m_Lifeinfo.PSArray[i].transform.localScale	    = vScale;
 			
 			// The squares are centred and spaced 8 apart. With nLifeMax 4, x is -12, -4, 4, 12.
-			float	fX									= (-((float)(m_Lifeinfo.nLifeMax - 1.0f)/2.0f) + i) * 8.0f;
+			float	fX									= (-((m_Lifeinfo.nLifeMax - 1.0f)/2.0f) + i) * 8.0f;
 			m_Lifeinfo.PSArray[i].transform.localPosition	= new Vector3(fX, fYStart, -fZ);	
 		}
 	}

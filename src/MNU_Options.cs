@@ -162,12 +162,12 @@ public class MNU_Options : MNU_Common {
 		//move back music volume down
 		if (m_bgmSlider != null && m_bgmSlider.transform.parent != null && m_bgmSlider.transform.parent.parent != null)
 		{
-			Transform parat = m_bgmSlider.transform.parent.parent.transform;
-			Vector3 pos = parat.position;
+			Transform musicGroup = m_bgmSlider.transform.parent.parent.transform;
+			Vector3 pos = musicGroup.position;
 			// Moves the music volume group down by 50 units, which only makes sense if the
 			// windowed group hidden just above is gone.
 			pos.y -= 50;
-			parat.position = pos;
+			musicGroup.position = pos;
 		}
 
 		GameSingleton.Instance.gameContext.PlayAmbiance(AmbScene.Options);
@@ -585,15 +585,15 @@ public class MNU_Options : MNU_Common {
 		{
 			string curLang = LangManager.GetLanguageName(i);
 
-			int yolo;
-			// The loop leaves yolo at m_flagAnimArray.Length when the language has no entry, which
+			int nFlagIdx;
+			// The loop leaves nFlagIdx at m_flagAnimArray.Length when the language has no entry, which
 			// also exceeds FLAGANIM_MAXID and selects text mode.
-			for (yolo = 0 ; yolo < m_flagAnimArray.Length && m_flagAnimArray[yolo] != curLang ; yolo ++);
+			for (nFlagIdx = 0 ; nFlagIdx < m_flagAnimArray.Length && m_flagAnimArray[nFlagIdx] != curLang ; nFlagIdx ++);
 
 			// Only the first FLAGANIM_MAXID+1 codes (FR to NL) have flag animations. Any known
 			// language beyond them, such as RU at index 9, switches the whole selector to text
 			// labels.
-			if (yolo > FLAGANIM_MAXID) {
+			if (nFlagIdx > FLAGANIM_MAXID) {
 				m_bUseTextNoFlags = true;
 				break;
 			}

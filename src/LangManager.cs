@@ -89,7 +89,7 @@ public class LangManager : MonoBehaviour
 			
             string[] sCommonTextLines = null;
             string[] sSuccesTextLines = null;
-            string[] sTutorosTextLines = null;
+            string[] sTutosTextLines = null;
             string[] sTexts_13TextLines = null;
 
 			string[] sTextsTextLines = LoadCSV("Texts/Texts");
@@ -103,7 +103,7 @@ public class LangManager : MonoBehaviour
             }
 			if (Tools.IsTextExist("Texts/Tutos", ".xml"))
 			{
-				sTutorosTextLines = LoadCSV("Texts/Tutos");
+				sTutosTextLines = LoadCSV("Texts/Tutos");
 			}
 			if (Tools.IsTextExist("Texts/Texts_13", ".xml"))
 			{
@@ -130,8 +130,8 @@ public class LangManager : MonoBehaviour
 				// duplicate key, a key must appear in only one file.
 				if ((c < sTags.Length) && (!String.IsNullOrEmpty(sTags[c])))
 				{
-                    if (sTutorosTextLines != null)
-				        ParseCSV(sTutorosTextLines, c, m_texts[a]);
+                    if (sTutosTextLines != null)
+				        ParseCSV(sTutosTextLines, c, m_texts[a]);
 
 					if (sCommonTextLines != null)
 					    ParseCSV(sCommonTextLines, c, m_texts[a]);
@@ -177,10 +177,10 @@ public class LangManager : MonoBehaviour
 	
 	private string[] LoadCSV(string sPath)
 	{
-		bool IsReveil3XMLFile = false;
+		bool bFromResource = false;
 		string[] sLines = null;
 
-		string sTextsTextFile = Tools.LoadTextFile(sPath, ".txt", ref IsReveil3XMLFile);
+		string sTextsTextFile = Tools.LoadTextFile(sPath, ".txt", ref bFromResource);
 
 		if(string.IsNullOrEmpty(sTextsTextFile))
 		{

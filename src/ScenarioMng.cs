@@ -43,9 +43,9 @@ public class ScenarioMng : MNU_Common
 	
 	public bool LoadTextFile(string sFileName)
 	{
-		bool bUsePC = true;
+		bool bFromResource = true;
 		
-		string text = Tools.LoadTextFile( sFileName, ".xml", ref bUsePC );
+		string text = Tools.LoadTextFile( sFileName, ".xml", ref bFromResource );
 		// An empty file text yields false and leaves the array untouched.
 		if( text != string.Empty )
 		{

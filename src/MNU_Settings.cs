@@ -227,13 +227,12 @@ public class MNU_Settings : MNU_Common
 
 		// Human sides are numbered from 1 in array order in solo mode; online, the human side is
 		// always 1 and the others take 2, 3 and so on.
-		int IAPlayerIndex = 1;
+		int nPlayerIndex = 1;
 
 		for (int i = 0; i < m_SideInfoArray.Length; i++)
 		{
-			// The flag is the negation of IsIAArmy, so it is true when the side is
-			// human-controlled despite its name; player numbering follows from that.
-			bool bIsIAArmy = !_mapInfo.IsIAArmy(i);
+			// True when the side is human-controlled; player numbering follows from that.
+			bool bIsPlayerArmy = !_mapInfo.IsIAArmy(i);
 
 			if (m_SideInfoArray[i].m_PseudoLabel != null)
 			{
@@ -242,11 +241,11 @@ public class MNU_Settings : MNU_Common
 				{
 				case MultiMode.Solo:
 					{
-						if (bIsIAArmy)
+						if (bIsPlayerArmy)
 						{
 							str = langManager.GetString("str_set_pseudoPlayer");
-							str = str.Replace("%ID%", IAPlayerIndex.ToString());
-							IAPlayerIndex++;
+							str = str.Replace("%ID%", nPlayerIndex.ToString());
+							nPlayerIndex++;
 						}
 						else
 						{
@@ -264,7 +263,7 @@ public class MNU_Settings : MNU_Common
 					
 				case MultiMode.Online:
 					{
-						if (bIsIAArmy)
+						if (bIsPlayerArmy)
 						{
 							str = langManager.GetString("str_set_pseudoPlayer");
 							str = str.Replace("%ID%", "1");
@@ -272,8 +271,8 @@ public class MNU_Settings : MNU_Common
 						else
 						{
 							str = langManager.GetString("str_set_pseudoPlayer");
-							str = str.Replace("%ID%", (IAPlayerIndex + 1).ToString());
-							IAPlayerIndex++;
+							str = str.Replace("%ID%", (nPlayerIndex + 1).ToString());
+							nPlayerIndex++;
 						}
 					}
 					break;

@@ -480,11 +480,11 @@ public class MNU_Settings : MNU_Common
 		// Data packs the side in bit 0 and the direction in bit 1: prev buttons carry i (0 or 1),
 		// next buttons carry i + 2 (2 or 3), so 3 means next for side 1.
 		int intVal = (int) (obj.Data);
-		int nDirection = intVal & 0x1;
+		int nSideId = intVal & 0x1;
 		bool bIsNext = ((intVal & 0x2) != 0x0);
 		
 		MapInfo _mapInfo = GameSingleton.Instance.GetMapInfo();
-		ARMY_SIDE nSide = (ARMY_SIDE)nDirection;
+		ARMY_SIDE nSide = (ARMY_SIDE)nSideId;
 		GameDifficulty nPrevDifficulty = _mapInfo.GetDifficulty(nSide);
 		
 		if (bIsNext)
@@ -642,14 +642,14 @@ public class MNU_Settings : MNU_Common
 		// Same packing as the level buttons: bit 0 is the side index, bit 1 is set for the online
 		// toggles, which were given i + 2 in Start.
 		int intVal = (int) (data);
-		int nDirection = intVal & 0x1;
+		int nSideId = intVal & 0x1;
 		bool isOnline = ((intVal & 0x2) != 0x0);
 		
 		// The pressed toggle already shows its new state, so only the other side's toggle is
 		// resynced from the map info.
 		for (int i = 0; i < m_SideInfoArray.Length; i++)
 		{
-			if (i != nDirection)
+			if (i != nSideId)
 			{
 				if (isOnline == true)
 				{

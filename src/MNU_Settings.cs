@@ -676,11 +676,11 @@ public class MNU_Settings : MNU_Common
 	/// </summary>
 	private string GetAnimWithParams(bool bIsNorthSide, bool bIsPlayerCtrl, int nDifficulty)
 	{
-		string tmp = bIsNorthSide ? "N_" : "S_";
+		string sAnim = bIsNorthSide ? "N_" : "S_";
 		
-		tmp += bIsPlayerCtrl ? "PLA_" : "CPU_";
-		tmp += GetTextDifficulty(nDifficulty, false, true);
-		return tmp;
+		sAnim += bIsPlayerCtrl ? "PLA_" : "CPU_";
+		sAnim += GetTextDifficulty(nDifficulty, false, true);
+		return sAnim;
 	}
 
 	/// <summary>
@@ -689,32 +689,32 @@ public class MNU_Settings : MNU_Common
 	/// </summary>
 	private string GetTextDifficulty(int nDifficulty, bool bLocalize, bool bIsPlayer)
 	{
-		string tmp = string.Empty;
+		string sText = string.Empty;
 		
 		if  (bLocalize)
 		{
 			GameDifficulty GameDiff = (GameDifficulty)nDifficulty;
-			tmp = Tools.GetForceTextFromDifficulty(GameDiff);
+			sText = Tools.GetForceTextFromDifficulty(GameDiff);
 		}
 		else
 		{
 			switch (nDifficulty)
 			{
 			case 0:
-				tmp = "Easy";
+				sText = "Easy";
 				break;
 				
 			case 1:
-				tmp = "Normal";
+				sText = "Normal";
 				break;
 				
 			case 2:
-				tmp = "Hard";
+				sText = "Hard";
 				break;
 			}
 		}
 		
-		return tmp;
+		return sText;
 	}
 	
 	/// <summary>
@@ -722,24 +722,24 @@ public class MNU_Settings : MNU_Common
 	/// </summary>
 	private string GetForceIdFromDifficulty(int nDifficulty)
 	{
-		string tmp = string.Empty;
+		string sTextId = string.Empty;
 		
 		switch (nDifficulty)
 		{
 		case 0:
-			tmp = "str_settings_weaks";
+			sTextId = "str_settings_weaks";
 			break;
 			
 		case 1:
-			tmp = "str_settings_normals";
+			sTextId = "str_settings_normals";
 			break;
 			
 		case 2:
-			tmp = "str_settings_strongs";
+			sTextId = "str_settings_strongs";
 			break;
 		}
 		
-		return tmp;
+		return sTextId;
 	}
 
 	public void SetSimpleHelpText(string sTextId)

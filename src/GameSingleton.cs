@@ -1100,8 +1100,8 @@ public class GameSingleton : MonoBehaviour
 							}
 							else if (sName == "DEBUG")
 							{
-								string sSplash = reader.GetAttribute("value");
-								m_GameSetting.bIsDebugMenu = Tools.ReadBool(sSplash, false);
+								string sDebug = reader.GetAttribute("value");
+								m_GameSetting.bIsDebugMenu = Tools.ReadBool(sDebug, false);
 							}
 							else if (sName == "APPNAME")
 							{

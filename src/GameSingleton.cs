@@ -543,23 +543,23 @@ public class GameSingleton : MonoBehaviour
 
 			// The peer is sent the opposite side and character, so each player sees the tutorial
 			// for their own army.
-			ARMY_SIDE As2 = ARMY_SIDE.AS_North;
-			int nChar2 = 0;
+			ARMY_SIDE peerSide = ARMY_SIDE.AS_North;
+			int nPeerChar = 0;
 			if (As == ARMY_SIDE.AS_North)
 			{
-				As2 = ARMY_SIDE.AS_South;
-				nChar2 = 3 + (int)mapInfo.SouthDifficulty;
+				peerSide = ARMY_SIDE.AS_South;
+				nPeerChar = 3 + (int)mapInfo.SouthDifficulty;
 
 			}
 			else
 			{
-				As2 = ARMY_SIDE.AS_North;
-				nChar2 = (int)mapInfo.NorthDifficulty;
+				peerSide = ARMY_SIDE.AS_North;
+				nPeerChar = (int)mapInfo.NorthDifficulty;
 
 			}
 			if (IsServer())
 			{
-				m_NetLvlLoad.ShowTuto(bIsShow, Sce, nChar2, As2);
+				m_NetLvlLoad.ShowTuto(bIsShow, Sce, nPeerChar, peerSide);
 			}
 		}
 

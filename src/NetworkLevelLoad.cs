@@ -56,9 +56,9 @@ public class NetworkLevelLoad : NetworkInterface
 			gs.helpPopup.PlayPressAction(true);
 	}
 
-	public void ShowTuto(bool bIsShow, SceneFrom Sce, int nChar2, ARMY_SIDE As2)
+	public void ShowTuto(bool bIsShow, SceneFrom Sce, int nChar, ARMY_SIDE As)
 	{
-		Send("RpcShowTuto", ToInt(bIsShow), (int)Sce, nChar2, (int)As2);
+		Send("RpcShowTuto", ToInt(bIsShow), (int)Sce, nChar, (int)As);
 	}
 
 	[RPC]

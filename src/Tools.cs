@@ -196,10 +196,10 @@ public class Tools
 	 * out : return the collision point (if exist or just v2 ... )
 	 *
 	 **/
-	public static Vector2 ComputeCollsionPoint(Rect uRect, Vector2 v1, Vector2 v2)
+	public static Vector2 ComputeCollisionPoint(Rect uRect, Vector2 v1, Vector2 v2)
 	{
 		Vector2 vCollPoint = Vector2.zero;
-		Debug.Log(" ComputeCollsionPoint : "+uRect+" ## "+v1+" ## "+v2);
+		Debug.Log(" ComputeCollisionPoint : "+uRect+" ## "+v1+" ## "+v2);
 		
 		// The first corner is repeated at the end so edges i to i+1 close the rectangle for i in
 		// 0..3.
@@ -229,7 +229,7 @@ public class Tools
 		// at x = 2 and x = 6 give x = 4.
 		if (nNbInter == 2)
 		{
-			Debug.Log(" ComputeCollsionPoint : "+uRect+" ## "+v1+" ## "+v2);
+			Debug.Log(" ComputeCollisionPoint : "+uRect+" ## "+v1+" ## "+v2);
 			Debug.Log(" Intersect Points : "+vInterTab[0]+" ## "+vInterTab[1]);
 			
 			vCollPoint.x = (vInterTab[0].x + vInterTab[1].x ) / 2.0f;

@@ -140,8 +140,8 @@ public class RulesTests : GameTest
 	public void TheCollisionPointOfAVerticalMoveLiesOnItInsideTheRect()
 	{
 		Rect rect = new Rect(0, 0, 10, 10);
-		Assert.Equal(new Vector2(5, 5), Tools.ComputeCollsionPoint(rect, new Vector2(5, -5), new Vector2(5, 15)));
-		Assert.Equal(new Vector2(5, 7.5f), Tools.ComputeCollsionPoint(rect, new Vector2(5, 5), new Vector2(5, 15)));
+		Assert.Equal(new Vector2(5, 5), Tools.ComputeCollisionPoint(rect, new Vector2(5, -5), new Vector2(5, 15)));
+		Assert.Equal(new Vector2(5, 7.5f), Tools.ComputeCollisionPoint(rect, new Vector2(5, 5), new Vector2(5, 15)));
 	}
 
 	[Fact]

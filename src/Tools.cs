@@ -636,11 +636,11 @@ public class Tools
 		else
 		{
 			int nScreenW = Screen.width;
-			int nSreenH = Screen.height;
+			int nScreenH = Screen.height;
 			// Touch coordinates are centred on the screen, then scaled to 1024x768. Example: x =
 			// 1280 on a 1280-wide screen gives 640, then 512.
-			Vector2 vNewPoint = new Vector2(vPoint.x - nScreenW/2, vPoint.y - nSreenH/2);
-			vNewPoint.y = vNewPoint.y / nSreenH * 768;
+			Vector2 vNewPoint = new Vector2(vPoint.x - nScreenW/2, vPoint.y - nScreenH/2);
+			vNewPoint.y = vNewPoint.y / nScreenH * 768;
 			float fWidth = (float)nScreenW;
 			vNewPoint.x = vNewPoint.x / fWidth * 1024;
 			

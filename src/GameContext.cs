@@ -144,11 +144,11 @@ public class GameContext{
 		AssetHolder holder = GameSingleton.Instance.AssetHolder;
 		// The integer Range excludes its maximum, so the index is 0..Length-1. An empty array
 		// makes the index access throw.
-		int nSize = UnityEngine.Random.Range(0,holder.GameAmbArray.Length);
+		int nIndex = UnityEngine.Random.Range(0,holder.GameAmbArray.Length);
 		
-		if( holder.GameAmbArray[nSize] == null ) return;
+		if( holder.GameAmbArray[nIndex] == null ) return;
 		
-		PlayAmbiance( (AudioClip)holder.GameAmbArray[nSize]);
+		PlayAmbiance( holder.GameAmbArray[nIndex]);
 	}
 
 	//------------ net system IOS ------------- MEGA IMPORTANT

@@ -40,7 +40,7 @@ public class Context2D : MonoBehaviour {
 	/// nor Component come back unscaled.
 	/// </summary>
 	public UnityEngine.Object Instantiate2D(UnityEngine.Object original) {
-		UnityEngine.Object origObj = (UnityEngine.Object)UnityEngine.Object.Instantiate(original);
+		UnityEngine.Object origObj = UnityEngine.Object.Instantiate(original);
 		if(origObj is GameObject )
 		{
 			Transform tr = ((GameObject)origObj).transform;
@@ -54,7 +54,7 @@ public class Context2D : MonoBehaviour {
 		return origObj;
 	}
 	public UnityEngine.Object Instantiate2D(UnityEngine.Object original, Vector3 position, Quaternion rotation) {
-		UnityEngine.Object origObj = (UnityEngine.Object)UnityEngine.Object.Instantiate(original, position, rotation);
+		UnityEngine.Object origObj = UnityEngine.Object.Instantiate(original, position, rotation);
 		if(origObj is GameObject )
 		{
 			Transform tr = ((GameObject)origObj).transform;

@@ -185,7 +185,7 @@ public class GameSingleton : MonoBehaviour
 				Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 				GameObject go = new GameObject();
-				_instance = go.AddComponent<GameSingleton>() as GameSingleton;
+				_instance = go.AddComponent<GameSingleton>();
 				go.name = "GameSingleton";
 				DontDestroyOnLoad(go);
 				// InitASE runs before the settings are read, so it reads only build settings.
@@ -922,7 +922,7 @@ public class GameSingleton : MonoBehaviour
 		// size of 767.
 		if (SuperCamera.ScreenSize.width != 1024)
 		{
-			Camera cam = Camera.mainCamera as Camera;
+			Camera cam = Camera.mainCamera;
 			float maxMainCamSize = Mathf.Max(Screen.width, Screen.height);
 			float minMainCamSize = Mathf.Min(Screen.width, Screen.height);
 
@@ -938,12 +938,12 @@ public class GameSingleton : MonoBehaviour
 			Vector3 scaleVector = new Vector3(fx, fy, 1.0f);
 			cam.transform.localScale = Vector3.Scale(cam.transform.localScale, scaleVector);
 
-			SpriteRoot[] aSprite = cam.GetComponentsInChildren<SpriteRoot>() as SpriteRoot[];
+			SpriteRoot[] aSprite = cam.GetComponentsInChildren<SpriteRoot>();
 
 			foreach (SpriteRoot Sr in aSprite)
 			Sr.SetCamera();
 
-			SpriteText[] aText = cam.GetComponentsInChildren<SpriteText>() as SpriteText[];
+			SpriteText[] aText = cam.GetComponentsInChildren<SpriteText>();
 
 			foreach (SpriteText St in aText)
 			St.SetCamera();

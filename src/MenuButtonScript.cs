@@ -18,12 +18,12 @@ public class MenuButtonScript : MonoBehaviour {
 		// Magenta means no colour has been applied yet, so the first Update always pushes a
 		// colour, unless a state colour is itself magenta.
 		m_LastColor = Color.magenta;
-		m_button = (UIButton)GetComponent<UIButton>();
+		m_button = GetComponent<UIButton>();
 		if(m_button){
 		 	m_spriteText = m_button.spriteText;
 		}
 		if(!m_spriteText){
-		m_spriteText = (SpriteText)GetComponentInChildren<SpriteText>();
+		m_spriteText = GetComponentInChildren<SpriteText>();
 		}
 
 	}

@@ -42,7 +42,7 @@ public class OverPopup : MonoBehaviour {
 	void Start () {
 		ShowHide(m_bIsShown);
 
-		Tools.SetBtnDelegate((UIButton)m_PostBtn,OnPost,null);
+		Tools.SetBtnDelegate(m_PostBtn,OnPost,null);
 	}
 	
 	// Update is called once per frame
@@ -189,7 +189,7 @@ public class OverPopup : MonoBehaviour {
 			Camera gameCamera2 = null;
 			
 			if(gameCamera != null){
-				gameCamera2 = (Camera)gameCamera.GetComponent<Camera>();
+				gameCamera2 = gameCamera.GetComponent<Camera>();
 			}
 		
 			if(gameCamera2!=null)

@@ -194,7 +194,7 @@ public class ScenarioMng : MNU_Common
 			
 		if( mapInfo.GetMultiMode() == MultiMode.Online )
 		{
-			gameSg.StartOnlineGame( (int)( gameSg.saveData.m_OptionsInfo.nSelectedProfile ), true );
+			gameSg.StartOnlineGame( gameSg.saveData.m_OptionsInfo.nSelectedProfile, true );
 		}
 		else
 		{

@@ -1012,7 +1012,7 @@ public class Tools
 		{
 			Btn.SetControlState( bActive ? UIButton.CONTROL_STATE.NORMAL : UIButton.CONTROL_STATE.DISABLED);
 		
-			SpriteText text = Btn.gameObject.GetComponentInChildren<SpriteText>() as SpriteText;
+			SpriteText text = Btn.gameObject.GetComponentInChildren<SpriteText>();
 			if (text != null)
 			{
 				text.SetColor(bActive ? Color.white : new Color(1,1,1, 0.5f));

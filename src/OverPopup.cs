@@ -186,13 +186,13 @@ public class OverPopup : MonoBehaviour {
 
 			GameObject gameCamera = GameObject.Find("Main Camera");
 			
-			Camera gameCamera2 = null;
+			Camera mainCam = null;
 			
 			if(gameCamera != null){
-				gameCamera2 = gameCamera.GetComponent<Camera>();
+				mainCam = gameCamera.GetComponent<Camera>();
 			}
 		
-			if(gameCamera2!=null)
+			if(mainCam!=null)
 			{
 				Vector3 vPos = Vector3.zero;
 				float fLimitX = 512;
@@ -218,25 +218,25 @@ public class OverPopup : MonoBehaviour {
 
 				}
 
-				float fdet = m_BoxCollider.size.x * transform.localScale.x;
+				float fSize = m_BoxCollider.size.x * transform.localScale.x;
 				float fMargin = 10.0f;
 				if(FacebookScreen.IsFullScreen()){
 					fMargin = 30.0f;
 				}
 				// The pop-up goes right of the cursor if its width fits, otherwise left. With
 				// width 200, x 400, limit 512 and margin 10, it lands at 400 − 110 = 290.
-				if((vPos.x + fdet) < fLimitX){
-					vPos.x += (fdet / 2) + fMargin;
+				if((vPos.x + fSize) < fLimitX){
+					vPos.x += (fSize / 2) + fMargin;
 				} else {
-					vPos.x -= (fdet / 2) + fMargin;
+					vPos.x -= (fSize / 2) + fMargin;
 				}
 
-				fdet = m_BoxCollider.size.y * transform.localScale.y;
+				fSize = m_BoxCollider.size.y * transform.localScale.y;
 				// Keeps the box vertically inside ±fLimitY.
-				if((vPos.y + fdet ) > fLimitY){
-					vPos.y = fLimitY - fdet / 2;
-				} else if((vPos.y - fdet) < -fLimitY ){
-					vPos.y = -fLimitY + fdet / 2;
+				if((vPos.y + fSize ) > fLimitY){
+					vPos.y = fLimitY - fSize / 2;
+				} else if((vPos.y - fSize) < -fLimitY ){
+					vPos.y = -fLimitY + fSize / 2;
 				}
 				
 				gameObject.transform.localPosition = new Vector3(vPos.x,vPos.y,gameObject.transform.localPosition.z);

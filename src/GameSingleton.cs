@@ -1301,11 +1301,11 @@ public class GameSingleton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Applies the mask to profiles 0 to 5, so there must be at least six profiles.
+	/// Applies the mask to every profile.
 	/// </summary>
 	public void SetHelpMask(int nMask)
 	{
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < SaveData.PROFIL_COUNT; i++)
 		{
 			MapInfo minfo = GameSingleton.Instance.GetMapInfo(i);
 			minfo.SetHelpMask(nMask);

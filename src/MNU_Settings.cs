@@ -626,7 +626,7 @@ public class MNU_Settings : MNU_Common
 	
 	private void ShowInfoText(string sTextId)
 	{
-		GameSingleton.Instance.ShowInfoText(true, new DelegateOnInfoBtnPress(GameSingleton.OnClosePopup), sTextId, 1);
+		GameSingleton.Instance.ShowInfoText(true, new DelegateOnInfoBtnPress(GameSingleton.OnClosePopup), sTextId, GameSingleton.POPUPMASK_TXTID);
 	}
 	
 	private void OnSelectSideButton(int nState, object data)

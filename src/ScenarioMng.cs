@@ -146,7 +146,7 @@ public class ScenarioMng : MNU_Common
 	public void OnHelpPress(IUIObject obj)
 	{
 		string id = (string)obj.Data;
-		GameSingleton.Instance.ShowInfoText( true, GameSingleton.OnClosePopup, id, 1 );
+		GameSingleton.Instance.ShowInfoText( true, GameSingleton.OnClosePopup, id, GameSingleton.POPUPMASK_TXTID );
 	}
 
 	public void OnScePress(IUIObject obj)

@@ -202,13 +202,6 @@ public class MNU_End : MonoBehaviour
 	
 	void InitAnimatedSpriteArray()
 	{
-		// This key is never used; each Init method builds its own.
-		AnimKey ak = new AnimKey();
-		ak.bVisible = true;
-		ak.fStartScale = 1.0f;
-		ak.fEndScale = 1.0f;
-		ak.mapAudio = MapAudio.Aud_Count;
-		
 		if(m_bIsWin)
 		{
 			if(	PiratesEnding )

@@ -150,26 +150,26 @@ public class Tools
 			float fDist = -1.0f;
 			if (r1.x > r2.x)
 			{
-				float fTmp = Mathf.Abs((r2.x + r2.width) - r1.x);
-				fDist = fTmp;
+				float fPushDist = Mathf.Abs((r2.x + r2.width) - r1.x);
+				fDist = fPushDist;
 				nDirect = 1;
 			}
 			if ((r1.x + r1.width) <  (r2.x + r2.width))
 			{
-				float fTmp = Mathf.Abs(r1.x + r1.width - r2.x);
+				float fPushDist = Mathf.Abs(r1.x + r1.width - r2.x);
 				// A later direction only wins when its distance is strictly shorter, so ties go to
 				// the first direction tested.
-				if (fTmp < fDist || fDist == -1.0f) { fDist = fTmp; nDirect = 2; }
+				if (fPushDist < fDist || fDist == -1.0f) { fDist = fPushDist; nDirect = 2; }
 			}
 			if (r1.y > r2.y)
 			{
-				float fTmp = Mathf.Abs((r2.y + r2.height) - r1.y);
-				if (fTmp < fDist || fDist == -1.0f) { fDist = fTmp; nDirect = 3; }
+				float fPushDist = Mathf.Abs((r2.y + r2.height) - r1.y);
+				if (fPushDist < fDist || fDist == -1.0f) { fDist = fPushDist; nDirect = 3; }
 			}
 			if ((r1.y + r1.height) <  (r2.y + r2.height))
 			{
-				float fTmp = Mathf.Abs(r1.y + r1.height - r2.y);
-				if (fTmp < fDist || fDist == -1.0f) { fDist = fTmp; nDirect = 4; }
+				float fPushDist = Mathf.Abs(r1.y + r1.height - r2.y);
+				if (fPushDist < fDist || fDist == -1.0f) { fDist = fPushDist; nDirect = 4; }
 			}
 		
 			switch(nDirect)

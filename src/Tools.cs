@@ -885,17 +885,17 @@ public class Tools
 		
 		for (int i = 1 ; i < sTab.Length ; ++i)
 		{
-			string[] sTab2 = sTab[i].Split(new string[] {";"}, System.StringSplitOptions.None);
-				if (sTab2.Length >= 2)
+			string[] sTokenAndId = sTab[i].Split(new string[] {";"}, System.StringSplitOptions.None);
+				if (sTokenAndId.Length >= 2)
 				{
-					string sT = lang.GetString(sTab2[1]);
+					string sReplacement = lang.GetString(sTokenAndId[1]);
 					
-					if (sT == null || sT == string.Empty)
+					if (sReplacement == null || sReplacement == string.Empty)
 					{
-						sT = sTab2[1];
+						sReplacement = sTokenAndId[1];
 					}
 					
-					result = result.Replace(sTab2[0], sT);
+					result = result.Replace(sTokenAndId[0], sReplacement);
 				}
 		}
 		

@@ -67,7 +67,7 @@ public class GameSingleton : MonoBehaviour
 
 	public string m_sDebugMsg = string.Empty;
 
-	#region Singelton
+	#region Singleton
 	private static GameSingleton _instance = null;
 
 	/// <summary>

@@ -40,31 +40,31 @@ public class Context2D : MonoBehaviour {
 	/// nor Component come back unscaled.
 	/// </summary>
 	public UnityEngine.Object Instantiate2D(UnityEngine.Object original) {
-		UnityEngine.Object origObj = UnityEngine.Object.Instantiate(original);
-		if(origObj is GameObject )
+		UnityEngine.Object cloneObj = UnityEngine.Object.Instantiate(original);
+		if(cloneObj is GameObject )
 		{
-			Transform tr = ((GameObject)origObj).transform;
+			Transform tr = ((GameObject)cloneObj).transform;
 			tr.localScale = Vector3.Scale(tr.localScale,v3Scale);
 		}
-		else if (origObj is Component)
+		else if (cloneObj is Component)
 		{
-			Transform tr = ((Component)origObj).transform;
+			Transform tr = ((Component)cloneObj).transform;
 			tr.localScale = Vector3.Scale(tr.localScale,v3Scale);
 		}
-		return origObj;
+		return cloneObj;
 	}
 	public UnityEngine.Object Instantiate2D(UnityEngine.Object original, Vector3 position, Quaternion rotation) {
-		UnityEngine.Object origObj = UnityEngine.Object.Instantiate(original, position, rotation);
-		if(origObj is GameObject )
+		UnityEngine.Object cloneObj = UnityEngine.Object.Instantiate(original, position, rotation);
+		if(cloneObj is GameObject )
 		{
-			Transform tr = ((GameObject)origObj).transform;
+			Transform tr = ((GameObject)cloneObj).transform;
 			tr.localScale = Vector3.Scale(tr.localScale,v3Scale);
 		}
-		else if (origObj is Component)
+		else if (cloneObj is Component)
 		{
-			Transform tr = ((Component)origObj).transform;
+			Transform tr = ((Component)cloneObj).transform;
 			tr.localScale = Vector3.Scale(tr.localScale,v3Scale);
 		}
-		return origObj;
+		return cloneObj;
 	}
 }

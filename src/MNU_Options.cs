@@ -274,7 +274,7 @@ public class MNU_Options : MNU_Common {
 					{
 						// The host counts its own press locally before telling the client, whereas
 						// the client only sends its press and relies on the host to count it.
-						SendBackPress(true);
+						AddBackPress(true);
 						m_NetInterface.TellClientIPress();
 					}
 				}
@@ -284,7 +284,7 @@ public class MNU_Options : MNU_Common {
 			gs.LoadScene("Title");
 	}
 
-	public void SendBackPress(bool bIsServer)
+	public void AddBackPress(bool bIsServer)
 	{
 		m_nEndPress++;
 		// Each player's press counts once, so the map loads only on the second press whichever

@@ -59,6 +59,6 @@ public class NetworkOptInterface : NetworkInterface
 	[RPC]
 	void RpcBackPress()
 	{
-		m_MnuOpt.SendBackPress(false);
+		m_MnuOpt.AddBackPress(false);
 	}
 }

@@ -67,7 +67,7 @@ public class GameSingleton : MonoBehaviour
 
 	public string m_sDebugMsg = string.Empty;
 
-	#region Singelton
+	#region Singleton
 	private static GameSingleton _instance = null;
 
 	/// <summary>
@@ -185,7 +185,7 @@ public class GameSingleton : MonoBehaviour
 				Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 				GameObject go = new GameObject();
-				_instance = go.AddComponent<GameSingleton>() as GameSingleton;
+				_instance = go.AddComponent<GameSingleton>();
 				go.name = "GameSingleton";
 				DontDestroyOnLoad(go);
 				// InitASE runs before the settings are read, so it reads only build settings.
@@ -543,23 +543,23 @@ public class GameSingleton : MonoBehaviour
 
 			// The peer is sent the opposite side and character, so each player sees the tutorial
 			// for their own army.
-			ARMY_SIDE As2 = ARMY_SIDE.AS_North;
-			int nChar2 = 0;
+			ARMY_SIDE peerSide = ARMY_SIDE.AS_North;
+			int nPeerChar = 0;
 			if (As == ARMY_SIDE.AS_North)
 			{
-				As2 = ARMY_SIDE.AS_South;
-				nChar2 = 3 + (int)mapInfo.SouthDifficulty;
+				peerSide = ARMY_SIDE.AS_South;
+				nPeerChar = 3 + (int)mapInfo.SouthDifficulty;
 
 			}
 			else
 			{
-				As2 = ARMY_SIDE.AS_North;
-				nChar2 = (int)mapInfo.NorthDifficulty;
+				peerSide = ARMY_SIDE.AS_North;
+				nPeerChar = (int)mapInfo.NorthDifficulty;
 
 			}
 			if (IsServer())
 			{
-				m_NetLvlLoad.ShowTuto(bIsShow, Sce, nChar2, As2);
+				m_NetLvlLoad.ShowTuto(bIsShow, Sce, nPeerChar, peerSide);
 			}
 		}
 
@@ -922,7 +922,7 @@ public class GameSingleton : MonoBehaviour
 		// size of 767.
 		if (SuperCamera.ScreenSize.width != 1024)
 		{
-			Camera cam = Camera.mainCamera as Camera;
+			Camera cam = Camera.mainCamera;
 			float maxMainCamSize = Mathf.Max(Screen.width, Screen.height);
 			float minMainCamSize = Mathf.Min(Screen.width, Screen.height);
 
@@ -938,12 +938,12 @@ public class GameSingleton : MonoBehaviour
 			Vector3 scaleVector = new Vector3(fx, fy, 1.0f);
 			cam.transform.localScale = Vector3.Scale(cam.transform.localScale, scaleVector);
 
-			SpriteRoot[] aSprite = cam.GetComponentsInChildren<SpriteRoot>() as SpriteRoot[];
+			SpriteRoot[] aSprite = cam.GetComponentsInChildren<SpriteRoot>();
 
 			foreach (SpriteRoot Sr in aSprite)
 			Sr.SetCamera();
 
-			SpriteText[] aText = cam.GetComponentsInChildren<SpriteText>() as SpriteText[];
+			SpriteText[] aText = cam.GetComponentsInChildren<SpriteText>();
 
 			foreach (SpriteText St in aText)
 			St.SetCamera();
@@ -1100,8 +1100,8 @@ public class GameSingleton : MonoBehaviour
 							}
 							else if (sName == "DEBUG")
 							{
-								string sSplash = reader.GetAttribute("value");
-								m_GameSetting.bIsDebugMenu = Tools.ReadBool(sSplash, false);
+								string sDebug = reader.GetAttribute("value");
+								m_GameSetting.bIsDebugMenu = Tools.ReadBool(sDebug, false);
 							}
 							else if (sName == "APPNAME")
 							{
@@ -1301,11 +1301,11 @@ public class GameSingleton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Applies the mask to profiles 0 to 5, so there must be at least six profiles.
+	/// Applies the mask to every profile.
 	/// </summary>
 	public void SetHelpMask(int nMask)
 	{
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < SaveData.PROFIL_COUNT; i++)
 		{
 			MapInfo minfo = GameSingleton.Instance.GetMapInfo(i);
 			minfo.SetHelpMask(nMask);

@@ -227,13 +227,12 @@ public class MNU_Settings : MNU_Common
 
 		// Human sides are numbered from 1 in array order in solo mode; online, the human side is
 		// always 1 and the others take 2, 3 and so on.
-		int IAPlayerIndex = 1;
+		int nPlayerIndex = 1;
 
 		for (int i = 0; i < m_SideInfoArray.Length; i++)
 		{
-			// The flag is the negation of IsIAArmy, so it is true when the side is
-			// human-controlled despite its name; player numbering follows from that.
-			bool bIsIAArmy = !_mapInfo.IsIAArmy(i);
+			// True when the side is human-controlled; player numbering follows from that.
+			bool bIsPlayerArmy = !_mapInfo.IsIAArmy(i);
 
 			if (m_SideInfoArray[i].m_PseudoLabel != null)
 			{
@@ -242,11 +241,11 @@ public class MNU_Settings : MNU_Common
 				{
 				case MultiMode.Solo:
 					{
-						if (bIsIAArmy)
+						if (bIsPlayerArmy)
 						{
 							str = langManager.GetString("str_set_pseudoPlayer");
-							str = str.Replace("%ID%", IAPlayerIndex.ToString());
-							IAPlayerIndex++;
+							str = str.Replace("%ID%", nPlayerIndex.ToString());
+							nPlayerIndex++;
 						}
 						else
 						{
@@ -264,7 +263,7 @@ public class MNU_Settings : MNU_Common
 					
 				case MultiMode.Online:
 					{
-						if (bIsIAArmy)
+						if (bIsPlayerArmy)
 						{
 							str = langManager.GetString("str_set_pseudoPlayer");
 							str = str.Replace("%ID%", "1");
@@ -272,8 +271,8 @@ public class MNU_Settings : MNU_Common
 						else
 						{
 							str = langManager.GetString("str_set_pseudoPlayer");
-							str = str.Replace("%ID%", (IAPlayerIndex + 1).ToString());
-							IAPlayerIndex++;
+							str = str.Replace("%ID%", (nPlayerIndex + 1).ToString());
+							nPlayerIndex++;
 						}
 					}
 					break;
@@ -481,11 +480,11 @@ public class MNU_Settings : MNU_Common
 		// Data packs the side in bit 0 and the direction in bit 1: prev buttons carry i (0 or 1),
 		// next buttons carry i + 2 (2 or 3), so 3 means next for side 1.
 		int intVal = (int) (obj.Data);
-		int nDirection = intVal & 0x1;
+		int nSideId = intVal & 0x1;
 		bool bIsNext = ((intVal & 0x2) != 0x0);
 		
 		MapInfo _mapInfo = GameSingleton.Instance.GetMapInfo();
-		ARMY_SIDE nSide = (ARMY_SIDE)nDirection;
+		ARMY_SIDE nSide = (ARMY_SIDE)nSideId;
 		GameDifficulty nPrevDifficulty = _mapInfo.GetDifficulty(nSide);
 		
 		if (bIsNext)
@@ -627,7 +626,7 @@ public class MNU_Settings : MNU_Common
 	
 	private void ShowInfoText(string sTextId)
 	{
-		GameSingleton.Instance.ShowInfoText(true, new DelegateOnInfoBtnPress(GameSingleton.OnClosePopup), sTextId, 1);
+		GameSingleton.Instance.ShowInfoText(true, new DelegateOnInfoBtnPress(GameSingleton.OnClosePopup), sTextId, GameSingleton.POPUPMASK_TXTID);
 	}
 	
 	private void OnSelectSideButton(int nState, object data)
@@ -643,14 +642,14 @@ public class MNU_Settings : MNU_Common
 		// Same packing as the level buttons: bit 0 is the side index, bit 1 is set for the online
 		// toggles, which were given i + 2 in Start.
 		int intVal = (int) (data);
-		int nDirection = intVal & 0x1;
+		int nSideId = intVal & 0x1;
 		bool isOnline = ((intVal & 0x2) != 0x0);
 		
 		// The pressed toggle already shows its new state, so only the other side's toggle is
 		// resynced from the map info.
 		for (int i = 0; i < m_SideInfoArray.Length; i++)
 		{
-			if (i != nDirection)
+			if (i != nSideId)
 			{
 				if (isOnline == true)
 				{
@@ -677,11 +676,11 @@ public class MNU_Settings : MNU_Common
 	/// </summary>
 	private string GetAnimWithParams(bool bIsNorthSide, bool bIsPlayerCtrl, int nDifficulty)
 	{
-		string tmp = bIsNorthSide ? "N_" : "S_";
+		string sAnim = bIsNorthSide ? "N_" : "S_";
 		
-		tmp += bIsPlayerCtrl ? "PLA_" : "CPU_";
-		tmp += GetTextDifficulty(nDifficulty, false, true);
-		return tmp;
+		sAnim += bIsPlayerCtrl ? "PLA_" : "CPU_";
+		sAnim += GetTextDifficulty(nDifficulty, false, true);
+		return sAnim;
 	}
 
 	/// <summary>
@@ -690,32 +689,32 @@ public class MNU_Settings : MNU_Common
 	/// </summary>
 	private string GetTextDifficulty(int nDifficulty, bool bLocalize, bool bIsPlayer)
 	{
-		string tmp = string.Empty;
+		string sText = string.Empty;
 		
 		if  (bLocalize)
 		{
 			GameDifficulty GameDiff = (GameDifficulty)nDifficulty;
-			tmp = Tools.GetForceTextFromDifficulty(GameDiff);
+			sText = Tools.GetForceTextFromDifficulty(GameDiff);
 		}
 		else
 		{
 			switch (nDifficulty)
 			{
 			case 0:
-				tmp = "Easy";
+				sText = "Easy";
 				break;
 				
 			case 1:
-				tmp = "Normal";
+				sText = "Normal";
 				break;
 				
 			case 2:
-				tmp = "Hard";
+				sText = "Hard";
 				break;
 			}
 		}
 		
-		return tmp;
+		return sText;
 	}
 	
 	/// <summary>
@@ -723,24 +722,24 @@ public class MNU_Settings : MNU_Common
 	/// </summary>
 	private string GetForceIdFromDifficulty(int nDifficulty)
 	{
-		string tmp = string.Empty;
+		string sTextId = string.Empty;
 		
 		switch (nDifficulty)
 		{
 		case 0:
-			tmp = "str_settings_weaks";
+			sTextId = "str_settings_weaks";
 			break;
 			
 		case 1:
-			tmp = "str_settings_normals";
+			sTextId = "str_settings_normals";
 			break;
 			
 		case 2:
-			tmp = "str_settings_strongs";
+			sTextId = "str_settings_strongs";
 			break;
 		}
 		
-		return tmp;
+		return sTextId;
 	}
 
 	public void SetSimpleHelpText(string sTextId)

@@ -43,9 +43,9 @@ public class ScenarioMng : MNU_Common
 	
 	public bool LoadTextFile(string sFileName)
 	{
-		bool bUsePC = true;
+		bool bFromResource = true;
 		
-		string text = Tools.LoadTextFile( sFileName, ".xml", ref bUsePC );
+		string text = Tools.LoadTextFile( sFileName, ".xml", ref bFromResource );
 		// An empty file text yields false and leaves the array untouched.
 		if( text != string.Empty )
 		{
@@ -146,7 +146,7 @@ public class ScenarioMng : MNU_Common
 	public void OnHelpPress(IUIObject obj)
 	{
 		string id = (string)obj.Data;
-		GameSingleton.Instance.ShowInfoText( true, GameSingleton.OnClosePopup, id, 1 );
+		GameSingleton.Instance.ShowInfoText( true, GameSingleton.OnClosePopup, id, GameSingleton.POPUPMASK_TXTID );
 	}
 
 	public void OnScePress(IUIObject obj)
@@ -194,7 +194,7 @@ public class ScenarioMng : MNU_Common
 			
 		if( mapInfo.GetMultiMode() == MultiMode.Online )
 		{
-			gameSg.StartOnlineGame( (int)( gameSg.saveData.m_OptionsInfo.nSelectedProfile ), true );
+			gameSg.StartOnlineGame( gameSg.saveData.m_OptionsInfo.nSelectedProfile, true );
 		}
 		else
 		{

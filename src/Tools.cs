@@ -150,26 +150,26 @@ public class Tools
 			float fDist = -1.0f;
 			if (r1.x > r2.x)
 			{
-				float fTmp = Mathf.Abs((r2.x + r2.width) - r1.x);
-				fDist = fTmp;
+				float fPushDist = Mathf.Abs((r2.x + r2.width) - r1.x);
+				fDist = fPushDist;
 				nDirect = 1;
 			}
 			if ((r1.x + r1.width) <  (r2.x + r2.width))
 			{
-				float fTmp = Mathf.Abs(r1.x + r1.width - r2.x);
+				float fPushDist = Mathf.Abs(r1.x + r1.width - r2.x);
 				// A later direction only wins when its distance is strictly shorter, so ties go to
 				// the first direction tested.
-				if (fTmp < fDist || fDist == -1.0f) { fDist = fTmp; nDirect = 2; }
+				if (fPushDist < fDist || fDist == -1.0f) { fDist = fPushDist; nDirect = 2; }
 			}
 			if (r1.y > r2.y)
 			{
-				float fTmp = Mathf.Abs((r2.y + r2.height) - r1.y);
-				if (fTmp < fDist || fDist == -1.0f) { fDist = fTmp; nDirect = 3; }
+				float fPushDist = Mathf.Abs((r2.y + r2.height) - r1.y);
+				if (fPushDist < fDist || fDist == -1.0f) { fDist = fPushDist; nDirect = 3; }
 			}
 			if ((r1.y + r1.height) <  (r2.y + r2.height))
 			{
-				float fTmp = Mathf.Abs(r1.y + r1.height - r2.y);
-				if (fTmp < fDist || fDist == -1.0f) { fDist = fTmp; nDirect = 4; }
+				float fPushDist = Mathf.Abs(r1.y + r1.height - r2.y);
+				if (fPushDist < fDist || fDist == -1.0f) { fDist = fPushDist; nDirect = 4; }
 			}
 		
 			switch(nDirect)
@@ -196,10 +196,10 @@ public class Tools
 	 * out : return the collision point (if exist or just v2 ... )
 	 *
 	 **/
-	public static Vector2 ComputeCollsionPoint(Rect uRect, Vector2 v1, Vector2 v2)
+	public static Vector2 ComputeCollisionPoint(Rect uRect, Vector2 v1, Vector2 v2)
 	{
 		Vector2 vCollPoint = Vector2.zero;
-		Debug.Log(" ComputeCollsionPoint : "+uRect+" ## "+v1+" ## "+v2);
+		Debug.Log(" ComputeCollisionPoint : "+uRect+" ## "+v1+" ## "+v2);
 		
 		// The first corner is repeated at the end so edges i to i+1 close the rectangle for i in
 		// 0..3.
@@ -229,7 +229,7 @@ public class Tools
 		// at x = 2 and x = 6 give x = 4.
 		if (nNbInter == 2)
 		{
-			Debug.Log(" ComputeCollsionPoint : "+uRect+" ## "+v1+" ## "+v2);
+			Debug.Log(" ComputeCollisionPoint : "+uRect+" ## "+v1+" ## "+v2);
 			Debug.Log(" Intersect Points : "+vInterTab[0]+" ## "+vInterTab[1]);
 			
 			vCollPoint.x = (vInterTab[0].x + vInterTab[1].x ) / 2.0f;
@@ -636,11 +636,11 @@ public class Tools
 		else
 		{
 			int nScreenW = Screen.width;
-			int nSreenH = Screen.height;
+			int nScreenH = Screen.height;
 			// Touch coordinates are centred on the screen, then scaled to 1024x768. Example: x =
 			// 1280 on a 1280-wide screen gives 640, then 512.
-			Vector2 vNewPoint = new Vector2(vPoint.x - nScreenW/2, vPoint.y - nSreenH/2);
-			vNewPoint.y = vNewPoint.y / nSreenH * 768;
+			Vector2 vNewPoint = new Vector2(vPoint.x - nScreenW/2, vPoint.y - nScreenH/2);
+			vNewPoint.y = vNewPoint.y / nScreenH * 768;
 			float fWidth = (float)nScreenW;
 			vNewPoint.x = vNewPoint.x / fWidth * 1024;
 			
@@ -885,17 +885,17 @@ public class Tools
 		
 		for (int i = 1 ; i < sTab.Length ; ++i)
 		{
-			string[] sTab2 = sTab[i].Split(new string[] {";"}, System.StringSplitOptions.None);
-				if (sTab2.Length >= 2)
+			string[] sTokenAndId = sTab[i].Split(new string[] {";"}, System.StringSplitOptions.None);
+				if (sTokenAndId.Length >= 2)
 				{
-					string sT = lang.GetString(sTab2[1]);
+					string sReplacement = lang.GetString(sTokenAndId[1]);
 					
-					if (sT == null || sT == string.Empty)
+					if (sReplacement == null || sReplacement == string.Empty)
 					{
-						sT = sTab2[1];
+						sReplacement = sTokenAndId[1];
 					}
 					
-					result = result.Replace(sTab2[0], sT);
+					result = result.Replace(sTokenAndId[0], sReplacement);
 				}
 		}
 		
@@ -1012,7 +1012,7 @@ public class Tools
 		{
 			Btn.SetControlState( bActive ? UIButton.CONTROL_STATE.NORMAL : UIButton.CONTROL_STATE.DISABLED);
 		
-			SpriteText text = Btn.gameObject.GetComponentInChildren<SpriteText>() as SpriteText;
+			SpriteText text = Btn.gameObject.GetComponentInChildren<SpriteText>();
 			if (text != null)
 			{
 				text.SetColor(bActive ? Color.white : new Color(1,1,1, 0.5f));

@@ -134,53 +134,53 @@ public class CAP_EnemyActionsArray : EnemyActionsArray {
 	       m_actionArray[i].Action(CAP_EnemyActions.ENEMY_ACTION.EA_HIT);
 
 	       // Store current hiding place
-	       int nHPSieIndex	= m_actionArray[i].m_enemy.GetNumHidingPlace();
+	       int nHPLastIndex	= m_actionArray[i].m_enemy.GetNumHidingPlace();
 
 	       // Assign new hiding place to hit character
-	       CAP_HidingPlace hpSie = null;
-	       int nHPSieIndexSie = -1;
+	       CAP_HidingPlace hpNew = null;
+	       int nHPNewIndex = -1;
 	       int nMaxHp = cap_engine.GetHidingPlaceCount();
 	       // The hit enemy leaves its place before the search, so its old place is skipped as a
 	       // target.
-	       cap_engine.GetHidingPlace(nHPSieIndex).m_nEnemyCount--;
+	       cap_engine.GetHidingPlace(nHPLastIndex).m_nEnemyCount--;
 	       m_actionArray[i].m_enemy.m_nRankInPlace = -1;
 	       // Random start with wrap-around, e.g. 5 places from start 3 visits 3,4,0,1,2.
 	       int nFirst = Random.Range(0, nMaxHp);
 	       for(int k=0; k<nMaxHp; k++) {
 		  int j = (nFirst + k) % nMaxHp;
-		  if(j!=nHPSieIndex) {	// Not use last Hiding Place
+		  if(j!=nHPLastIndex) {	// Not use last Hiding Place
 		     CAP_HidingPlace hp = cap_engine.GetHidingPlace(j);
 				
 		     if(hp.m_nEnemyCount==0) {
 			// Found another free hiding place
-			hpSie = hp;
-			nHPSieIndexSie = j;
+			hpNew = hp;
+			nHPNewIndex = j;
 			break;
 		     }
 		  } // Not on last HP
 	       } // Loop on all hiding places
 	
-	       if(hpSie!=null) {
+	       if(hpNew!=null) {
 		  // Assign a new hiding place to shifted enemies
 		  for(int k=0; k< m_nEnemyCount; k++) {
 		     CAP_Enemy enemy = m_actionArray[k].m_enemy;
 		     // The enemies queued behind the hit one (its place, rank above 0) move.
-		     if(i!=k && enemy.GetNumHidingPlace()==nHPSieIndex && enemy.m_nRankInPlace>0) {
-			enemy.ChangePlace(hpSie, nHPSieIndexSie);  // set local place
+		     if(i!=k && enemy.GetNumHidingPlace()==nHPLastIndex && enemy.m_nRankInPlace>0) {
+			enemy.ChangePlace(hpNew, nHPNewIndex);  // set local place
 
 			if (cap_engine.m_NetBehavior!=NetworkBehavior.None)
-			   cap_engine.m_NetInterface.ChangeEnemyPlace(enemy.GetID(), nHPSieIndexSie);
+			   cap_engine.m_NetInterface.ChangeEnemyPlace(enemy.GetID(), nHPNewIndex);
 		     }
 		  }
 	       } else
-		  nHPSieIndexSie = nHPSieIndex;
+		  nHPNewIndex = nHPLastIndex;
 
 	       // Assign Ranking for new hiding places
 	       for(int k=0; k< m_nEnemyCount; k++) {
 		  CAP_Enemy enemy = m_actionArray[k].m_enemy;
-		  if(enemy.GetNumHidingPlace()==nHPSieIndexSie) {
+		  if(enemy.GetNumHidingPlace()==nHPNewIndex) {
 		     // No free place was found, so the queue at the old place moves up one rank.
-		     if(hpSie==null)		// - Local only
+		     if(hpNew==null)		// - Local only
 			enemy.m_nRankInPlace --;
 
 		     if(i!=k && enemy.m_nRankInPlace==0) {	// New target enemy

@@ -1116,14 +1116,14 @@ public class CAP_Engine : Engine
 		if (m_NetBehavior != NetworkBehavior.Client) {
 			// Main Info
 			MapInfo mapInfo = gs.GetMapInfo();
-			// s is the winning side: the attacker on completion, otherwise the opposite army.
-			int s;
+			// The winning side: the attacker on completion, otherwise the opposite army.
+			int nWinnerSide;
 			if (gameCtx.m_FortInfo.Fr == FortResult.FR_Att_Complete) {
-				s = (int)gameCtx.m_FortInfo.AttackerSide;
+				nWinnerSide = (int)gameCtx.m_FortInfo.AttackerSide;
 			} else {
-				s = (int)gameCtx.m_FortInfo.AttackerSide == (int)ARMY_SIDE.AS_NORTH ? (int)ARMY_SIDE.AS_SOUTH : (int)ARMY_SIDE.AS_NORTH;
+				nWinnerSide = (int)gameCtx.m_FortInfo.AttackerSide == (int)ARMY_SIDE.AS_NORTH ? (int)ARMY_SIDE.AS_SOUTH : (int)ARMY_SIDE.AS_NORTH;
 			}
-			mapInfo.AddPlayerInfo(s, PlayerInfo.InfoType.FortWin, 1);
+			mapInfo.AddPlayerInfo(nWinnerSide, PlayerInfo.InfoType.FortWin, 1);
 		}
 		
 		if (m_NetBehavior != NetworkBehavior.None) {

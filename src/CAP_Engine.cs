@@ -1164,7 +1164,7 @@ public class CAP_Engine : Engine
 		
 		string sText = "str_fort_" + (bAttacker ? "att_" : "def_");
 		// Text for the other peer, with the role and the outcome reversed.
-		string sDefeatText = "str_fort_" + (!bAttacker ? "att_" : "def_");
+		string sOtherText = "str_fort_" + (!bAttacker ? "att_" : "def_");
 		if ((gameCtx.m_FortInfo.Fr == FortResult.FR_Att_Complete && bAttacker) || (gameCtx.m_FortInfo.Fr != FortResult.FR_Att_Complete && bAttacker == false))
 		{
 			bHumanWin = true;
@@ -1177,9 +1177,9 @@ public class CAP_Engine : Engine
 		}
 		
 		sText += bHumanWin ? "win" : "lose";
-		sDefeatText += !bHumanWin ? "win" : "lose";
+		sOtherText += !bHumanWin ? "win" : "lose";
 		
-		gs.ShowInfoTextWithOwnerAndDifferentTextForClient(true, OnEndPopupPress, sText, sDefeatText, 5);
+		gs.ShowInfoTextWithOwnerAndDifferentTextForClient(true, OnEndPopupPress, sText, sOtherText, 5);
 		gs.SetInfoPopupTextAlignement(SpriteText.Alignment_Type.Center);
 	}
 	

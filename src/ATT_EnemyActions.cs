@@ -79,7 +79,7 @@ public class ATT_EnemyActions : EnemyActions
         float fTrainSpeed = ATT_Engine.m_fTrainSpeed * ATT_Engine.Instance.Params.m_fTrainSpeedRatio - m_fPlayerSpeed * 1.0f;
         float fXScreenPos = 0.0f;
         float fYScreenPos = 0.0f;
-		bool bRecalculateMass = false;
+		bool bTransformChanged = false;
 		bool bNetworkSynchro = false;
 		float fScale = -1.0f;
 		
@@ -110,7 +110,7 @@ public class ATT_EnemyActions : EnemyActions
 				// falling.
 				fScale = Mathf.Min(SCALE_AT_START + fDeltaTime * SCALE_GROWING_FACTOR, SCALE_AT_END);
 				m_enemy.SetScale(fScale);
-				bRecalculateMass = true;
+				bTransformChanged = true;
 				float fYCharacterPosition = m_enemy.GetY();
 				// A collision is only tested below 280; below 220 without a hit, the enemy lands
 				// instead.
@@ -188,7 +188,7 @@ public class ATT_EnemyActions : EnemyActions
 		if (m_action == ENEMY_ACTION.EA_GROUND && !m_enemy.IsDead() && !bNetworkSynchro)
 		{
 			fScale = SCALE_AT_END;
-			bRecalculateMass = true;
+			bTransformChanged = true;
 			m_enemy.SetScale(fScale);
 			fXScreenPos = -m_fPlayerSpeed * fTime;
 			m_enemy.SetPosX(fXScreenPos);
@@ -202,7 +202,7 @@ public class ATT_EnemyActions : EnemyActions
 			}
 		}
 		// Only the server broadcasts transforms; fScale stays -1 unless a branch above set it.
-		if (bRecalculateMass && attEngine.m_NetBehavior == NetworkBehavior.Server)
+		if (bTransformChanged && attEngine.m_NetBehavior == NetworkBehavior.Server)
 		{
 			attEngine.m_NetInterface.SendTransformChange(m_enemy.GetID(), fXScreenPos, fYScreenPos, fScale);
 		}

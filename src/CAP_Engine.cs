@@ -1116,14 +1116,14 @@ public class CAP_Engine : Engine
 		if (m_NetBehavior != NetworkBehavior.Client) {
 			// Main Info
 			MapInfo mapInfo = gs.GetMapInfo();
-			// s is the winning side: the attacker on completion, otherwise the opposite army.
-			int s;
+			// The winning side: the attacker on completion, otherwise the opposite army.
+			int nWinnerSide;
 			if (gameCtx.m_FortInfo.Fr == FortResult.FR_Att_Complete) {
-				s = (int)gameCtx.m_FortInfo.AttackerSide;
+				nWinnerSide = (int)gameCtx.m_FortInfo.AttackerSide;
 			} else {
-				s = (int)gameCtx.m_FortInfo.AttackerSide == (int)ARMY_SIDE.AS_NORTH ? (int)ARMY_SIDE.AS_SOUTH : (int)ARMY_SIDE.AS_NORTH;
+				nWinnerSide = (int)gameCtx.m_FortInfo.AttackerSide == (int)ARMY_SIDE.AS_NORTH ? (int)ARMY_SIDE.AS_SOUTH : (int)ARMY_SIDE.AS_NORTH;
 			}
-			mapInfo.AddPlayerInfo(s, PlayerInfo.InfoType.FortWin, 1);
+			mapInfo.AddPlayerInfo(nWinnerSide, PlayerInfo.InfoType.FortWin, 1);
 		}
 		
 		if (m_NetBehavior != NetworkBehavior.None) {
@@ -1164,7 +1164,7 @@ public class CAP_Engine : Engine
 		
 		string sText = "str_fort_" + (bAttacker ? "att_" : "def_");
 		// Text for the other peer, with the role and the outcome reversed.
-		string sDefeatText = "str_fort_" + (!bAttacker ? "att_" : "def_");
+		string sOtherText = "str_fort_" + (!bAttacker ? "att_" : "def_");
 		if ((gameCtx.m_FortInfo.Fr == FortResult.FR_Att_Complete && bAttacker) || (gameCtx.m_FortInfo.Fr != FortResult.FR_Att_Complete && bAttacker == false))
 		{
 			bHumanWin = true;
@@ -1177,9 +1177,9 @@ public class CAP_Engine : Engine
 		}
 		
 		sText += bHumanWin ? "win" : "lose";
-		sDefeatText += !bHumanWin ? "win" : "lose";
+		sOtherText += !bHumanWin ? "win" : "lose";
 		
-		gs.ShowInfoTextWithOwnerAndDifferentTextForClient(true, OnEndPopupPress, sText, sDefeatText, 5);
+		gs.ShowInfoTextWithOwnerAndDifferentTextForClient(true, OnEndPopupPress, sText, sOtherText, 5);
 		gs.SetInfoPopupTextAlignement(SpriteText.Alignment_Type.Center);
 	}
 	

@@ -774,7 +774,7 @@ public class MapSpec : MonoBehaviour
 		GameSingleton game = GameSingleton.Instance;
 		GameContext gameContext = GameSingleton.Instance.gameContext;
 		MapInfo MapInfo = game.GetMapInfo();
-		ARMY_SIDE AIdestroyed	= ARMY_SIDE.AS_Neutral;
+		ARMY_SIDE DestroyedSide	= ARMY_SIDE.AS_Neutral;
 
 		// A debug launch is treated as coming from the menu and starts a fresh turn.
 		if(gameContext.m_bIsDebugLaunch)
@@ -801,16 +801,14 @@ public class MapSpec : MonoBehaviour
 			{
 				m_TurnStep		= MapTurnStep.Step_SelectArmy;
 				
-				// AIAttack holds the defender's side, the opposite of the attacker; the name does
-				// not mean computer.
-				ARMY_SIDE AIAttack	= (gameContext.m_BattleInfo.AttackerSide == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
+				ARMY_SIDE DefenderSide	= (gameContext.m_BattleInfo.AttackerSide == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
 				bool bIsForRetreatFail = false;
 
 				switch(gameContext.m_BattleInfo.Br)
 				{
 					case BattleResult.BR_Att_Defeat:
 					{
-						PlaySfx(((AIAttack == ARMY_SIDE.AS_North) ? MapAudio.Aud_BlowUpSouth : MapAudio.Aud_BlowUpNorth), false);
+						PlaySfx(((DefenderSide == ARMY_SIDE.AS_North) ? MapAudio.Aud_BlowUpSouth : MapAudio.Aud_BlowUpNorth), false);
 
 								
 						// The defender is tested before the attacker is deleted. Its army id is
@@ -818,20 +816,20 @@ public class MapSpec : MonoBehaviour
 						// attacker shifts later ids down.
 						if(!CheckArmyAlive(gameContext.m_BattleInfo.nArmyIdDef))
 						{
-							AIdestroyed = AIAttack;
+							DestroyedSide = DefenderSide;
 						}
 						
 						MapInfo.DeleteArmy(gameContext.m_BattleInfo.nArmyIdAtt);
 						DeleteArmy(gameContext.m_BattleInfo.nArmyIdAtt, true);
 
-						if(AIdestroyed != ARMY_SIDE.AS_Neutral)
+						if(DestroyedSide != ARMY_SIDE.AS_Neutral)
 						{
 							int nArmyIdDef			= MapInfo.GetArmyId(gameContext.m_BattleInfo.nMapId);
 							MapInfo.DeleteArmy(nArmyIdDef);
 							DeleteArmy(nArmyIdDef, true);
 						}
 
-						SetCountrySide(gameContext.m_BattleInfo.nMapId, AIAttack);
+						SetCountrySide(gameContext.m_BattleInfo.nMapId, DefenderSide);
 						SetTransition(TransitionType.Trans_BattleLose);
 						break;
 					}
@@ -880,14 +878,14 @@ public class MapSpec : MonoBehaviour
 
 					case BattleResult.BR_Att_Retreat:
 					{
-						PlaySfx(((AIAttack == ARMY_SIDE.AS_North) ? MapAudio.Aud_BlowUpSouth : MapAudio.Aud_BlowUpNorth), false);
+						PlaySfx(((DefenderSide == ARMY_SIDE.AS_North) ? MapAudio.Aud_BlowUpSouth : MapAudio.Aud_BlowUpNorth), false);
 						
 						SetPlayingArmy(gameContext.m_BattleInfo.nArmyIdAtt);
 						// The beaten attacker walks back to the country it came from, and the
 						// battle country goes to the defender.
 						SetMove(GetCountry(gameContext.m_BattleInfo.nMapId), GetCountry(gameContext.m_BattleInfo.nMapIdFrom), false);
 
-						SetCountrySide(gameContext.m_BattleInfo.nMapId, AIAttack);
+						SetCountrySide(gameContext.m_BattleInfo.nMapId, DefenderSide);
 						SetTransition(TransitionType.Trans_BattleLose);
 						break;
 					}
@@ -896,7 +894,7 @@ public class MapSpec : MonoBehaviour
 					{
 						// The defender retreats to a random neighbour its side owns. When there is
 						// none, the retreat counts as a defeat.
-						Country retreatCountry = GetRetreatCountry(gameContext.m_BattleInfo.nMapId, AIAttack);
+						Country retreatCountry = GetRetreatCountry(gameContext.m_BattleInfo.nMapId, DefenderSide);
 							
 						if(retreatCountry == null)	// IA army can't retreat
 						{
@@ -934,7 +932,7 @@ public class MapSpec : MonoBehaviour
 						MapInfo.DeleteArmy(gameContext.m_BattleInfo.nArmyIdDef);
 						DeleteArmy(gameContext.m_BattleInfo.nArmyIdDef, true);
 
-						SetCountrySide(gameContext.m_BattleInfo.nMapId, AIAttack);
+						SetCountrySide(gameContext.m_BattleInfo.nMapId, DefenderSide);
 						break;
 					}
 
@@ -951,7 +949,7 @@ public class MapSpec : MonoBehaviour
 			{
 				m_TurnStep		= MapTurnStep.Step_SelectArmy;
 				
-				ARMY_SIDE AIAttack	= (gameContext.m_FortInfo.AttackerSide == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
+				ARMY_SIDE DefenderSide	= (gameContext.m_FortInfo.AttackerSide == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
 
 				Debug.Log("#### return for fort attack : "+gameContext.m_FortInfo.Fr);
 
@@ -964,7 +962,7 @@ public class MapSpec : MonoBehaviour
 						// the turn side.
 						PlaySfx((m_TurnSide == ARMY_SIDE.AS_North ? MapAudio.Aud_BlowUpNorth : MapAudio.Aud_BlowUpSouth), false);
 
-						SetCountrySide(gameContext.m_FortInfo.nMapId, AIAttack);
+						SetCountrySide(gameContext.m_FortInfo.nMapId, DefenderSide);
 						SetPlayingArmy(gameContext.m_FortInfo.nArmyIdAtt);
 						SetMove(GetCountry(gameContext.m_FortInfo.nMapId), GetCountry(gameContext.m_FortInfo.nMapIdFrom), false);
 						SetTransition(TransitionType.Trans_FortLose);
@@ -2731,7 +2729,7 @@ public class MapSpec : MonoBehaviour
 		// absorbed by a merge, or -1.
 		int nDeletedArmy = GameSingleton.Instance.saveData.UpdateMapArmy(ref m_PlayingArmy.nId, m_MoveInfo.nTargetMapId, bIsFriend);
 		int nArmyId			= m_PlayingArmy.nId;
-		ARMY_SIDE	AIAttack	= m_PlayingArmy.AInfo.nSide;
+		ARMY_SIDE	PlayingSide	= m_PlayingArmy.AInfo.nSide;
 		bool	IsArmyTurn = (m_PlayingArmy.AInfo.nSide == m_TurnSide);
 		
 		if(!bIsDestRailWay && !bIsOpponent)
@@ -2766,7 +2764,7 @@ public class MapSpec : MonoBehaviour
 				SetArmyPlayed(nArmyId, true);
 			}
 
-			CheckBigArmy(AIAttack);
+			CheckBigArmy(PlayingSide);
 		}
 
 		if(bIsOpponent)

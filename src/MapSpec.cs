@@ -1391,9 +1391,9 @@ public class MapSpec : MonoBehaviour
         bool bIsIAturn = m_MapcontrollerArray[(int)m_TurnSide].IsIA();
         bool bIsClientTurn = m_MapcontrollerArray[(int)m_TurnSide].IsClient();
         bool bBtnActive = m_TurnStep == MapTurnStep.Step_SelectArmy || m_TurnStep == MapTurnStep.Step_SelectMove;
-        bool bIsOwnCountry = (this.m_MoveInfo.nDestinationInfoMask & MapSpec.DestOpponentRailStation) != 0;
+        bool bIsOpponentRailStation = (this.m_MoveInfo.nDestinationInfoMask & MapSpec.DestOpponentRailStation) != 0;
 
-        bool bIsSkipActive = !bIsOwnCountry && !bIsClientTurn && !bIsIAturn && bBtnActive;
+        bool bIsSkipActive = !bIsOpponentRailStation && !bIsClientTurn && !bIsIAturn && bBtnActive;
 
         this.EnableButtons(bIsSkipActive, bIsSkipActive, bBtnActive);
     }
@@ -1776,8 +1776,8 @@ public class MapSpec : MonoBehaviour
 
 			if(m_MapBoard.m_RWSplineArray != null && m_MapBoard.m_RWSplineArray[m_MoveInfo.nRwId] != null)
 			{
-				float fTotalTime		= m_MoveInfo.fSplineStart + (m_MoveInfo.fSplineEnd - m_MoveInfo.fSplineStart)	* fCoeff;
-				vPos = m_MapBoard.m_RWSplineArray[m_MoveInfo.nRwId].GetPositionAtTime(fTotalTime);
+				float fSplineTime		= m_MoveInfo.fSplineStart + (m_MoveInfo.fSplineEnd - m_MoveInfo.fSplineStart)	* fCoeff;
+				vPos = m_MapBoard.m_RWSplineArray[m_MoveInfo.nRwId].GetPositionAtTime(fSplineTime);
 			}
 			
 			vPos.y += MAP_TRAIN_OFFSET_Y;
@@ -2627,8 +2627,8 @@ public class MapSpec : MonoBehaviour
 		m_MoveInfo.nDestinationInfoMask		= 0;
 		m_bIsRetreat						= (start.m_Infos.m_ArmySide != m_PlayingArmy.AInfo.nSide);
 		GameSingleton	gameSingleton		= GameSingleton.Instance;
-		int				nArmyIdAtt			= -1;
-		ARMY_SIDE		eDefArmySide		= gameSingleton.GetArmyOnMapId(end.m_Infos.m_nId, ref nArmyIdAtt);
+		int				nArmyIdDef			= -1;
+		ARMY_SIDE		eDefArmySide		= gameSingleton.GetArmyOnMapId(end.m_Infos.m_nId, ref nArmyIdDef);
 		
 		if(eDefArmySide != ARMY_SIDE.AS_Neutral)
 		{
@@ -2644,7 +2644,7 @@ public class MapSpec : MonoBehaviour
 		if((m_MoveInfo.nDestinationInfoMask & 1) != 0)
 		{
 			PlayArmyPsAnim(m_PlayingArmy.nId, 4);
-			PlayArmyPsAnim(nArmyIdAtt, 4);
+			PlayArmyPsAnim(nArmyIdDef, 4);
 		}
 
 		if(m_bIsRetreat || (m_MoveInfo.nDestinationInfoMask & (DestOpponentArmyPresent | DestOpponentRailStation)) != 0)
@@ -5049,12 +5049,12 @@ public class MapSpec : MonoBehaviour
 	/// </summary>
 	private void CheckIfCloseShop()
 	{
-		bool isNotInfoPopup = false;
+		bool bIsInfoPopupOpen = false;
 		if(GameSingleton.Instance.infoPopup != null && GameSingleton.Instance.infoPopup.gameObject.active)
 		{
-			isNotInfoPopup = true;
+			bIsInfoPopupOpen = true;
 		}
-		if(m_MapcontrollerArray[(int)m_TurnSide].IsActionPress() && !isNotInfoPopup)
+		if(m_MapcontrollerArray[(int)m_TurnSide].IsActionPress() && !bIsInfoPopupOpen)
 		{
 			Vector2 vPos = GetMapInputPos(m_MapcontrollerArray[(int)m_TurnSide].GetInputPosition());
 				
@@ -5248,7 +5248,7 @@ public class MapSpec : MonoBehaviour
 	
 	public void ShowItemHelp(ShopItemList ItemType)
 	{
-		GameConfig game = GameSingleton.Instance.gameConfig;
+		GameConfig gameConfig = GameSingleton.Instance.gameConfig;
 		PlaySfx(MapAudio.Aud_Btn, false);
 
 		// The help text id is the item value plus one, two digits: item 2 gives
@@ -5271,22 +5271,22 @@ public class MapSpec : MonoBehaviour
 			bCanClientQuit		= false;
 			sTxt = LangManager.GetInstance().GetString(sText);
 			Debug.Log("#### sTxt : "+sTxt);
-			sTxt = sTxt.Replace("%CANONBALLBONUS%", game.CannonBallAdd.ToString());
- 			sTxt = sTxt.Replace("%CANONBALLMAX%", game.CannonBallMax.ToString());
+			sTxt = sTxt.Replace("%CANONBALLBONUS%", gameConfig.CannonBallAdd.ToString());
+ 			sTxt = sTxt.Replace("%CANONBALLMAX%", gameConfig.CannonBallMax.ToString());
 			string tmp = sTxtClient;
-			sTxtClient = tmp + "#%CANONBALLBONUS%;" +  game.CannonBallAdd.ToString() + "#%CANONBALLMAX%;" + game.CannonBallMax.ToString();
+			sTxtClient = tmp + "#%CANONBALLBONUS%;" +  gameConfig.CannonBallAdd.ToString() + "#%CANONBALLMAX%;" + gameConfig.CannonBallMax.ToString();
 			break;
 		case ShopItemList.SI_ShootSpeed :
 			bCanClientQuit		= false;
 			sTxt    	  = LangManager.GetInstance().GetString(sText);
-			sTxt          = sTxt.Replace("%AMMUNITIONSPEEDMAX%", game.AmmunitionSpeedMax.ToString());
-			sTxtClient    = sTxtClient + "#%AMMUNITIONSPEEDMAX%;" + game.AmmunitionSpeedMax.ToString();
+			sTxt          = sTxt.Replace("%AMMUNITIONSPEEDMAX%", gameConfig.AmmunitionSpeedMax.ToString());
+			sTxtClient    = sTxtClient + "#%AMMUNITIONSPEEDMAX%;" + gameConfig.AmmunitionSpeedMax.ToString();
 			break;
 		case ShopItemList.SI_LiveUp :
 			bCanClientQuit		= false;
 			sTxt         = LangManager.GetInstance().GetString(sText);
-            sTxt         = sTxt.Replace("%LIFEMAX%", game.LifeMax.ToString());
-			sTxtClient	 = sTxtClient + "#%LIFEMAX%;" + game.LifeMax.ToString();
+            sTxt         = sTxt.Replace("%LIFEMAX%", gameConfig.LifeMax.ToString());
+			sTxtClient	 = sTxtClient + "#%LIFEMAX%;" + gameConfig.LifeMax.ToString();
 			break;
 		}
 

@@ -439,19 +439,19 @@ public class MapBoard : MonoBehaviour
 		{
 			// Only the first and last steps of a railway are stations; each country is counted
 			// once even when several railways end there.
-			Country countryId1 = GetCountry(rw.CountryArray[0].nId);
-			Country countryId2 = GetCountry(rw.CountryArray[rw.CountryArray.Length-1].nId);
-			countryId1.m_Infos.m_bIsRailStation = true;
-			countryId2.m_Infos.m_bIsRailStation = true;
+			Country Source = GetCountry(rw.CountryArray[0].nId);
+			Country FinalDest = GetCountry(rw.CountryArray[rw.CountryArray.Length-1].nId);
+			Source.m_Infos.m_bIsRailStation = true;
+			FinalDest.m_Infos.m_bIsRailStation = true;
 
-			if (cntryStationId.IndexOf(countryId1.m_Infos.m_nId)==-1)
+			if (cntryStationId.IndexOf(Source.m_Infos.m_nId)==-1)
 			{
-				cntryStationId.Add(countryId1.m_Infos.m_nId);
+				cntryStationId.Add(Source.m_Infos.m_nId);
 				m_nRailStationCount ++;
 			}
-			if (cntryStationId.IndexOf(countryId2.m_Infos.m_nId)==-1)
+			if (cntryStationId.IndexOf(FinalDest.m_Infos.m_nId)==-1)
 			{
-				cntryStationId.Add(countryId2.m_Infos.m_nId);
+				cntryStationId.Add(FinalDest.m_Infos.m_nId);
 				m_nRailStationCount ++;
 			}
 		}
@@ -883,14 +883,14 @@ public class MapBoard : MonoBehaviour
 		{
 			
 			List<int>		pMapIdPath  = new List<int>();
-			int				nTmpCountry = nEnd;
+			int				nPathCountry = nEnd;
 			
 			// Walks back through nPrevious from the end; start has nPrevious -1 but the loop stops
 			// on reaching it first. Example: start 3, end 7 via 5 gives [3,5,7].
-			while (nTmpCountry != nStart)
+			while (nPathCountry != nStart)
 			{
-				pMapIdPath.Add(nTmpCountry);
-				nTmpCountry = pPathArray[nTmpCountry].nPrevious;
+				pMapIdPath.Add(nPathCountry);
+				nPathCountry = pPathArray[nPathCountry].nPrevious;
 			}
 			
 			pMapIdPath.Add(nStart);

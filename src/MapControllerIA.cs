@@ -175,11 +175,11 @@ public class MapControllerIA : MapController
 		int nPosToConsider = -1;
 		bool bSelectMin = (nMyArmyCount > nOpArmyCount);
         // A one-element array lets ComputePath measure a single candidate at a time.
-        Country[] countryArray_tmp = new Country[1];
+        Country[] singleCountryArray = new Country[1];
 		for(int i = 0; i < countryArray.Length; i++)
 		{
-			countryArray_tmp[0] = countryArray[i];
-			int nCurrentLength = ComputePath(countryArray_tmp, nOppositeArray, ref nTarget);
+			singleCountryArray[0] = countryArray[i];
+			int nCurrentLength = ComputePath(singleCountryArray, nOppositeArray, ref nTarget);
 			
 			if (bSelectMin)
 			{
@@ -526,10 +526,10 @@ public class MapControllerIA : MapController
 	{
 		List<int> safepassage_list = new List<int>();
 		
-		foreach (Country tmp_Ctry in countryArray)
+		foreach (Country ctry in countryArray)
 		{
-			if (!m_MapSpec.IsDangerousCountry(tmp_Ctry.m_Infos.m_nId, m_As, m_nPathFlags))
-				safepassage_list.Add(tmp_Ctry.m_Infos.m_nId);
+			if (!m_MapSpec.IsDangerousCountry(ctry.m_Infos.m_nId, m_As, m_nPathFlags))
+				safepassage_list.Add(ctry.m_Infos.m_nId);
 		}
 		int[] safePassageArray = safepassage_list.ToArray();
 		if (safePassageArray.Length > 0)

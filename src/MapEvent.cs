@@ -929,8 +929,8 @@ public class MapInfo : ISerializable
             if(oc.nSide == As )
             {
                 // Free country to attack without player.
-                ARMY_SIDE FreeCountry = this.GetArmyOnMapId(oc.nId);
-                if (FreeCountry == ARMY_SIDE.AS_Neutral)
+                ARMY_SIDE ArmySide = this.GetArmyOnMapId(oc.nId);
+                if (ArmySide == ARMY_SIDE.AS_Neutral)
                     return true;
             }
         }
@@ -1134,14 +1134,14 @@ public class SaveData : ISerializable
     // All tutorial panels available
     public void SetHelpAvailable( bool bAvailable )
     {
-        int dbg_nHelpMask = bAvailable ?  63 : 0;
+        int nHelpMask = bAvailable ?  63 : 0;
         
         // The 6 here matches PROFIL_COUNT.
         for (int i = 0; i < 6; ++i)
         {
             if( this.m_MapInfoArray[i] != null )
             {
-                this.m_MapInfoArray[i].nShowHelpMask = dbg_nHelpMask;
+                this.m_MapInfoArray[i].nShowHelpMask = nHelpMask;
             }
         }
     }

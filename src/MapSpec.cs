@@ -1592,7 +1592,7 @@ public class MapSpec : MonoBehaviour
 		m_MoveInfo.bIsEnable	= false;
 		m_TurnStep		= MapTurnStep.Step_MoveTrain;
 		int i 				= 0;
-		bool	bIsTest		= false;
+		bool	bHasRailWay		= false;
 		List<int>	RwIdArray 	= new List<int>();
 
 		MapInfo			mapInfo	= GameSingleton.Instance.GetMapInfo();
@@ -1603,13 +1603,13 @@ public class MapSpec : MonoBehaviour
 			Country End 	= m_MapBoard.GetCountry(Rw.CountryArray[Rw.CountryArray.Length - 1].nId);
 			if(Start.m_Infos.m_ArmySide == m_TurnSide && End.m_Infos.m_ArmySide == m_TurnSide)
 			{
-				bIsTest = true;
+				bHasRailWay = true;
 				RwIdArray.Add(i);
 			}
 			i++;
 		}
 
-		if(bIsTest && !mapInfo.bIsTrainMove)
+		if(bHasRailWay && !mapInfo.bIsTrainMove)
 		{
 			i = -1;
 			MapBoard.RailWay[] RwArray = RwList.ToArray();
@@ -3546,13 +3546,13 @@ public class MapSpec : MonoBehaviour
 	public int GetArmyOnFortAttack(int nMapId, ARMY_SIDE As, int nDefault)
 	{
 		MapInfo MapInfo = GameSingleton.Instance.GetMapInfo();
-		int nTmp = MapInfo.GetArmyId(nMapId);
+		int nArmyId = MapInfo.GetArmyId(nMapId);
 
-		if(nTmp != -1)
+		if(nArmyId != -1)
 		{
-			if(MapInfo.ArmyArray[nTmp].nSide == As)
+			if(MapInfo.ArmyArray[nArmyId].nSide == As)
 			{
-				return nTmp;
+				return nArmyId;
 			}
 		}
 	

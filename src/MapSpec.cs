@@ -1749,9 +1749,7 @@ public class MapSpec : MonoBehaviour
 		
 		for(int j = 0; j < Rw.CountryArray.Length; ++j)
 		{
-			int nIndice	= j;
-			
-			if(mapInfo.GetArmyOnMapId(Rw.CountryArray[nIndice].nId) == As)
+			if(mapInfo.GetArmyOnMapId(Rw.CountryArray[j].nId) == As)
 			{
 				return true;
 			}
@@ -3747,7 +3745,6 @@ public class MapSpec : MonoBehaviour
 		
 		float fRatio 			= (float)a / (float)d;
 		float fRatioTemp 		= fRatio;
-		int	  nStepNum 			= 1;
 
 		while(fRatioTemp > fRatio / 2 && fRatioTemp < fRatio * 2 && a > 0 && d > 0)
 		{
@@ -3758,7 +3755,6 @@ public class MapSpec : MonoBehaviour
 			a 					= Mathf.Max(0, a - nDefDeath);
 			d 					= Mathf.Max(0, d - nAttDeath);
 			fRatioTemp 			= (float)a / (float)d;
-			nStepNum++;
 		}
 		
         // Zero strength is checked before the ratio. A fall to half the starting ratio is an
@@ -5273,8 +5269,7 @@ public class MapSpec : MonoBehaviour
 			Debug.Log("#### sTxt : "+sTxt);
 			sTxt = sTxt.Replace("%CANONBALLBONUS%", gameConfig.CannonBallAdd.ToString());
  			sTxt = sTxt.Replace("%CANONBALLMAX%", gameConfig.CannonBallMax.ToString());
-			string tmp = sTxtClient;
-			sTxtClient = tmp + "#%CANONBALLBONUS%;" +  gameConfig.CannonBallAdd.ToString() + "#%CANONBALLMAX%;" + gameConfig.CannonBallMax.ToString();
+			sTxtClient = sTxtClient + "#%CANONBALLBONUS%;" +  gameConfig.CannonBallAdd.ToString() + "#%CANONBALLMAX%;" + gameConfig.CannonBallMax.ToString();
 			break;
 		case ShopItemList.SI_ShootSpeed :
 			bCanClientQuit		= false;

@@ -334,7 +334,7 @@ public class MapControllerIA : MapController
 		
 		m_nPathFlags = 0;
 		int nArmyStrength = m_MapSpec.GetSelectedArmyStrength();
-		if (nArmyStrength < (int)(ArmyInfo.GetStandardArmyStrength()))
+		if (nArmyStrength < ArmyInfo.GetStandardArmyStrength())
 		{
 			int nRailDistanceLimit = -1;
 			int nRailPosToConsiderLimit = -1;

@@ -215,7 +215,7 @@ public class MapInfo : ISerializable
         {
             MapEventInfo Mei = (MapEventInfo)i;
             if (Mei != MapEventInfo.Me_Multi_0 && Mei != MapEventInfo.Me_Multi_1 && UnityEngine.Random.Range(0,2) == 1)
-                nMask |= 1<<((int)i & 31);
+                nMask |= 1<<(i & 31);
         }                
         return nMask;	
     }

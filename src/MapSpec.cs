@@ -1006,7 +1006,7 @@ public class MapSpec : MonoBehaviour
 						// A robbed train stops at the attack point. The attacking side receives
 						// the gold, and the bank scene shows the robber's side (the one opposite
 						// the turn side).
-						Vector3 pos			= (Vector3)gameContext.m_TrainInfo.vAttackPoint;
+						Vector3 pos			= gameContext.m_TrainInfo.vAttackPoint;
 						pos.y += MAP_TRAIN_OFFSET_Y;
 						pos.z 				= MAP_TRAIN_Z;
 						m_PsTrain.transform.localPosition	= pos;
@@ -1795,7 +1795,7 @@ public class MapSpec : MonoBehaviour
 			// scene starts instead.
 			if(fCoeff == 1.0f)
 			{
-				if(m_MoveInfo.nDestinationInfoMask == (int)0)
+				if(m_MoveInfo.nDestinationInfoMask == 0)
 				{
 					StopSfx();
 					SetMoneyGain(m_TurnSide);
@@ -4184,9 +4184,9 @@ public class MapSpec : MonoBehaviour
 			if(!GameSingleton.Instance.AddBonus(defender.AInfo.nSide, ShopItemList.SI_IndianProtect, -1))
 			{	   
 				ArmyRegimentInfo RegimentInfo;
-				RegimentInfo.nArt = Mathf.Max(0, defender.AInfo.nArt - (int)gameConfig.BattleArtUnitsCount);
-				RegimentInfo.nCav = Mathf.Max(0, defender.AInfo.nCav - (int)gameConfig.BattleCavUnitsCount);
-				RegimentInfo.nInf = Mathf.Max(0, defender.AInfo.nInf - (int)gameConfig.BattleInfUnitsCount);
+				RegimentInfo.nArt = Mathf.Max(0, defender.AInfo.nArt - gameConfig.BattleArtUnitsCount);
+				RegimentInfo.nCav = Mathf.Max(0, defender.AInfo.nCav - gameConfig.BattleCavUnitsCount);
+				RegimentInfo.nInf = Mathf.Max(0, defender.AInfo.nInf - gameConfig.BattleInfUnitsCount);
 
 				if(RegimentInfo.nArt > 0 || RegimentInfo.nCav > 0 || RegimentInfo.nInf > 0)
 				{
@@ -4224,9 +4224,9 @@ public class MapSpec : MonoBehaviour
 		if(defender.nId != -1)
 		{
 			ArmyRegimentInfo RegimentInfo;
-			RegimentInfo.nArt = Mathf.Min(3 * (int)gameConfig.BattleArtUnitsCount, defender.AInfo.nArt + (int)gameConfig.BattleArtUnitsCount);
-			RegimentInfo.nCav = Mathf.Min(3 * (int)gameConfig.BattleCavUnitsCount, defender.AInfo.nCav + (int)gameConfig.BattleCavUnitsCount);
-			RegimentInfo.nInf = Mathf.Min(3 * (int)gameConfig.BattleInfUnitsCount, defender.AInfo.nInf + (int)gameConfig.BattleInfUnitsCount);
+			RegimentInfo.nArt = Mathf.Min(3 * gameConfig.BattleArtUnitsCount, defender.AInfo.nArt + gameConfig.BattleArtUnitsCount);
+			RegimentInfo.nCav = Mathf.Min(3 * gameConfig.BattleCavUnitsCount, defender.AInfo.nCav + gameConfig.BattleCavUnitsCount);
+			RegimentInfo.nInf = Mathf.Min(3 * gameConfig.BattleInfUnitsCount, defender.AInfo.nInf + gameConfig.BattleInfUnitsCount);
 			
 			MapInfo.UpdateArmy(defender.nId, RegimentInfo);
 			PlayArmySizeAnim(defender.nId);
@@ -5540,7 +5540,7 @@ public class MapSpec : MonoBehaviour
 		m_MoveInfo.nActualGoldBag			= 0;
 		Vector3 vPos 						= m_MapBoard.GetCountry(nMapId).m_Infos.m_vPivot;
 		if(m_PinchManager != null)
-			vPos = (Vector3)m_PinchManager.GetInputPosFromMap(vPos);
+			vPos = m_PinchManager.GetInputPosFromMap(vPos);
 		vPos.z								= m_PsTrain.transform.localPosition.z;
 		m_MoveInfo.InitMove(vPos, GetMoneyPosition(m_MoveInfo.nActualMoney + m_MoveInfo.nActualGoldBag), fTime, GOLDTIME, -1);
 		m_MoveInfo.GoldSide					= m_TurnSide;

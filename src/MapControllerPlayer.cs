@@ -100,30 +100,30 @@ public class MapControllerPlayer : MapController
 		// are held.
 		if (Input.GetKey (KeyCode.Z))
 		{
-			nPinchMask |= 1;
+			nPinchMask |= PinchCode_ZoomP;
 		}
 		else
 		if (Input.GetKey (KeyCode.A))
 		{
-			nPinchMask |= 2;
+			nPinchMask |= PinchCode_ZoomM;
 		}
 		if (Input.GetKey (KeyCode.W))
 		{
-			nPinchMask |= 4;
+			nPinchMask |= PinchCode_MoveL;
 		}
 		else
 		if (Input.GetKey (KeyCode.C))
 		{
-			nPinchMask |= 16;
+			nPinchMask |= PinchCode_MoveR;
 		}
 		if (Input.GetKey (KeyCode.S))
 		{
-			nPinchMask |= 8;
+			nPinchMask |= PinchCode_MoveU;
 		}
 		else
 		if (Input.GetKey (KeyCode.X))
 		{
-			nPinchMask |= 32;
+			nPinchMask |= PinchCode_MoveD;
 		}
 		return nPinchMask;
 	}

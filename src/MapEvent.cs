@@ -1136,8 +1136,7 @@ public class SaveData : ISerializable
     {
         int nHelpMask = bAvailable ?  63 : 0;
         
-        // The 6 here matches PROFIL_COUNT.
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < PROFIL_COUNT; ++i)
         {
             if( this.m_MapInfoArray[i] != null )
             {

@@ -116,8 +116,7 @@ public class MapSpec : MonoBehaviour
 	public const int		EventMask_Mexican			= 4;
 
 	/// <summary>
-	/// Bits of m_MoveInfo.nDestinationInfoMask, set by SetMove and read by OnEndTempoMove. SetMove
-	/// tests the literals 1 and 2, so these values must not change.
+	/// Bits of m_MoveInfo.nDestinationInfoMask, set by SetMove and read by OnEndTempoMove.
 	/// </summary>
 	public const int		DestOpponentArmyPresent		= 1;
 	public const int		DestAllyArmyPresent			= 2;
@@ -1727,7 +1726,7 @@ public class MapSpec : MonoBehaviour
 					m_MoveInfo.fSplineEnd	= fPosTime;
 				}
 
-				m_MoveInfo.nDestinationInfoMask =  1;
+				m_MoveInfo.nDestinationInfoMask =  DestRailAttack;
 				// The duration is rebuilt from the straight-line distance to the attack point, so
 				// the train keeps the same speed for the shorter run.
 				m_MoveInfo.fTotalTime 			= (m_MoveInfo.vEnd - m_MoveInfo.vStart).magnitude / TRAINSPEED;
@@ -2639,7 +2638,7 @@ public class MapSpec : MonoBehaviour
 		}
 
 		// Both armies play animation 4 when an opposing army is present.
-		if((m_MoveInfo.nDestinationInfoMask & 1) != 0)
+		if((m_MoveInfo.nDestinationInfoMask & DestOpponentArmyPresent) != 0)
 		{
 			PlayArmyPsAnim(m_PlayingArmy.nId, 4);
 			PlayArmyPsAnim(nArmyIdDef, 4);
@@ -2657,7 +2656,7 @@ public class MapSpec : MonoBehaviour
 
 		// Merging into an allied army asks for confirmation, except for the computer and for
 		// forced moves such as retreats (bTestAlly false).
-		if(m_MapcontrollerArray[(int)m_TurnSide].IsIA() || !bTestAlly || ((m_MoveInfo.nDestinationInfoMask & 2) == 0))
+		if(m_MapcontrollerArray[(int)m_TurnSide].IsIA() || !bTestAlly || ((m_MoveInfo.nDestinationInfoMask & DestAllyArmyPresent) == 0))
 		{
 			SetMoveConfirm(bTestAlly);
 		}

@@ -39,7 +39,7 @@ public static class MapScreen
 				ArmyInfo army = mapInfo.ArmyArray[nArmyId];
 				sLine += ", army " + Side(army.nSide) + " " + SIZES[army.GetArmySize()] + " (" + army.nInf + " inf, " + army.nCav + " cav, " + army.nArt + " art)" + (army.bAlreadyPlay ? " played" : string.Empty);
 			}
-			if (map.m_MapBoard.IsRailSation(infos.m_nId, ARMY_SIDE.AS_Neutral))
+			if (map.m_MapBoard.IsRailStation(infos.m_nId, ARMY_SIDE.AS_Neutral))
 				sLine += ", station";
 			if (mapInfo.IsEnvironmentInfoEnable(MapEventInfo.Me_Weather) && mapInfo.GetWeatherMapId() == infos.m_nId)
 				sLine += ", storm";

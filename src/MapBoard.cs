@@ -617,12 +617,12 @@ public class MapBoard : MonoBehaviour
 		return cntryStationCount;
 	}
 	/// <summary>
-	/// Determines whether this instance is rail sation the specified nMapId As.
+	/// Determines whether this instance is rail station the specified nMapId As.
 	/// </summary>
-	/// <returns><c>true</c> if this instance is rail sation the specified nMapId As; otherwise, <c>false</c>.</returns>
+	/// <returns><c>true</c> if this instance is rail station the specified nMapId As; otherwise, <c>false</c>.</returns>
 	/// <param name="nMapId">N map identifier.</param>
 	/// <param name="As">As.</param>
-	public bool IsRailSation(int nMapId, ARMY_SIDE As)
+	public bool IsRailStation(int nMapId, ARMY_SIDE As)
 	{		
 		Country C = GetCountry(nMapId);
 			

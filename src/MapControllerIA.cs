@@ -480,7 +480,7 @@ public class MapControllerIA : MapController
 	}
 	private int ComputeSelectTreasure(Country[] countryArray, ref int nNextPosId)
 	{
-		int[] treasureArray = m_MapSpec.GetTreasuresCoutry();
+		int[] treasureArray = m_MapSpec.GetTreasuresCountry();
 		
 		return ComputePath(countryArray, treasureArray, ref nNextPosId);
 	}

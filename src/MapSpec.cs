@@ -1645,7 +1645,7 @@ public class MapSpec : MonoBehaviour
 		if(m_PinchManager != null)
 		{
 			m_PinchManager.SetPinchInfo((int)m_TurnSide);
-			SentPinchToClient();
+			SendPinchToClient();
 		}
 	}
 
@@ -2632,7 +2632,7 @@ public class MapSpec : MonoBehaviour
 			m_MoveInfo.nDestinationInfoMask |= eDefArmySide != m_PlayingArmy.AInfo.nSide ? DestOpponentArmyPresent : DestAllyArmyPresent;
 		}
 
-		if(m_MapBoard.IsRailSation(end.m_Infos.m_nId, m_PlayingArmy.AInfo.nSide))
+		if(m_MapBoard.IsRailStation(end.m_Infos.m_nId, m_PlayingArmy.AInfo.nSide))
 		{
 			m_MoveInfo.nDestinationInfoMask |= DestOpponentRailStation;
 		}
@@ -2963,7 +2963,7 @@ public class MapSpec : MonoBehaviour
 			if(!m_MapcontrollerArray[(int)m_TurnSide].IsIA())
 				gameSingleton.AddAchievement(GameCenterAchievement.GC_CapturedStateCount, 1);
 
-			if(m_MapBoard.IsRailSation(nId, ARMY_SIDE.AS_Neutral))
+			if(m_MapBoard.IsRailStation(nId, ARMY_SIDE.AS_Neutral))
 			{
 				CheckRailStationOwner();
 
@@ -4390,10 +4390,10 @@ public class MapSpec : MonoBehaviour
 		return GetOpponentArrayWithoutCountry(As, -1);
 	}
 
-	public int[] GetTreasuresCoutry()
+	public int[] GetTreasuresCountry()
 	{
 		if(TreasureMng != null)
-			return TreasureMng.GetTreasuresCoutry();
+			return TreasureMng.GetTreasuresCountry();
 
 		return new int[0];
 	}
@@ -4554,7 +4554,7 @@ public class MapSpec : MonoBehaviour
 		if(m_PinchManager != null)
 		{
 			m_PinchManager.SetPinchInfo(-1);
-			SentPinchToClient();
+			SendPinchToClient();
 		}
 	}
 
@@ -5332,7 +5332,7 @@ public class MapSpec : MonoBehaviour
 			if(m_PinchManager.IsPinchAnimationRunning())
 			{
 				m_PinchManager.UpdatePinchAnimation();
-				SentPinchToClient();
+				SendPinchToClient();
 			}
 			else if(m_MapState == MapState.Map_Play && (m_TurnStep >= MapTurnStep.Step_SelectArmy && m_TurnStep <= MapTurnStep.Step_MoveArmy ) && !m_ShopPopup.IsOpen())
 			{
@@ -5355,13 +5355,13 @@ public class MapSpec : MonoBehaviour
 				}
 				if(bSendPinch)
 				{
-					SentPinchToClient();
+					SendPinchToClient();
 				}
 			}
 		}
 	}
 
-	public void SentPinchToClient()
+	public void SendPinchToClient()
 	{
 		if(m_NetBehavior == NetworkBehavior.Server)
 		{

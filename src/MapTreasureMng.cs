@@ -42,7 +42,7 @@ public class MapTreasureMng : MonoBehaviour
 		return 0;
 	}
 
-	public int[] GetTreasuresCoutry()
+	public int[] GetTreasuresCountry()
 	{
 		TreasureInfo[] treasureArray = GameSingleton.Instance.GetMapInfo().TreasureInfoArray;
 		if (treasureArray == null)

@@ -50,9 +50,9 @@ public class MapControllerOnline : MapController
 		return false;
 	}
 	
-	public void SetListener(MapClientListener lstener)
+	public void SetListener(MapClientListener listener)
 	{
-		m_MapListener = lstener;
+		m_MapListener = listener;
 	}
 	
 }

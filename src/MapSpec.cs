@@ -1216,9 +1216,6 @@ public class MapSpec : MonoBehaviour
 						{
 							switch(m_TransitionToPlayAfterScene)
 							{
-								// Type of every map phase walked by UpdateGamePlay; the Select*
-								// steps pick a target and the matching Move* steps animate toward
-								// it.
 								case TransitionType.Trans_Battle:
 								{	
 									MapArmyInfo defender;

@@ -215,7 +215,7 @@ public class MapInfo : ISerializable
         {
             MapEventInfo Mei = (MapEventInfo)i;
             if (Mei != MapEventInfo.Me_Multi_0 && Mei != MapEventInfo.Me_Multi_1 && UnityEngine.Random.Range(0,2) == 1)
-                nMask |= 1<<((int)i & 31);
+                nMask |= 1<<(i & 31);
         }                
         return nMask;	
     }
@@ -929,8 +929,8 @@ public class MapInfo : ISerializable
             if(oc.nSide == As )
             {
                 // Free country to attack without player.
-                ARMY_SIDE FreeCountry = this.GetArmyOnMapId(oc.nId);
-                if (FreeCountry == ARMY_SIDE.AS_Neutral)
+                ARMY_SIDE ArmySide = this.GetArmyOnMapId(oc.nId);
+                if (ArmySide == ARMY_SIDE.AS_Neutral)
                     return true;
             }
         }
@@ -1134,14 +1134,13 @@ public class SaveData : ISerializable
     // All tutorial panels available
     public void SetHelpAvailable( bool bAvailable )
     {
-        int dbg_nHelpMask = bAvailable ?  63 : 0;
+        int nHelpMask = bAvailable ?  63 : 0;
         
-        // The 6 here matches PROFIL_COUNT.
-        for (int i = 0; i < 6; ++i)
+        for (int i = 0; i < PROFIL_COUNT; ++i)
         {
             if( this.m_MapInfoArray[i] != null )
             {
-                this.m_MapInfoArray[i].nShowHelpMask = dbg_nHelpMask;
+                this.m_MapInfoArray[i].nShowHelpMask = nHelpMask;
             }
         }
     }

@@ -116,8 +116,7 @@ public class MapSpec : MonoBehaviour
 	public const int		EventMask_Mexican			= 4;
 
 	/// <summary>
-	/// Bits of m_MoveInfo.nDestinationInfoMask, set by SetMove and read by OnEndTempoMove. SetMove
-	/// tests the literals 1 and 2, so these values must not change.
+	/// Bits of m_MoveInfo.nDestinationInfoMask, set by SetMove and read by OnEndTempoMove.
 	/// </summary>
 	public const int		DestOpponentArmyPresent		= 1;
 	public const int		DestAllyArmyPresent			= 2;
@@ -774,7 +773,7 @@ public class MapSpec : MonoBehaviour
 		GameSingleton game = GameSingleton.Instance;
 		GameContext gameContext = GameSingleton.Instance.gameContext;
 		MapInfo MapInfo = game.GetMapInfo();
-		ARMY_SIDE AIdestroyed	= ARMY_SIDE.AS_Neutral;
+		ARMY_SIDE DestroyedSide	= ARMY_SIDE.AS_Neutral;
 
 		// A debug launch is treated as coming from the menu and starts a fresh turn.
 		if(gameContext.m_bIsDebugLaunch)
@@ -801,16 +800,14 @@ public class MapSpec : MonoBehaviour
 			{
 				m_TurnStep		= MapTurnStep.Step_SelectArmy;
 				
-				// AIAttack holds the defender's side, the opposite of the attacker; the name does
-				// not mean computer.
-				ARMY_SIDE AIAttack	= (gameContext.m_BattleInfo.AttackerSide == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
+				ARMY_SIDE DefenderSide	= (gameContext.m_BattleInfo.AttackerSide == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
 				bool bIsForRetreatFail = false;
 
 				switch(gameContext.m_BattleInfo.Br)
 				{
 					case BattleResult.BR_Att_Defeat:
 					{
-						PlaySfx(((AIAttack == ARMY_SIDE.AS_North) ? MapAudio.Aud_BlowUpSouth : MapAudio.Aud_BlowUpNorth), false);
+						PlaySfx(((DefenderSide == ARMY_SIDE.AS_North) ? MapAudio.Aud_BlowUpSouth : MapAudio.Aud_BlowUpNorth), false);
 
 								
 						// The defender is tested before the attacker is deleted. Its army id is
@@ -818,20 +815,20 @@ public class MapSpec : MonoBehaviour
 						// attacker shifts later ids down.
 						if(!CheckArmyAlive(gameContext.m_BattleInfo.nArmyIdDef))
 						{
-							AIdestroyed = AIAttack;
+							DestroyedSide = DefenderSide;
 						}
 						
 						MapInfo.DeleteArmy(gameContext.m_BattleInfo.nArmyIdAtt);
 						DeleteArmy(gameContext.m_BattleInfo.nArmyIdAtt, true);
 
-						if(AIdestroyed != ARMY_SIDE.AS_Neutral)
+						if(DestroyedSide != ARMY_SIDE.AS_Neutral)
 						{
 							int nArmyIdDef			= MapInfo.GetArmyId(gameContext.m_BattleInfo.nMapId);
 							MapInfo.DeleteArmy(nArmyIdDef);
 							DeleteArmy(nArmyIdDef, true);
 						}
 
-						SetCountrySide(gameContext.m_BattleInfo.nMapId, AIAttack);
+						SetCountrySide(gameContext.m_BattleInfo.nMapId, DefenderSide);
 						SetTransition(TransitionType.Trans_BattleLose);
 						break;
 					}
@@ -880,14 +877,14 @@ public class MapSpec : MonoBehaviour
 
 					case BattleResult.BR_Att_Retreat:
 					{
-						PlaySfx(((AIAttack == ARMY_SIDE.AS_North) ? MapAudio.Aud_BlowUpSouth : MapAudio.Aud_BlowUpNorth), false);
+						PlaySfx(((DefenderSide == ARMY_SIDE.AS_North) ? MapAudio.Aud_BlowUpSouth : MapAudio.Aud_BlowUpNorth), false);
 						
 						SetPlayingArmy(gameContext.m_BattleInfo.nArmyIdAtt);
 						// The beaten attacker walks back to the country it came from, and the
 						// battle country goes to the defender.
 						SetMove(GetCountry(gameContext.m_BattleInfo.nMapId), GetCountry(gameContext.m_BattleInfo.nMapIdFrom), false);
 
-						SetCountrySide(gameContext.m_BattleInfo.nMapId, AIAttack);
+						SetCountrySide(gameContext.m_BattleInfo.nMapId, DefenderSide);
 						SetTransition(TransitionType.Trans_BattleLose);
 						break;
 					}
@@ -896,7 +893,7 @@ public class MapSpec : MonoBehaviour
 					{
 						// The defender retreats to a random neighbour its side owns. When there is
 						// none, the retreat counts as a defeat.
-						Country retreatCountry = GetRetreatCountry(gameContext.m_BattleInfo.nMapId, AIAttack);
+						Country retreatCountry = GetRetreatCountry(gameContext.m_BattleInfo.nMapId, DefenderSide);
 							
 						if(retreatCountry == null)	// IA army can't retreat
 						{
@@ -934,7 +931,7 @@ public class MapSpec : MonoBehaviour
 						MapInfo.DeleteArmy(gameContext.m_BattleInfo.nArmyIdDef);
 						DeleteArmy(gameContext.m_BattleInfo.nArmyIdDef, true);
 
-						SetCountrySide(gameContext.m_BattleInfo.nMapId, AIAttack);
+						SetCountrySide(gameContext.m_BattleInfo.nMapId, DefenderSide);
 						break;
 					}
 
@@ -951,7 +948,7 @@ public class MapSpec : MonoBehaviour
 			{
 				m_TurnStep		= MapTurnStep.Step_SelectArmy;
 				
-				ARMY_SIDE AIAttack	= (gameContext.m_FortInfo.AttackerSide == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
+				ARMY_SIDE DefenderSide	= (gameContext.m_FortInfo.AttackerSide == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
 
 				Debug.Log("#### return for fort attack : "+gameContext.m_FortInfo.Fr);
 
@@ -964,7 +961,7 @@ public class MapSpec : MonoBehaviour
 						// the turn side.
 						PlaySfx((m_TurnSide == ARMY_SIDE.AS_North ? MapAudio.Aud_BlowUpNorth : MapAudio.Aud_BlowUpSouth), false);
 
-						SetCountrySide(gameContext.m_FortInfo.nMapId, AIAttack);
+						SetCountrySide(gameContext.m_FortInfo.nMapId, DefenderSide);
 						SetPlayingArmy(gameContext.m_FortInfo.nArmyIdAtt);
 						SetMove(GetCountry(gameContext.m_FortInfo.nMapId), GetCountry(gameContext.m_FortInfo.nMapIdFrom), false);
 						SetTransition(TransitionType.Trans_FortLose);
@@ -1008,7 +1005,7 @@ public class MapSpec : MonoBehaviour
 						// A robbed train stops at the attack point. The attacking side receives
 						// the gold, and the bank scene shows the robber's side (the one opposite
 						// the turn side).
-						Vector3 pos			= (Vector3)gameContext.m_TrainInfo.vAttackPoint;
+						Vector3 pos			= gameContext.m_TrainInfo.vAttackPoint;
 						pos.y += MAP_TRAIN_OFFSET_Y;
 						pos.z 				= MAP_TRAIN_Z;
 						m_PsTrain.transform.localPosition	= pos;
@@ -1219,9 +1216,6 @@ public class MapSpec : MonoBehaviour
 						{
 							switch(m_TransitionToPlayAfterScene)
 							{
-								// Type of every map phase walked by UpdateGamePlay; the Select*
-								// steps pick a target and the matching Move* steps animate toward
-								// it.
 								case TransitionType.Trans_Battle:
 								{	
 									MapArmyInfo defender;
@@ -1393,9 +1387,9 @@ public class MapSpec : MonoBehaviour
         bool bIsIAturn = m_MapcontrollerArray[(int)m_TurnSide].IsIA();
         bool bIsClientTurn = m_MapcontrollerArray[(int)m_TurnSide].IsClient();
         bool bBtnActive = m_TurnStep == MapTurnStep.Step_SelectArmy || m_TurnStep == MapTurnStep.Step_SelectMove;
-        bool bIsOwnCountry = (this.m_MoveInfo.nDestinationInfoMask & MapSpec.DestOpponentRailStation) != 0;
+        bool bIsOpponentRailStation = (this.m_MoveInfo.nDestinationInfoMask & MapSpec.DestOpponentRailStation) != 0;
 
-        bool bIsSkipActive = !bIsOwnCountry && !bIsClientTurn && !bIsIAturn && bBtnActive;
+        bool bIsSkipActive = !bIsOpponentRailStation && !bIsClientTurn && !bIsIAturn && bBtnActive;
 
         this.EnableButtons(bIsSkipActive, bIsSkipActive, bBtnActive);
     }
@@ -1594,7 +1588,7 @@ public class MapSpec : MonoBehaviour
 		m_MoveInfo.bIsEnable	= false;
 		m_TurnStep		= MapTurnStep.Step_MoveTrain;
 		int i 				= 0;
-		bool	bIsTest		= false;
+		bool	bHasRailWay		= false;
 		List<int>	RwIdArray 	= new List<int>();
 
 		MapInfo			mapInfo	= GameSingleton.Instance.GetMapInfo();
@@ -1605,13 +1599,13 @@ public class MapSpec : MonoBehaviour
 			Country End 	= m_MapBoard.GetCountry(Rw.CountryArray[Rw.CountryArray.Length - 1].nId);
 			if(Start.m_Infos.m_ArmySide == m_TurnSide && End.m_Infos.m_ArmySide == m_TurnSide)
 			{
-				bIsTest = true;
+				bHasRailWay = true;
 				RwIdArray.Add(i);
 			}
 			i++;
 		}
 
-		if(bIsTest && !mapInfo.bIsTrainMove)
+		if(bHasRailWay && !mapInfo.bIsTrainMove)
 		{
 			i = -1;
 			MapBoard.RailWay[] RwArray = RwList.ToArray();
@@ -1648,7 +1642,7 @@ public class MapSpec : MonoBehaviour
 		if(m_PinchManager != null)
 		{
 			m_PinchManager.SetPinchInfo((int)m_TurnSide);
-			SentPinchToClient();
+			SendPinchToClient();
 		}
 	}
 
@@ -1729,7 +1723,7 @@ public class MapSpec : MonoBehaviour
 					m_MoveInfo.fSplineEnd	= fPosTime;
 				}
 
-				m_MoveInfo.nDestinationInfoMask =  1;
+				m_MoveInfo.nDestinationInfoMask =  DestRailAttack;
 				// The duration is rebuilt from the straight-line distance to the attack point, so
 				// the train keeps the same speed for the shorter run.
 				m_MoveInfo.fTotalTime 			= (m_MoveInfo.vEnd - m_MoveInfo.vStart).magnitude / TRAINSPEED;
@@ -1751,9 +1745,7 @@ public class MapSpec : MonoBehaviour
 		
 		for(int j = 0; j < Rw.CountryArray.Length; ++j)
 		{
-			int nIndice	= j;
-			
-			if(mapInfo.GetArmyOnMapId(Rw.CountryArray[nIndice].nId) == As)
+			if(mapInfo.GetArmyOnMapId(Rw.CountryArray[j].nId) == As)
 			{
 				return true;
 			}
@@ -1778,8 +1770,8 @@ public class MapSpec : MonoBehaviour
 
 			if(m_MapBoard.m_RWSplineArray != null && m_MapBoard.m_RWSplineArray[m_MoveInfo.nRwId] != null)
 			{
-				float fTotalTime		= m_MoveInfo.fSplineStart + (m_MoveInfo.fSplineEnd - m_MoveInfo.fSplineStart)	* fCoeff;
-				vPos = m_MapBoard.m_RWSplineArray[m_MoveInfo.nRwId].GetPositionAtTime(fTotalTime);
+				float fSplineTime		= m_MoveInfo.fSplineStart + (m_MoveInfo.fSplineEnd - m_MoveInfo.fSplineStart)	* fCoeff;
+				vPos = m_MapBoard.m_RWSplineArray[m_MoveInfo.nRwId].GetPositionAtTime(fSplineTime);
 			}
 			
 			vPos.y += MAP_TRAIN_OFFSET_Y;
@@ -1799,7 +1791,7 @@ public class MapSpec : MonoBehaviour
 			// scene starts instead.
 			if(fCoeff == 1.0f)
 			{
-				if(m_MoveInfo.nDestinationInfoMask == (int)0)
+				if(m_MoveInfo.nDestinationInfoMask == 0)
 				{
 					StopSfx();
 					SetMoneyGain(m_TurnSide);
@@ -2629,24 +2621,24 @@ public class MapSpec : MonoBehaviour
 		m_MoveInfo.nDestinationInfoMask		= 0;
 		m_bIsRetreat						= (start.m_Infos.m_ArmySide != m_PlayingArmy.AInfo.nSide);
 		GameSingleton	gameSingleton		= GameSingleton.Instance;
-		int				nArmyIdAtt			= -1;
-		ARMY_SIDE		eDefArmySide		= gameSingleton.GetArmyOnMapId(end.m_Infos.m_nId, ref nArmyIdAtt);
+		int				nArmyIdDef			= -1;
+		ARMY_SIDE		eDefArmySide		= gameSingleton.GetArmyOnMapId(end.m_Infos.m_nId, ref nArmyIdDef);
 		
 		if(eDefArmySide != ARMY_SIDE.AS_Neutral)
 		{
 			m_MoveInfo.nDestinationInfoMask |= eDefArmySide != m_PlayingArmy.AInfo.nSide ? DestOpponentArmyPresent : DestAllyArmyPresent;
 		}
 
-		if(m_MapBoard.IsRailSation(end.m_Infos.m_nId, m_PlayingArmy.AInfo.nSide))
+		if(m_MapBoard.IsRailStation(end.m_Infos.m_nId, m_PlayingArmy.AInfo.nSide))
 		{
 			m_MoveInfo.nDestinationInfoMask |= DestOpponentRailStation;
 		}
 
 		// Both armies play animation 4 when an opposing army is present.
-		if((m_MoveInfo.nDestinationInfoMask & 1) != 0)
+		if((m_MoveInfo.nDestinationInfoMask & DestOpponentArmyPresent) != 0)
 		{
 			PlayArmyPsAnim(m_PlayingArmy.nId, 4);
-			PlayArmyPsAnim(nArmyIdAtt, 4);
+			PlayArmyPsAnim(nArmyIdDef, 4);
 		}
 
 		if(m_bIsRetreat || (m_MoveInfo.nDestinationInfoMask & (DestOpponentArmyPresent | DestOpponentRailStation)) != 0)
@@ -2661,7 +2653,7 @@ public class MapSpec : MonoBehaviour
 
 		// Merging into an allied army asks for confirmation, except for the computer and for
 		// forced moves such as retreats (bTestAlly false).
-		if(m_MapcontrollerArray[(int)m_TurnSide].IsIA() || !bTestAlly || ((m_MoveInfo.nDestinationInfoMask & 2) == 0))
+		if(m_MapcontrollerArray[(int)m_TurnSide].IsIA() || !bTestAlly || ((m_MoveInfo.nDestinationInfoMask & DestAllyArmyPresent) == 0))
 		{
 			SetMoveConfirm(bTestAlly);
 		}
@@ -2731,7 +2723,7 @@ public class MapSpec : MonoBehaviour
 		// absorbed by a merge, or -1.
 		int nDeletedArmy = GameSingleton.Instance.saveData.UpdateMapArmy(ref m_PlayingArmy.nId, m_MoveInfo.nTargetMapId, bIsFriend);
 		int nArmyId			= m_PlayingArmy.nId;
-		ARMY_SIDE	AIAttack	= m_PlayingArmy.AInfo.nSide;
+		ARMY_SIDE	PlayingSide	= m_PlayingArmy.AInfo.nSide;
 		bool	IsArmyTurn = (m_PlayingArmy.AInfo.nSide == m_TurnSide);
 		
 		if(!bIsDestRailWay && !bIsOpponent)
@@ -2766,7 +2758,7 @@ public class MapSpec : MonoBehaviour
 				SetArmyPlayed(nArmyId, true);
 			}
 
-			CheckBigArmy(AIAttack);
+			CheckBigArmy(PlayingSide);
 		}
 
 		if(bIsOpponent)
@@ -2968,7 +2960,7 @@ public class MapSpec : MonoBehaviour
 			if(!m_MapcontrollerArray[(int)m_TurnSide].IsIA())
 				gameSingleton.AddAchievement(GameCenterAchievement.GC_CapturedStateCount, 1);
 
-			if(m_MapBoard.IsRailSation(nId, ARMY_SIDE.AS_Neutral))
+			if(m_MapBoard.IsRailStation(nId, ARMY_SIDE.AS_Neutral))
 			{
 				CheckRailStationOwner();
 
@@ -3548,13 +3540,13 @@ public class MapSpec : MonoBehaviour
 	public int GetArmyOnFortAttack(int nMapId, ARMY_SIDE As, int nDefault)
 	{
 		MapInfo MapInfo = GameSingleton.Instance.GetMapInfo();
-		int nTmp = MapInfo.GetArmyId(nMapId);
+		int nArmyId = MapInfo.GetArmyId(nMapId);
 
-		if(nTmp != -1)
+		if(nArmyId != -1)
 		{
-			if(MapInfo.ArmyArray[nTmp].nSide == As)
+			if(MapInfo.ArmyArray[nArmyId].nSide == As)
 			{
-				return nTmp;
+				return nArmyId;
 			}
 		}
 	
@@ -3749,7 +3741,6 @@ public class MapSpec : MonoBehaviour
 		
 		float fRatio 			= (float)a / (float)d;
 		float fRatioTemp 		= fRatio;
-		int	  nStepNum 			= 1;
 
 		while(fRatioTemp > fRatio / 2 && fRatioTemp < fRatio * 2 && a > 0 && d > 0)
 		{
@@ -3760,7 +3751,6 @@ public class MapSpec : MonoBehaviour
 			a 					= Mathf.Max(0, a - nDefDeath);
 			d 					= Mathf.Max(0, d - nAttDeath);
 			fRatioTemp 			= (float)a / (float)d;
-			nStepNum++;
 		}
 		
         // Zero strength is checked before the ratio. A fall to half the starting ratio is an
@@ -4190,9 +4180,9 @@ public class MapSpec : MonoBehaviour
 			if(!GameSingleton.Instance.AddBonus(defender.AInfo.nSide, ShopItemList.SI_IndianProtect, -1))
 			{	   
 				ArmyRegimentInfo RegimentInfo;
-				RegimentInfo.nArt = Mathf.Max(0, defender.AInfo.nArt - (int)gameConfig.BattleArtUnitsCount);
-				RegimentInfo.nCav = Mathf.Max(0, defender.AInfo.nCav - (int)gameConfig.BattleCavUnitsCount);
-				RegimentInfo.nInf = Mathf.Max(0, defender.AInfo.nInf - (int)gameConfig.BattleInfUnitsCount);
+				RegimentInfo.nArt = Mathf.Max(0, defender.AInfo.nArt - gameConfig.BattleArtUnitsCount);
+				RegimentInfo.nCav = Mathf.Max(0, defender.AInfo.nCav - gameConfig.BattleCavUnitsCount);
+				RegimentInfo.nInf = Mathf.Max(0, defender.AInfo.nInf - gameConfig.BattleInfUnitsCount);
 
 				if(RegimentInfo.nArt > 0 || RegimentInfo.nCav > 0 || RegimentInfo.nInf > 0)
 				{
@@ -4230,9 +4220,9 @@ public class MapSpec : MonoBehaviour
 		if(defender.nId != -1)
 		{
 			ArmyRegimentInfo RegimentInfo;
-			RegimentInfo.nArt = Mathf.Min(3 * (int)gameConfig.BattleArtUnitsCount, defender.AInfo.nArt + (int)gameConfig.BattleArtUnitsCount);
-			RegimentInfo.nCav = Mathf.Min(3 * (int)gameConfig.BattleCavUnitsCount, defender.AInfo.nCav + (int)gameConfig.BattleCavUnitsCount);
-			RegimentInfo.nInf = Mathf.Min(3 * (int)gameConfig.BattleInfUnitsCount, defender.AInfo.nInf + (int)gameConfig.BattleInfUnitsCount);
+			RegimentInfo.nArt = Mathf.Min(3 * gameConfig.BattleArtUnitsCount, defender.AInfo.nArt + gameConfig.BattleArtUnitsCount);
+			RegimentInfo.nCav = Mathf.Min(3 * gameConfig.BattleCavUnitsCount, defender.AInfo.nCav + gameConfig.BattleCavUnitsCount);
+			RegimentInfo.nInf = Mathf.Min(3 * gameConfig.BattleInfUnitsCount, defender.AInfo.nInf + gameConfig.BattleInfUnitsCount);
 			
 			MapInfo.UpdateArmy(defender.nId, RegimentInfo);
 			PlayArmySizeAnim(defender.nId);
@@ -4397,10 +4387,10 @@ public class MapSpec : MonoBehaviour
 		return GetOpponentArrayWithoutCountry(As, -1);
 	}
 
-	public int[] GetTreasuresCoutry()
+	public int[] GetTreasuresCountry()
 	{
 		if(TreasureMng != null)
-			return TreasureMng.GetTreasuresCoutry();
+			return TreasureMng.GetTreasuresCountry();
 
 		return new int[0];
 	}
@@ -4561,7 +4551,7 @@ public class MapSpec : MonoBehaviour
 		if(m_PinchManager != null)
 		{
 			m_PinchManager.SetPinchInfo(-1);
-			SentPinchToClient();
+			SendPinchToClient();
 		}
 	}
 
@@ -5051,12 +5041,12 @@ public class MapSpec : MonoBehaviour
 	/// </summary>
 	private void CheckIfCloseShop()
 	{
-		bool isNotInfoPopup = false;
+		bool bIsInfoPopupOpen = false;
 		if(GameSingleton.Instance.infoPopup != null && GameSingleton.Instance.infoPopup.gameObject.active)
 		{
-			isNotInfoPopup = true;
+			bIsInfoPopupOpen = true;
 		}
-		if(m_MapcontrollerArray[(int)m_TurnSide].IsActionPress() && !isNotInfoPopup)
+		if(m_MapcontrollerArray[(int)m_TurnSide].IsActionPress() && !bIsInfoPopupOpen)
 		{
 			Vector2 vPos = GetMapInputPos(m_MapcontrollerArray[(int)m_TurnSide].GetInputPosition());
 				
@@ -5250,7 +5240,7 @@ public class MapSpec : MonoBehaviour
 	
 	public void ShowItemHelp(ShopItemList ItemType)
 	{
-		GameConfig game = GameSingleton.Instance.gameConfig;
+		GameConfig gameConfig = GameSingleton.Instance.gameConfig;
 		PlaySfx(MapAudio.Aud_Btn, false);
 
 		// The help text id is the item value plus one, two digits: item 2 gives
@@ -5273,22 +5263,21 @@ public class MapSpec : MonoBehaviour
 			bCanClientQuit		= false;
 			sTxt = LangManager.GetInstance().GetString(sText);
 			Debug.Log("#### sTxt : "+sTxt);
-			sTxt = sTxt.Replace("%CANONBALLBONUS%", game.CannonBallAdd.ToString());
- 			sTxt = sTxt.Replace("%CANONBALLMAX%", game.CannonBallMax.ToString());
-			string tmp = sTxtClient;
-			sTxtClient = tmp + "#%CANONBALLBONUS%;" +  game.CannonBallAdd.ToString() + "#%CANONBALLMAX%;" + game.CannonBallMax.ToString();
+			sTxt = sTxt.Replace("%CANONBALLBONUS%", gameConfig.CannonBallAdd.ToString());
+ 			sTxt = sTxt.Replace("%CANONBALLMAX%", gameConfig.CannonBallMax.ToString());
+			sTxtClient = sTxtClient + "#%CANONBALLBONUS%;" +  gameConfig.CannonBallAdd.ToString() + "#%CANONBALLMAX%;" + gameConfig.CannonBallMax.ToString();
 			break;
 		case ShopItemList.SI_ShootSpeed :
 			bCanClientQuit		= false;
 			sTxt    	  = LangManager.GetInstance().GetString(sText);
-			sTxt          = sTxt.Replace("%AMMUNITIONSPEEDMAX%", game.AmmunitionSpeedMax.ToString());
-			sTxtClient    = sTxtClient + "#%AMMUNITIONSPEEDMAX%;" + game.AmmunitionSpeedMax.ToString();
+			sTxt          = sTxt.Replace("%AMMUNITIONSPEEDMAX%", gameConfig.AmmunitionSpeedMax.ToString());
+			sTxtClient    = sTxtClient + "#%AMMUNITIONSPEEDMAX%;" + gameConfig.AmmunitionSpeedMax.ToString();
 			break;
 		case ShopItemList.SI_LiveUp :
 			bCanClientQuit		= false;
 			sTxt         = LangManager.GetInstance().GetString(sText);
-            sTxt         = sTxt.Replace("%LIFEMAX%", game.LifeMax.ToString());
-			sTxtClient	 = sTxtClient + "#%LIFEMAX%;" + game.LifeMax.ToString();
+            sTxt         = sTxt.Replace("%LIFEMAX%", gameConfig.LifeMax.ToString());
+			sTxtClient	 = sTxtClient + "#%LIFEMAX%;" + gameConfig.LifeMax.ToString();
 			break;
 		}
 
@@ -5340,7 +5329,7 @@ public class MapSpec : MonoBehaviour
 			if(m_PinchManager.IsPinchAnimationRunning())
 			{
 				m_PinchManager.UpdatePinchAnimation();
-				SentPinchToClient();
+				SendPinchToClient();
 			}
 			else if(m_MapState == MapState.Map_Play && (m_TurnStep >= MapTurnStep.Step_SelectArmy && m_TurnStep <= MapTurnStep.Step_MoveArmy ) && !m_ShopPopup.IsOpen())
 			{
@@ -5363,13 +5352,13 @@ public class MapSpec : MonoBehaviour
 				}
 				if(bSendPinch)
 				{
-					SentPinchToClient();
+					SendPinchToClient();
 				}
 			}
 		}
 	}
 
-	public void SentPinchToClient()
+	public void SendPinchToClient()
 	{
 		if(m_NetBehavior == NetworkBehavior.Server)
 		{
@@ -5547,7 +5536,7 @@ public class MapSpec : MonoBehaviour
 		m_MoveInfo.nActualGoldBag			= 0;
 		Vector3 vPos 						= m_MapBoard.GetCountry(nMapId).m_Infos.m_vPivot;
 		if(m_PinchManager != null)
-			vPos = (Vector3)m_PinchManager.GetInputPosFromMap(vPos);
+			vPos = m_PinchManager.GetInputPosFromMap(vPos);
 		vPos.z								= m_PsTrain.transform.localPosition.z;
 		m_MoveInfo.InitMove(vPos, GetMoneyPosition(m_MoveInfo.nActualMoney + m_MoveInfo.nActualGoldBag), fTime, GOLDTIME, -1);
 		m_MoveInfo.GoldSide					= m_TurnSide;
